@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using DubsBadHygiene;
+using RimWorld;
+using RimWorld.BaseGen;
+using Verse;
+
+namespace KurinDeluxeEditionSettlementHygiene
+{
+	public class SymbolResolver_KurinSettlementFillWater : SymbolResolver
+	{
+		public override void Resolve(ResolveParams rp)
+		{
+			Map map = BaseGen.globalSettings.map;
+			refuelables.Clear();
+			using (CellRect.Enumerator iterator = rp.rect.GetEnumerator())
+			{
+				while (iterator.MoveNext())
+				{
+					List<Thing> thingList = iterator.Current.GetThingList(map);
+					for (int i = 0; i < thingList.Count; i++)
+					{
+						CompWaterStorage comp = thingList[i].TryGetComp<CompWaterStorage>();
+						// A multi-cell tank appears in every cell it covers, so the Contains check
+						// keeps each tank to one entry and one fill.
+						if (comp != null && !refuelables.Contains(comp))
+						{
+							refuelables.Add(comp);
+						}
+					}
+				}
+			}
+			for (int j = 0; j < refuelables.Count; j++)
+			{
+				refuelables[j].FillTank();
+			}
+			refuelables.Clear();
+		}
+
+		/// <summary>
+		/// Shared static buffer, cleared before and after each Resolve so no tanks carry over
+		/// between settlements.
+		/// </summary>
+		private static List<CompWaterStorage> refuelables = new List<CompWaterStorage>();
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using Verse;
+
+namespace KurinDeluxeEdition.KurinFabrication.Fabricator
+{
+    /// <summary>
+    /// Fabricator of Kurin
+    /// 赫の世界で定義された建造物を参照して下さい。
+    /// </summary>
+    public interface IKurinFabricator
+    {
+        // メソッド
+        Thing RemoveProduct ();
+        PrintingStage KurinFabricatorStatus ();
+#pragma warning disable CA1716
+        void StartProcessing ();
+        void StopProcessing ();
+#pragma warning restore CA1716
+        /// <summary>
+        /// Returns the product icon as a string, not as a texture.
+        /// </summary>
+        string ProductIcon ();
+    }
+    /// <summary>
+    /// The work stage a fabricator reports through KurinFabricatorStatus.
+    /// </summary>
+    public enum PrintingStage
+    {
+        Idle,
+        Filling,
+        Working,
+        /// <summary>
+        /// Finished is the stage in which a product is ready to be taken out with RemoveProduct.
+        /// </summary>
+        Finished,
+    }
+}

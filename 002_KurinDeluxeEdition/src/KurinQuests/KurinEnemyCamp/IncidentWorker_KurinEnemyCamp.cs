@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using RimWorld;
+using RimWorld.Planet;
+using Verse;
+
+
+namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
+{
+    public class IncidentWorker_KurinEnemyCamp : IncidentWorker
+    {
+        private static readonly IntRange TimeoutDaysRange = new IntRange(8, 12);
+
+        /// <summary>
+        /// Used only when the faction def has no reward extension.
+        /// </summary>
+        private static FloatRange RewardTotalMarketValueRange = new FloatRange(6000, 6500);
+
+
+        private static readonly int minDist = 8;
+
+        private static readonly int maxDist = 16;
+
+        /// <summary>
+        /// Fires only if the Republic faction exists, is neither hostile to the player nor
+        /// defeated, and a new site tile lies 8–16 tiles away.
+        /// </summary>
+        protected override bool CanFireNowSub(IncidentParms parms)
+        {
+            Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
+            Faction faction2 = Find.FactionManager.OfPlayer;
+
+            return ((faction != null && !faction.HostileTo(faction2) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false);
+        }
+
+        protected override bool TryExecuteWorker(IncidentParms parms)
+        {
+            // The tile found in the check is discarded, so a fresh random search runs and may pick
+            // another tile.
+            if (!TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false))
+            {
+                return false;
+            }
+            Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
+            // The camp is owned by a random enemy faction of at least industrial tech.
+            Faction faction2 = Find.FactionManager.RandomEnemyFaction(false, false, false, TechLevel.Industrial);
+            Site site = (WorldObjectMaker.MakeWorldObject(KurinDefOf.KurinEnemyCamp_WorldObject) as Site);
+            site.Tile = num;
+            
+            site.AddPart(new SitePart(site, KurinDefOf.KurinEnemyCamp_SitePart, KurinDefOf.KurinEnemyCamp_SitePart.Worker.GenerateDefaultParams(StorytellerUtility.DefaultSiteThreatPointsNow(), num, faction)));
+            site.SetFaction(faction2);
+            ThingSetMakerParams parms2 = default(ThingSetMakerParams);
+
+            // The extension's normal-camp range overrides the 6000–6500 default.
+            DefModExtension_KurinFaction extension = faction.def.GetModExtension<DefModExtension_KurinFaction>();
+            if (extension != null)
+            {
+                parms2.totalMarketValueRange = extension.rewardRangeEnemyCamp;
+            }
+            else
+            {
+                parms2.totalMarketValueRange = RewardTotalMarketValueRange;
+            }
+
+            List<Thing> things = KurinDefOf.Kurin_RewardStandard.root.Generate(parms2);
+            site.GetComponent<WorldObjectCompKurinEnemyCamp>().StartQuest(faction, 15, things);
+            // Timeout is 8–12 whole days in ticks, e.g. 8 × 60000 = 480000.
+            site.GetComponent<TimeoutComp>().StartTimeout(TimeoutDaysRange.RandomInRange * GenDate.TicksPerDay);
+            Find.WorldObjects.Add(site);
+
+            Find.LetterStack.ReceiveLetter("LetterLabelKurinEnemyCamp".Translate(), "LetterDescKurinEnemyCamp".Translate(
+                faction.Name,
+                things.GetMarketValue().ToStringMoney(null),
+                things.ThingsLabel(string.Empty)
+            ), LetterDefOf.NeutralEvent, site);
+
+
+            
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using RimWorld;
+using RimWorld.Planet;
+using Verse;
+
+
+namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
+{
+    public class IncidentWorker_KurinLargeEnemyCamp : IncidentWorker
+    {
+        /// <summary>
+        /// Whole days, 8 to 12 inclusive, converted to ticks when the timeout starts.
+        /// </summary>
+        private static readonly IntRange TimeoutDaysRange = new IntRange(8, 12);
+
+        /// <summary>
+        /// Used only when the faction def has no reward extension.
+        /// </summary>
+        private static FloatRange RewardTotalMarketValueRange = new FloatRange(14000, 15000);
+
+        private static readonly int minDist = 8;
+
+        private static readonly int maxDist = 16;
+
+        /// <summary>
+        /// Fires only if the Republic faction exists, is neither hostile to the player nor
+        /// defeated, and a new site tile lies 8–16 tiles away.
+        /// </summary>
+        protected override bool CanFireNowSub(IncidentParms parms)
+        {
+            Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
+            Faction faction2 = Find.FactionManager.OfPlayer;
+
+            return ((faction != null && !faction.HostileTo(faction2) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false);
+        }
+
+        protected override bool TryExecuteWorker(IncidentParms parms)
+        {
+            // The tile found in CanFireNowSub is discarded, so a tile is searched again; random
+            // mode can pick a different one.
+            if (!TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false))
+            {
+                return false;
+            }
+            Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
+            // The camp belongs to a random enemy faction of at least industrial tech, not to the
+            // quest giver.
+            Faction faction2 = Find.FactionManager.RandomEnemyFaction(false, false, false, TechLevel.Industrial);
+            Site site = (WorldObjectMaker.MakeWorldObject(KurinDefOf.KurinEnemyCamp_WorldObject) as Site);
+            site.Tile = num;
+            
+            site.AddPart(new SitePart(site, KurinDefOf.KurinLargeEnemyCamp_SitePart, KurinDefOf.KurinLargeEnemyCamp_SitePart.Worker.GenerateDefaultParams(StorytellerUtility.DefaultSiteThreatPointsNow(), num, faction)));
+            site.SetFaction(faction2);
+            ThingSetMakerParams parms2 = default(ThingSetMakerParams);
+
+            // A per-faction reward range from the def extension takes precedence over the
+            // 14000–15000 default.
+            DefModExtension_KurinFaction extension = faction.def.GetModExtension<DefModExtension_KurinFaction>();
+            if (extension != null)
+            {
+                parms2.totalMarketValueRange = extension.rewardRangeLargeEnemyCamp;
+            }
+            else
+            {
+                parms2.totalMarketValueRange = RewardTotalMarketValueRange;
+            }
+           
+
+            List<Thing> things = KurinDefOf.Kurin_RewardStandard.root.Generate(parms2);
+            site.GetComponent<WorldObjectCompKurinEnemyCamp>().StartQuest(faction, 15, things);
+            // e.g. 10 days × 60000 ticks per day = 600000 ticks.
+            site.GetComponent<TimeoutComp>().StartTimeout(TimeoutDaysRange.RandomInRange * GenDate.TicksPerDay);
+            // Added to the world only after the quest and timeout components are started.
+            Find.WorldObjects.Add(site);
+
+            // The letter shows the giver's name, the rewards' total market value and their labels,
+            // and targets the site.
+            Find.LetterStack.ReceiveLetter("LetterLabelKurinLargeEnemyCamp".Translate(), "LetterDescKurinLargeEnemyCamp".Translate(
+                faction.Name,
+                things.GetMarketValue().ToStringMoney(null),
+                things.ThingsLabel(string.Empty)
+            ), LetterDefOf.NeutralEvent, site);
+
+            return true;
+        }
+    }
+}
