@@ -98,6 +98,7 @@ namespace Verse
                     }
                 }
                 foreach (var c in map.components.ToList()) c.MapComponentTick();
+                map.lordManager.LordManagerTick();
             }
             game.world?.WorldTick();
             foreach (var c in game.components.ToList()) c.GameComponentTick();
