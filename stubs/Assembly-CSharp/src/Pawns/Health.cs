@@ -172,7 +172,6 @@ namespace Verse
 
     public partial class IngestibleProperties
     {
-        public float nutrition;
         public FoodTypeFlags foodType;
     }
 
@@ -306,7 +305,7 @@ namespace RimWorld
 
     public partial class Precept { }
 
-    public static class ThoughtMaker
+    public static partial class ThoughtMaker
     {
         public static Thought_Memory MakeThought(ThoughtDef def)
         {

@@ -41,7 +41,7 @@ namespace Verse
         public ApparelProperties apparel;
         public IngestibleProperties ingestible;
         public bool IsIngestible => ingestible != null;
-        public bool IsNutritionGivingIngestible => ingestible != null && ingestible.nutrition > 0f;
+        public bool IsNutritionGivingIngestible => ingestible != null && GetStatValueAbstract(StatDefOf.Nutrition) > 0f;
     }
 
     public partial class PawnKindDef

@@ -157,7 +157,7 @@ namespace Verse
         public override string ToString() => $"({minX},{minZ},{maxX},{maxZ})";
     }
 
-    public static class GenGrid
+    public static partial class GenGrid
     {
         public static bool InBounds(this IntVec3 c, Map map) => c.x >= 0 && c.z >= 0 && c.x < map.Size.x && c.z < map.Size.z;
         public static List<Thing> GetThingList(this IntVec3 c, Map map) => map.thingGrid.ThingsListAt(c);
