@@ -81,9 +81,8 @@ namespace RimWorld
     {
         public bool onlyIfCausedByHediff, neverOnPrisoner, colonistsOnly;
         public Intelligence minIntelligence = Intelligence.Animal;
-        /// <summary>Whether a pawn gets this need: the race's own need list when it has one, else by intelligence (but not another race's own need).</summary>
-        public bool Applies(Pawn pawn) => pawn.def.race.needs != null ? pawn.def.race.needs.Contains(this) : pawn.RaceProps.intelligence >= minIntelligence && !onlyIfCausedByHediff
-            && !DefDatabase<ThingDef>.AllDefs.Any(d => d.race?.needs != null && d.race.needs.Contains(this));
+        /// <summary>Whether a pawn gets this need: the race's own need list when it has one, else by intelligence.</summary>
+        public bool Applies(Pawn pawn) => pawn.def.race.needs != null ? pawn.def.race.needs.Contains(this) : pawn.RaceProps.intelligence >= minIntelligence && !onlyIfCausedByHediff;
     }
 
     [DefOf]
