@@ -206,7 +206,7 @@ namespace RimWorld
         public Pawn_StoryTracker(Pawn pawn) { this.pawn = pawn; traits = new TraitSet(pawn); }
         public bool SkinColorOverriden => skinColorOverride.HasValue;
         public Color SkinColor => skinColorOverride ?? skinColorBase;
-        public IEnumerable<BackstoryDef> AllBackstories { get { if (Childhood != null) yield return Childhood; if (Adulthood != null) yield return Adulthood; } }
+        public List<BackstoryDef> AllBackstories => new[] { Childhood, Adulthood }.Where(b => b != null).ToList();
         public bool DisabledWorkTagsBackstoryAndTraits(WorkTags tags) => false;
     }
 

@@ -17,7 +17,8 @@ namespace Verse
         public IntVec3 interactionCellOffset = IntVec3.Zero;
         public bool hasInteractionCell;
         public List<StatModifier> statBases;
-        public bool IsWeapon, IsApparel, IsMeat, IsCorpse;
+        public bool IsWeapon, IsMeat, IsCorpse;
+        public bool IsApparel => apparel != null;
         public float GetStatValueAbstract(StatDef stat, ThingDef stuff = null) => statBases?.FirstOrDefault(s => s.stat == stat)?.value ?? stat.defaultBaseValue;
     }
 
