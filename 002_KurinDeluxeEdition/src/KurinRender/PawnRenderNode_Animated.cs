@@ -14,7 +14,7 @@ namespace KurinDeluxeEdition.KurinRender
         public bool pawnDead;
         public PawnRenderNodeProperties_Animated.AnimationData currentAnimationLine;
         public int animationLength;
-        public int lineStartTick;
+        private int lineStartTick;
         private int lineEndTick;
 
         public PawnRenderNode_Animated(Pawn pawn, PawnRenderNodeProperties props, PawnRenderTree tree) : base(pawn, props, tree)
