@@ -55,7 +55,8 @@ public class DamageWorker_AddInjury_KurinBlast : DamageWorker_AddInjury
         }
 
         BattleLogEntry_ExplosionImpact battleLogEntry_ExplosionImpact = null;
-        if (t is Pawn pawn)
+        var pawn = t as Pawn;
+        if (pawn != null)
         {
             battleLogEntry_ExplosionImpact = new BattleLogEntry_ExplosionImpact(explosion.instigator, t,
                 explosion.weapon, explosion.projectile, def);

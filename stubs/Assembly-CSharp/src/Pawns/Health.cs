@@ -121,6 +121,7 @@ namespace Verse
             hediff.pawn = pawn;
             hediffSet.hediffs.Add(hediff);
             hediff.PostAdd(dinfo);
+            foreach (var giver in HediffGivers) if (!giver.OnHediffAdded(pawn, hediff)) return;
             CheckForStateChange(dinfo, hediff);
         }
 
@@ -138,6 +139,7 @@ namespace Verse
 
         public void HealthTick()
         {
+            if (pawn.IsHashIntervalTick(60)) foreach (var giver in HediffGivers) giver.OnIntervalPassed(pawn, null);
             foreach (var h in hediffSet.hediffs.ToList())
             {
                 h.Tick();

@@ -135,6 +135,7 @@ namespace Verse
             corpse = (Corpse)ThingMaker.MakeThing(def.race.corpseDef ?? ThingDefOf.Corpse);
             corpse.InnerPawn = this;
             if (map != null) GenSpawn.Spawn(corpse, pos, map);
+            PawnDiedOrDownedThoughtsUtility.TryGiveThoughts(this, dinfo, PawnDiedOrDownedThoughtsKind.Died);
         }
 
         public override string GetUniqueLoadID() => "Pawn_" + ThingID;

@@ -91,6 +91,11 @@ namespace Verse
     {
         public Pawn pawn;
         public Pawn_StanceTracker(Pawn pawn) { this.pawn = pawn; }
+        public readonly StaggerHandler stagger = new StaggerHandler();
+    }
+
+    public partial class StaggerHandler
+    {
         public int staggerUntilTick = -1;
         public bool Staggered => Find.TickManager.TicksGame < staggerUntilTick;
         public void StaggerFor(int ticks, float bulletImpactSpeedFactor = 0.17f) => staggerUntilTick = Find.TickManager.TicksGame + ticks;

@@ -26,13 +26,15 @@ namespace Verse
         }
     }
 
-    public struct DamageInfo
+    public partial struct DamageInfo
     {
         private DamageDef defInt;
         private float amountInt, armorPenetrationInt, angleInt;
         private Thing instigatorInt;
         private ThingDef weaponInt;
         private BodyPartRecord hitPartInt;
+        public BodyPartHeight Height;
+        public BodyPartDepth Depth;
         public DamageInfo(DamageDef def, float amount, float armorPenetration = 0f, float angle = -1f, Thing instigator = null, BodyPartRecord hitPart = null, ThingDef weapon = null, SourceCategory category = SourceCategory.ThingOrUnknown, Thing intendedTarget = null, bool instigatorGuilty = true, bool spawnFilth = true, QualityCategory weaponQuality = QualityCategory.Normal, bool checkForJobOverride = true, bool preventCascade = false)
         {
             defInt = def; amountInt = amount; armorPenetrationInt = armorPenetration; angleInt = angle; instigatorInt = instigator; weaponInt = weapon; hitPartInt = hitPart;
@@ -51,11 +53,11 @@ namespace Verse
 
     public enum QualityCategory : byte { Awful, Poor, Normal, Good, Excellent, Masterwork, Legendary }
 
-    public class DamageWorker
+    public partial class DamageWorker
     {
         public DamageDef def;
 
-        public class DamageResult
+        public partial class DamageResult
         {
             public bool wounded, headshot, deflected, stunned, diminished;
             public float totalDamageDealt;
@@ -92,15 +94,12 @@ namespace Verse
         public virtual void ExplosionStart(Explosion explosion, List<IntVec3> cellsToAffect) { }
         public virtual void ExplosionAffectCell(Explosion explosion, IntVec3 c, List<Thing> damagedThings, List<Thing> ignoredThings, bool canThrowMotes)
         {
-            foreach (var t in c.GetThingList(explosion.Map).ToArray())
-            {
-                if (damagedThings.Contains(t) || (ignoredThings != null && ignoredThings.Contains(t))) continue;
-                damagedThings.Add(t);
-                ExplosionDamageThing(explosion, t, damagedThings, ignoredThings, c);
-            }
+            foreach (var t in c.GetThingList(explosion.Map).ToArray()) ExplosionDamageThing(explosion, t, damagedThings, ignoredThings, c);
         }
         protected virtual void ExplosionDamageThing(Explosion explosion, Thing t, List<Thing> damagedThings, List<Thing> ignoredThings, IntVec3 cell)
         {
+            if (damagedThings.Contains(t) || (ignoredThings != null && ignoredThings.Contains(t))) return;
+            damagedThings.Add(t);
             var dinfo = new DamageInfo(def, explosion.GetDamageAmountAt(cell), explosion.armorPenetration, -1f, explosion.instigator, null, explosion.weapon);
             t.TakeDamage(dinfo);
         }

@@ -49,6 +49,7 @@ namespace Verse
 
         public virtual void ExposeData()
         {
+            Scribe_Deep.Look(ref history, "history");
             foreach (var c in components) c.ExposeData();
         }
     }
