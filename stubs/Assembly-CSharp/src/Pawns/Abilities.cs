@@ -75,8 +75,7 @@ namespace RimWorld
         public Pawn pawn;
         public List<Ability> abilities = new List<Ability>();
         public Pawn_AbilityTracker(Pawn pawn) { this.pawn = pawn; }
-        public void GainAbility(AbilityDef def) { if (GetAbility(def) == null) abilities.Add(new Ability(pawn, def)); }
-        public Ability GetAbility(AbilityDef def) => abilities.FirstOrDefault(a => a.def == def);
+        public void GainAbility(AbilityDef def) => abilities.Add(new Ability(pawn, def));
     }
 
     public partial class FactionDef

@@ -63,9 +63,7 @@ namespace RimWorld
 
     public partial class Pawn_StyleTracker
     {
-        public Pawn pawn;
         public TattooDef BodyTattoo, FaceTattoo;
-        public Pawn_StyleTracker(Pawn pawn) { this.pawn = pawn; }
     }
 
     [DefOf]
