@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using HarmonyLib;
-using KurinDeluxeEdition.KurinApparel.Compat.TeleportingToDrinks_Compat;
-using KurinDeluxeEdition.KurinFabrication.Battery;
 using KurinDeluxeEdition.KurinFabrication.Fabricator;
 using RimWorld;
 using Verse;

@@ -1,4 +1,3 @@
-using KurinDeluxeEdition.KurinFabrication.Fabricator.MMD;
 using UnityEngine;
 using Verse;
 

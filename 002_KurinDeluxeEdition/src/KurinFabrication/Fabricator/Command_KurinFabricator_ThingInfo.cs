@@ -1,5 +1,4 @@
 using System;
-using KurinDeluxeEdition.KurinFabrication.Fabricator.MMD;
 using UnityEngine;
 using Verse;
 

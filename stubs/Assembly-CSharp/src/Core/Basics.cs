@@ -100,7 +100,7 @@ namespace Verse
         public override string ToString() => $"({x}, {y}, {z})";
     }
 
-    public struct Rot4 : IEquatable<Rot4>
+    public partial struct Rot4 : IEquatable<Rot4>
     {
         private byte rotInt;
         public Rot4(int rot) { rotInt = (byte)(((rot % 4) + 4) % 4); }
@@ -194,7 +194,7 @@ namespace Verse
         }
     }
 
-    public static class GenText
+    public static partial class GenText
     {
         public static string ToStringPercent(this float f) => (f * 100f).ToString("F0", CultureInfo.InvariantCulture) + "%";
         public static string ToStringPercent(this float f, string format) => (f * 100f).ToString(format, CultureInfo.InvariantCulture) + "%";
