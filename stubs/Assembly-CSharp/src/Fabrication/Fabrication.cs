@@ -191,8 +191,7 @@ namespace RimWorld
 
     public partial class CompForbiddable : ThingComp
     {
-        public bool forbiddenInt;
-        public bool Forbidden { get => forbiddenInt; set => forbiddenInt = value; }
+        public bool Forbidden;
     }
 
     public static class ForbidUtility
@@ -209,14 +208,13 @@ namespace RimWorld
         public CompProperties_Rottable() { compClass = typeof(CompRottable); }
     }
 
-    /// <summary>Rots as it ages: the stage follows the ticks of rot progress.</summary>
+    /// <summary>The rot stage follows the ticks of rot progress.</summary>
     public partial class CompRottable : ThingComp
     {
         public float rotProgress;
         public CompProperties_Rottable PropsRot => (CompProperties_Rottable)props;
         public RotStage Stage => rotProgress < PropsRot.daysToRotStart * GenDate.TicksPerDay ? RotStage.Fresh
             : rotProgress < PropsRot.daysToDessicated * GenDate.TicksPerDay ? RotStage.Rotting : RotStage.Dessicated;
-        public override void CompTickRare() => rotProgress += 250f;
         public override void PostExposeData() => Scribe_Values.Look(ref rotProgress, "rotProg");
     }
 
