@@ -84,7 +84,8 @@ namespace Verse
             ((System.Collections.IEnumerable)typeof(DefDatabase<>).MakeGenericType(defType).GetProperty("AllDefs").GetValue(null)).Cast<Def>();
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
+    /// <summary>Marks a class whose static def fields are bound by name at start-up; each part of a partial class may carry it.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class DefOf : Attribute { }
 
     public static class DefOfHelper

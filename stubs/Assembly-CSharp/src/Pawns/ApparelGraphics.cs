@@ -10,6 +10,7 @@ namespace Verse
     {
         public List<ThingCategoryDef> thingCategories = new List<ThingCategoryDef>();
         public bool IsWithinCategory(ThingCategoryDef category) => thingCategories.Any(c => c.IsOrIsWithin(category));
+        public ThingCategoryDef FirstThingCategory => thingCategories.FirstOrDefault();
     }
 
     public partial class ThingCategoryDef
@@ -44,7 +45,7 @@ namespace RimWorld
     }
 
     [DefOf]
-    public static class ThingCategoryDefOf
+    public static partial class ThingCategoryDefOf
     {
         public static ThingCategoryDef ArmorHeadgear;
     }
