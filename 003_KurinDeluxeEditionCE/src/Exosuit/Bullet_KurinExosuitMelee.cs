@@ -158,7 +158,7 @@ namespace KurinDeluxeEditionCE.Exosuit
                 if (glower != null)
                 {
                     glower.SetupGlower(
-                        user: launcher, pos: vector, cloudOffset: kurinGlowerProjectileModExtension.glowerOffset);
+                        launcher, vector, kurinGlowerProjectileModExtension.glowerOffset);
                     // The cloud thing spawns at the projectile's cell; the chosen point is passed
                     // only through SetupGlower.
                     GenSpawn.Spawn(glower, PositionHeld, Map);

@@ -8,7 +8,7 @@ using Verse.Sound;
 namespace KurinDeluxeEdition.KurinArmory.Gas
 {
     // Make gas that inflict hediff defined in GasModExtension (Gas_KurinGas) hediff into apparel and pawns in the gas cell
-    public class Gas_KurinGas : Gas
+    public class Gas_KurinGas : Verse.Gas
     {
         /// <summary>
         /// Counts rare ticks between applications; reset on every spawn, including after a load.

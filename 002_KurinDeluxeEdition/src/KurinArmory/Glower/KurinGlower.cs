@@ -119,7 +119,7 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
                 }
                 else
                 {
-                    glowerMaterial = GetMaterial(Rand.RangeInclusive(0, kurinGlowerModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
+                    glowerMaterial = GetMaterial(Rand.Range(0, kurinGlowerModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
                 }
             }
             if (kurinGlowerModExtension.fading == true)
@@ -145,7 +145,7 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
                 glowerMaterial = def.graphicData.Graphic.MatSingle;
                 if (def.graphicData.graphicClass == typeof(Graphic_Random))
                 {
-                    glowerMaterial = GetMaterial(Rand.RangeInclusive(0, kurinGlowerModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
+                    glowerMaterial = GetMaterial(Rand.Range(0, kurinGlowerModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
                 }
 
                 // The position is rotated around the world origin, and the plane faces along the

@@ -92,11 +92,10 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
             float opacity = Opacity;
 
             // Flicker materials are re-picked only on game ticks divisible by flickerDuration, and
-            // only while unpaused. A random index equal to Count falls back to index 0 in
-            // GetMaterial.
+            // only while unpaused.
             if (def.graphicData.graphicClass == typeof(Graphic_Flicker) && !Find.TickManager.Paused && Find.TickManager.TicksGame % kurinTeslaArcModExtension.flickerDuration == 0)
             {
-                arcMaterial = GetMaterial(Rand.RangeInclusive(0, kurinTeslaArcModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
+                arcMaterial = GetMaterial(Rand.Range(0, kurinTeslaArcModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
             }
             if (kurinTeslaArcModExtension.fading == true)
             {
@@ -124,7 +123,7 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
                 arcMaterial = def.graphicData.Graphic.MatSingle;
                 if (def.graphicData.graphicClass == typeof(Graphic_Random))
                 {
-                    arcMaterial = GetMaterial(Rand.RangeInclusive(0, kurinTeslaArcModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
+                    arcMaterial = GetMaterial(Rand.Range(0, kurinTeslaArcModExtension.materials.Count)) ?? def.graphicData.Graphic.MatSingle;
                 }
 
                 float width = kurinTeslaArcModExtension.width;

@@ -220,7 +220,7 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 				if (glower != null)
 				{
 					glower.SetupGlower(
-						user: launcher, pos: vector, cloudOffset: kurinGlowerProjectileModExtension.glowerOffset);
+						launcher, vector, kurinGlowerProjectileModExtension.glowerOffset);
 					// Spawned at the held cell while the setup position may differ.
 					GenSpawn.Spawn(glower, PositionHeld, Map);
 				}

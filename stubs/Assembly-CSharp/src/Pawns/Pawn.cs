@@ -134,7 +134,7 @@ namespace Verse
             if (map != null) DeSpawn();
             corpse = (Corpse)ThingMaker.MakeThing(def.race.corpseDef ?? ThingDefOf.Corpse);
             corpse.InnerPawn = this;
-            if (map != null) GenSpawn.Spawn(corpse, pos, map);
+            if (map != null) { GenSpawn.Spawn(corpse, pos, map); RaceProps.DeathActionWorker?.PawnDied(corpse, Verse.AI.Group.LordUtility.GetLord(this)); }
         }
 
         public override string GetUniqueLoadID() => "Pawn_" + ThingID;

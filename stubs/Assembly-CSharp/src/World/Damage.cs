@@ -80,6 +80,7 @@ namespace Verse
                     result.hediffs.Add(h);
                 }
             }
+            if (!victim.def.useHitPoints) return result;
             victim.HitPoints -= Mathf.RoundToInt(dinfo.Amount);
             if (victim.HitPoints <= 0 && !victim.Destroyed)
             {
@@ -150,7 +151,7 @@ namespace Verse
         public static void PlayOneShotSafe(this SoundDef s, TargetInfo t) => Verse.Sound.SoundStarter.PlayOneShot(s, Verse.Sound.SoundInfo.InMap(t));
     }
 
-    public static class GenExplosion
+    public static partial class GenExplosion
     {
         public static void DoExplosion(IntVec3 center, Map map, float radius, DamageDef damType, Thing instigator, int damAmount = -1, float armorPenetration = -1f, SoundDef explosionSound = null, ThingDef weapon = null, ThingDef projectile = null, Thing intendedTarget = null, ThingDef postExplosionSpawnThingDef = null, float postExplosionSpawnChance = 0f, int postExplosionSpawnThingCount = 1, GasType? postExplosionGasType = null, float? postExplosionGasRadiusOverride = null, int postExplosionGasAmount = 255, bool applyDamageToExplosionCellsNeighbors = false, ThingDef preExplosionSpawnThingDef = null, float preExplosionSpawnChance = 0f, int preExplosionSpawnThingCount = 1, float chanceToStartFire = 0f, bool damageFalloff = false, float? direction = null, List<Thing> ignoredThings = null, FloatRange? affectedAngle = null, bool doVisualEffects = true, float propagationSpeed = 1f, float excludeRadius = 0f, bool doSoundEffects = true, ThingDef postExplosionSpawnThingDefWater = null, float screenShakeFactor = 1f, SimpleCurve flammabilityChanceCurve = null, List<IntVec3> overrideCells = null, ThingDef postExplosionSpawnSingleThingDef = null, ThingDef preExplosionSpawnSingleThingDef = null)
         {

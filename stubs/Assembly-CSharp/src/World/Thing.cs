@@ -140,8 +140,8 @@ namespace Verse
         }
 
         public ThingDef Stuff { get; set; }
-        public virtual void Draw() { }
-        public virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
+        public virtual void Draw() => DrawAt(DrawPos);
+        protected virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
         public override string ToString() => ThingID;
     }
 

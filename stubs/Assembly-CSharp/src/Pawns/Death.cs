@@ -1,0 +1,102 @@
+// Stand-in for the host game (Verse/RimWorld), not the real thing: death actions, pawn thing set makers, posture and the mech energy need.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RimWorld;
+using Verse.AI.Group;
+
+namespace Verse
+{
+    /// <summary>Run by the pawn's race when the pawn dies, once its corpse lies on the map.</summary>
+    public abstract class DeathActionWorker
+    {
+        public virtual RulePackDef DeathRules => null;
+        public virtual bool DangerousInMelee => false;
+        public abstract void PawnDied(Corpse corpse, Lord prevLord);
+    }
+
+    public partial class RaceProperties
+    {
+        public Type deathActionWorkerClass;
+        private DeathActionWorker deathActionWorkerInt;
+        public DeathActionWorker DeathActionWorker => deathActionWorkerClass == null ? null : deathActionWorkerInt ??= (DeathActionWorker)Activator.CreateInstance(deathActionWorkerClass);
+    }
+
+    public partial class RulePackDef : Def { }
+
+    public static class ThingUtility
+    {
+        public static Pawn FindPawn(this List<Thing> things) => things.OfType<Pawn>().FirstOrDefault();
+    }
+
+    public enum PawnPosture : byte { Standing, LayingOnGroundFaceUp, LayingOnGroundNormal, LayingInBed }
+
+    public static class PawnUtility
+    {
+        public static PawnPosture GetPosture(this Pawn p) => p.Dead || p.Downed ? PawnPosture.LayingOnGroundNormal : PawnPosture.Standing;
+    }
+}
+
+namespace Verse.AI
+{
+    public partial class Pawn_MindState
+    {
+        public Thing knownExploder;
+    }
+}
+
+namespace RimWorld
+{
+    using Verse;
+
+    public partial class ThingSetMakerDef
+    {
+        public ThingSetMaker root;
+    }
+
+    public abstract class ThingSetMaker
+    {
+        public List<Thing> Generate()
+        {
+            var things = new List<Thing>();
+            Generate(things);
+            return things;
+        }
+        protected abstract void Generate(List<Thing> outThings);
+    }
+
+    /// <summary>Makes one pawn of the kind, of no faction.</summary>
+    public class ThingSetMaker_Pawn : ThingSetMaker
+    {
+        public PawnKindDef pawnKind;
+        protected override void Generate(List<Thing> outThings) => outThings.Add(PawnGenerator.GeneratePawn(pawnKind));
+    }
+
+    public partial class Need_MechEnergy : Need { public Need_MechEnergy(Pawn pawn) : base(pawn) { } }
+
+    [DefOf]
+    public static class RulePackDefOf
+    {
+        public static RulePackDef Transition_DiedExplosive;
+        public static RulePackDef DamageEvent_Fire;
+    }
+
+    [DefOf]
+    public static class DamageDefOf
+    {
+        public static DamageDef EMP;
+        public static DamageDef Flame;
+        public static DamageDef Deterioration;
+    }
+
+    [DefOf]
+    public static class ThingCategoryDefOf
+    {
+        public static ThingCategoryDef CorpsesMechanoid;
+    }
+
+    public static partial class StatDefOf
+    {
+        public static StatDef ToxicEnvironmentResistance;
+    }
+}
