@@ -24,7 +24,7 @@ namespace Verse
 
     public static class FleckMaker
     {
-        public static bool ShouldSpawnMotesAt(this Vector3 loc, Map map, bool drawOffscreen = true) => loc.InBounds(map);
+        public static bool ShouldSpawnMotesAt(this Vector3 loc, Map map, bool drawOffscreen = true) => map != null && loc.InBounds(map);
         public static void ThrowSmoke(Vector3 loc, Map map, float size) => Throw(loc, map, FleckDefOf.Smoke, size);
         public static void ThrowMicroSparks(Vector3 loc, Map map) => Throw(loc, map, FleckDefOf.MicroSparks, 1f);
         private static void Throw(Vector3 loc, Map map, FleckDef def, float scale)
