@@ -29,7 +29,7 @@ namespace Verse
         public static Pawn FindPawn(this List<Thing> things) => things.OfType<Pawn>().FirstOrDefault();
     }
 
-    public enum PawnPosture : byte { Standing, LayingOnGroundFaceUp, LayingOnGroundNormal, LayingInBed }
+    public enum PawnPosture : byte { Standing, LayingOnGroundNormal }
 
     public static class PawnUtility
     {
@@ -79,24 +79,5 @@ namespace RimWorld
     {
         public static RulePackDef Transition_DiedExplosive;
         public static RulePackDef DamageEvent_Fire;
-    }
-
-    [DefOf]
-    public static class DamageDefOf
-    {
-        public static DamageDef EMP;
-        public static DamageDef Flame;
-        public static DamageDef Deterioration;
-    }
-
-    [DefOf]
-    public static class ThingCategoryDefOf
-    {
-        public static ThingCategoryDef CorpsesMechanoid;
-    }
-
-    public static partial class StatDefOf
-    {
-        public static StatDef ToxicEnvironmentResistance;
     }
 }

@@ -127,9 +127,9 @@ namespace RimWorld
 
     public class BattleLogEntry_DamageTaken : LogEntry_DamageResult
     {
-        public Pawn recipientPawn, initiatorPawn;
+        public Pawn recipientPawn;
         public RulePackDef ruleDef;
-        public BattleLogEntry_DamageTaken(Pawn recipient, RulePackDef ruleDef, Pawn initiator = null) { recipientPawn = recipient; this.ruleDef = ruleDef; initiatorPawn = initiator; }
+        public BattleLogEntry_DamageTaken(Pawn recipient, RulePackDef ruleDef) { recipientPawn = recipient; this.ruleDef = ruleDef; }
     }
 
     public partial class Plant : ThingWithComps { }

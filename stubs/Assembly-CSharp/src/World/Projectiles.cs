@@ -1,5 +1,5 @@
 // Stand-in for the host game (Verse/RimWorld), not the real thing: projectiles fly a straight line a step each tick
-// and hit what stands at the target cell; sight lines are plain cell lines.
+// and hit what stands at the target cell; sight lines are plain cell lines. Also the DefOf fields the armory names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -125,8 +125,6 @@ namespace Verse
     {
         private readonly IntVec3 source, dest;
         public ShootLine(IntVec3 source, IntVec3 dest) { this.source = source; this.dest = dest; }
-        public IntVec3 Source => source;
-        public IntVec3 Dest => dest;
         public IEnumerable<IntVec3> Points() => GenSight.LineCells(source, dest);
     }
 
@@ -153,7 +151,7 @@ namespace Verse
             DoExplosion(center, map, radius, damType, instigator, damAmount, armorPenetration, explosionSound, weapon, projectile, intendedTarget, postExplosionSpawnThingDef, postExplosionSpawnChance, postExplosionSpawnThingCount, postExplosionGasType, null, 255, applyDamageToExplosionCellsNeighbors, preExplosionSpawnThingDef, preExplosionSpawnChance, preExplosionSpawnThingCount, chanceToStartFire, damageFalloff, direction, ignoredThings, affectedAngle, doVisualEffects, propagationSpeed, excludeRadius, doSoundEffects, postExplosionSpawnThingDefWater, screenShakeFactor);
 
         /// <summary>Pawns of the faction (any faction when null) within the projectile's blast radius learn of the explosive.</summary>
-        public static void NotifyNearbyPawnsOfDangerousExplosive(Thing exploder, DamageDef damage, Faction onlyFaction = null, Thing instigator = null)
+        public static void NotifyNearbyPawnsOfDangerousExplosive(Thing exploder, DamageDef damage, Faction onlyFaction = null)
         {
             var radius = exploder.def.projectile?.explosionRadius ?? 0f;
             foreach (var pawn in exploder.Map.mapPawns.AllPawnsSpawned.Where(p => (onlyFaction == null || p.Faction == onlyFaction) && p.Position.DistanceTo(exploder.Position) <= radius))
@@ -210,5 +208,24 @@ namespace RimWorld
                 hitThing.TakeDamage(new DamageInfo(def.projectile.damageDef, DamageAmount, ArmorPenetration, ExactRotation.eulerAngles.y, launcher, null, equipmentDef, DamageInfo.SourceCategory.ThingOrUnknown, intendedTarget.Thing));
             base.Impact(hitThing, blockedByShield);
         }
+    }
+
+    [DefOf]
+    public static class DamageDefOf
+    {
+        public static DamageDef EMP;
+        public static DamageDef Flame;
+        public static DamageDef Deterioration;
+    }
+
+    [DefOf]
+    public static class ThingCategoryDefOf
+    {
+        public static ThingCategoryDef CorpsesMechanoid;
+    }
+
+    public static partial class StatDefOf
+    {
+        public static StatDef ToxicEnvironmentResistance;
     }
 }
