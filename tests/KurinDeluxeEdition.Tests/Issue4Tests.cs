@@ -202,7 +202,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(90, near.HitPoints);
             Assert.Equal(100, spared.HitPoints);
             Assert.Equal(100, far.HitPoints);
-            Assert.Same(pawn, Find.BattleLog.entries.OfType<BattleLogEntry_ExplosionImpact>().Single().recipient);
+            Assert.Same(pawn, Find.BattleLog.Entries.OfType<BattleLogEntry_ExplosionImpact>().Single().recipient);
 
             // A bomb blast puts out the fire it reaches instead of damaging it.
             var fire = TestGame.Spawn("Fire", map, new IntVec3(30, 0, 30));

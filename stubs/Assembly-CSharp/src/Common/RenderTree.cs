@@ -72,7 +72,7 @@ namespace Verse
         public float ScaleFor(Pawn pawn) => scale;
     }
 
-    public static class Vector2Utility
+    public static partial class Vector2Utility
     {
         /// <summary>A flat vector on the ground plane: y becomes z.</summary>
         public static Vector3 ToVector3(this Vector2 v) => new Vector3(v.x, 0f, v.y);

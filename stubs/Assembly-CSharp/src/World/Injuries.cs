@@ -27,7 +27,7 @@ namespace Verse
         public partial class DamageResult
         {
             public LogEntry log;
-            public void AssociateWithLog(LogEntry log) => this.log = log;
+            public void AssociateWithLog(LogEntry log) { this.log = log; if (log is LogEntry_DamageResult entry) entry.result = this; }
         }
     }
 
@@ -44,21 +44,6 @@ namespace Verse
 
     public abstract partial class LogEntry { }
 
-    public partial class BattleLog
-    {
-        public readonly List<LogEntry> entries = new List<LogEntry>();
-        public void Add(LogEntry entry) => entries.Add(entry);
-    }
-
-    public partial class Game
-    {
-        public BattleLog battleLog = new BattleLog();
-    }
-
-    public static partial class Find
-    {
-        public static BattleLog BattleLog => Current.Game?.battleLog;
-    }
 }
 
 namespace RimWorld
@@ -80,10 +65,5 @@ namespace RimWorld
     public static partial class DamageDefOf
     {
         public static DamageDef Bomb;
-    }
-
-    public static partial class ThingDefOf
-    {
-        public static ThingDef Fire;
     }
 }
