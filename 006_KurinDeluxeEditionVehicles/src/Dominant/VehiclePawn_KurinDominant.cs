@@ -225,7 +225,7 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
     public override string GetInspectString()
     {
         // While the vehicle is held by anything other than a map, only the base text is shown.
-        if (ParentHolder != null && ParentHolder is not Map)
+        if (ParentHolder != null && ParentHolder is not Verse.Map)
         {
             return base.GetInspectString();
         }

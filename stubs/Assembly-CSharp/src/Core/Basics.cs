@@ -194,7 +194,7 @@ namespace Verse
         }
     }
 
-    public static class GenText
+    public static partial class GenText
     {
         public static string ToStringPercent(this float f) => (f * 100f).ToString("F0", CultureInfo.InvariantCulture) + "%";
         public static string ToStringPercent(this float f, string format) => (f * 100f).ToString(format, CultureInfo.InvariantCulture) + "%";

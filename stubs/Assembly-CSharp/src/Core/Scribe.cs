@@ -56,7 +56,7 @@ namespace Verse
         }
     }
 
-    public class ScribeSaver
+    public partial class ScribeSaver
     {
         private XmlDocument doc;
         private XmlElement cur;

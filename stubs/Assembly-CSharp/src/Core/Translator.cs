@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Verse
 {
-    public struct TaggedString
+    public partial struct TaggedString
     {
         private readonly string rawText;
         public TaggedString(string text) { rawText = text; }

@@ -125,7 +125,7 @@ namespace Verse
         }
 
         /// <summary>Dies: a corpse holding the pawn takes its place.</summary>
-        public virtual void Kill(DamageInfo? dinfo, Hediff exactCulprit = null)
+        public override void Kill(DamageInfo? dinfo, Hediff exactCulprit = null)
         {
             if (Dead) return;
             var map = Map; var pos = Position;

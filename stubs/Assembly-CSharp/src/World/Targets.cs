@@ -26,7 +26,7 @@ namespace Verse
         public override int GetHashCode() => thingInt?.GetHashCode() ?? cellInt.GetHashCode();
     }
 
-    public struct LocalTargetInfo : IEquatable<LocalTargetInfo>
+    public partial struct LocalTargetInfo : IEquatable<LocalTargetInfo>
     {
         private Thing thingInt;
         private IntVec3 cellInt;

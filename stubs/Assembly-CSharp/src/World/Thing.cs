@@ -141,7 +141,7 @@ namespace Verse
 
         public ThingDef Stuff { get; set; }
         public virtual void Draw() { }
-        public virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
+        protected virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
         public override string ToString() => ThingID;
     }
 

@@ -1,0 +1,152 @@
+// Stand-in for the host game (Verse), not the real thing: draw phases, altitudes, motes (things that only show), roofs
+// and the small vector helpers the launcher and its missile use.
+using System.Linq;
+using UnityEngine;
+
+namespace Verse
+{
+    public enum DrawPhase { Draw }
+
+    public partial class Thing
+    {
+        public virtual void DynamicDrawPhaseAt(DrawPhase phase, Vector3 drawLoc, bool flip = false)
+        {
+            if (phase == DrawPhase.Draw) DrawAt(drawLoc, flip);
+        }
+    }
+
+    public enum AltitudeLayer : byte { Terrain, Floor, Item, Building, Pawn, Projectile, Skyfaller, MoteLow, MoteOverhead, Weather, MetaOverlays }
+
+    public static class Altitudes
+    {
+        /// <summary>Each layer is drawn a step higher than the one before.</summary>
+        public static float AltitudeFor(this AltitudeLayer alt) => (int)alt * 0.4f;
+    }
+
+    public partial class FleckDef
+    {
+        public AltitudeLayer altitudeLayer = AltitudeLayer.MoteOverhead;
+    }
+
+    public static class MapMaterialRenderQueues
+    {
+        public const int Tornado = 3200;
+    }
+
+    public partial class Graphic_Random : Graphic { }
+
+    public static class DebugSettings
+    {
+        public static bool ShowDevGizmos;
+    }
+
+    /// <summary>A thing that only shows: its place and scale.</summary>
+    public partial class Mote : Thing
+    {
+        public Vector3 exactPosition;
+        public Vector3 linearScale = Vector3.one;
+        public float Scale { get => linearScale.x; set => linearScale = new Vector3(value, 1f, value); }
+        public override Vector3 DrawPos => exactPosition;
+    }
+
+    public partial class MoteThrown : Mote
+    {
+        public float rotationRate;
+        public Vector3 velocity;
+        public void SetVelocity(float angle, float speed) => velocity = new Vector3(0f, 0f, speed).RotatedBy(angle);
+    }
+
+    /// <summary>Counts the motes on a map; low-priority motes stop at the cap.</summary>
+    public class MoteCounter
+    {
+        public const int SaturationLowPriority = 250;
+        private readonly Map map;
+        public MoteCounter(Map map) { this.map = map; }
+        public int MoteCount => map.listerThings.AllThings.Count(t => t is Mote);
+        public bool SaturatedLowPriority => MoteCount >= SaturationLowPriority;
+    }
+
+    public partial class RoofDef : Def { }
+
+    public class RoofGrid
+    {
+        private readonly Map map;
+        private readonly RoofDef[] roofs;
+        public RoofGrid(Map map) { this.map = map; roofs = new RoofDef[map.cellIndices.NumGridCells]; }
+        public RoofDef RoofAt(IntVec3 c) => c.InBounds(map) ? roofs[map.cellIndices.CellToIndex(c)] : null;
+        public bool Roofed(IntVec3 c) => RoofAt(c) != null;
+        public void SetRoof(IntVec3 c, RoofDef def) { if (c.InBounds(map)) roofs[map.cellIndices.CellToIndex(c)] = def; }
+    }
+
+    public partial class Map
+    {
+        private MoteCounter moteCounterInt;
+        private RoofGrid roofGridInt;
+        public MoteCounter moteCounter => moteCounterInt ??= new MoteCounter(this);
+        public RoofGrid roofGrid => roofGridInt ??= new RoofGrid(this);
+    }
+
+    public static class RoofUtility
+    {
+        public static bool Roofed(this IntVec3 c, Map map) => map.roofGrid.Roofed(c);
+    }
+
+    public static class GenView
+    {
+        public static bool ShouldSpawnMotesAt(this Vector3 loc, Map map, bool drawOffscreen = true) => loc.ToIntVec3().InBounds(map);
+    }
+
+    public static class IntVec3Utility
+    {
+        public static IntVec3 ToIntVec3(this Vector3 v) => new IntVec3((int)v.x, 0, (int)v.z);
+    }
+
+    public static class Vector3Utility
+    {
+        /// <summary>Turned clockwise by the angle in degrees about the up axis.</summary>
+        public static Vector3 RotatedBy(this Vector3 v, float angle)
+        {
+            var rad = angle * Mathf.Deg2Rad;
+            float cos = Mathf.Cos(rad), sin = Mathf.Sin(rad);
+            return new Vector3(v.x * cos + v.z * sin, v.y, v.z * cos - v.x * sin);
+        }
+    }
+}
+
+namespace Verse
+{
+    public partial class TerrainAffordanceDef : Def { }
+}
+
+namespace Verse
+{
+    public static partial class MaterialPool
+    {
+        public static Material MatFrom(string texPath, Shader shader, int renderQueue) => MatFrom(texPath, shader, Color.white);
+    }
+
+    /// <summary>Saves a global target by its cell and map, or else by its tile.</summary>
+    public static class Scribe_TargetInfo
+    {
+        public static void Look(ref GlobalTargetInfo value, string label)
+        {
+            if (Scribe.mode == LoadSaveMode.Saving)
+            {
+                Scribe.saver.EnterNode(label);
+                Scribe.saver.WriteElement("cell", Scribe.ToSaveString(value.Cell));
+                Scribe.saver.WriteElement("map", (value.Map?.uniqueID ?? -1).ToString());
+                Scribe.saver.WriteElement("tile", value.Tile.ToString());
+                Scribe.saver.ExitNode();
+            }
+            else if (Scribe.mode == LoadSaveMode.LoadingVars)
+            {
+                var node = Scribe.loader.curXmlParent?[label];
+                if (node == null) { value = GlobalTargetInfo.Invalid; return; }
+                var cell = (IntVec3)DirectXmlLoader.ParseValue(node["cell"].InnerText, typeof(IntVec3));
+                var mapId = int.Parse(node["map"].InnerText);
+                var map = Find.Maps?.FirstOrDefault(m => m.uniqueID == mapId);
+                value = map != null && cell.IsValid ? new GlobalTargetInfo(cell, map) : new GlobalTargetInfo(int.Parse(node["tile"].InnerText));
+            }
+        }
+    }
+}

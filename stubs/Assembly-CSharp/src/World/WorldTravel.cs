@@ -1,0 +1,171 @@
+// Stand-in for the host game (RimWorld.Planet / Verse), not the real thing: choosing targets on the world and on a map
+// (the chosen action is kept for a test to call, as a click would), destroyed settlements, quests and signals.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using RimWorld.Planet;
+using RimWorld;
+using UnityEngine;
+using Verse;
+
+namespace RimWorld.Planet
+{
+    public partial class WorldGrid
+    {
+        public int TraversalDistanceBetween(int start, int end, bool passImpassable, int maxDist = int.MaxValue) => Math.Min(TraversalDistanceBetween(start, end), maxDist);
+    }
+
+    public partial class WorldObjectsHolder
+    {
+        public bool AnyMapParentAt(int tile) => MapParentAt(tile) != null;
+    }
+
+    public partial class DestroyedSettlement : MapParent { }
+
+    /// <summary>Targeting on the world: the action waits until a target is chosen.</summary>
+    public class WorldTargeter
+    {
+        public Func<GlobalTargetInfo, bool> action;
+        public bool IsTargeting => action != null;
+
+        public void BeginTargeting(Func<GlobalTargetInfo, bool> action, bool canTargetTiles, Texture2D mouseAttachment = null, bool closeWorldTabWhenFinished = false, Action onUpdate = null, Func<GlobalTargetInfo, string> extraLabelGetter = null, Func<GlobalTargetInfo, bool> canSelectTarget = null)
+        {
+            this.action = action;
+        }
+
+        /// <summary>A click on the target: the action runs, and targeting ends when it accepts.</summary>
+        public void Choose(GlobalTargetInfo target)
+        {
+            if (action(target)) action = null;
+        }
+    }
+
+    public class WorldSelector
+    {
+        public readonly List<WorldObject> selected = new List<WorldObject>();
+        public void ClearSelection() => selected.Clear();
+    }
+
+    public static class CameraJumper
+    {
+        public static GlobalTargetInfo GetWorldTarget(GlobalTargetInfo target) => target.WorldObject != null ? target : new GlobalTargetInfo(target.Tile);
+        /// <summary>The camera only looks: nothing is moved.</summary>
+        public static void TryJump(GlobalTargetInfo target) { }
+    }
+}
+
+namespace RimWorld
+{
+    [DefOf]
+    public static partial class WorldObjectDefOf
+    {
+        public static WorldObjectDef DestroyedSettlement;
+    }
+
+    public partial class TargetingParameters
+    {
+        public bool canTargetLocations, canTargetPawns, canTargetBuildings;
+        public static TargetingParameters ForDropPodsDestination() => new TargetingParameters { canTargetLocations = true };
+    }
+
+    public partial class Quest
+    {
+        public bool dismissed;
+        public bool Historical;
+        public List<GlobalTargetInfo> lookTargets = new List<GlobalTargetInfo>();
+        public IEnumerable<GlobalTargetInfo> QuestLookTargets => lookTargets;
+    }
+
+    public class QuestManager
+    {
+        private readonly List<Quest> quests = new List<Quest>();
+        public List<Quest> QuestsListForReading => quests;
+    }
+}
+
+namespace Verse
+{
+    /// <summary>Targeting on a map: the action waits until a target is chosen.</summary>
+    public class Targeter
+    {
+        public TargetingParameters targetParams;
+        public Action<LocalTargetInfo> action;
+        public Action actionWhenFinished;
+        public bool IsTargeting => action != null;
+
+        public void BeginTargeting(TargetingParameters targetParams, Action<LocalTargetInfo> action, Pawn caster = null, Action actionWhenFinished = null, Texture2D mouseAttachment = null, bool playSoundOnAction = true)
+        {
+            this.targetParams = targetParams;
+            this.action = action;
+            this.actionWhenFinished = actionWhenFinished;
+        }
+
+        /// <summary>A click on the target: the action runs and targeting ends.</summary>
+        public void Choose(LocalTargetInfo target)
+        {
+            action(target);
+            StopTargeting();
+        }
+
+        public void StopTargeting()
+        {
+            var finished = actionWhenFinished;
+            action = null; actionWhenFinished = null;
+            finished?.Invoke();
+        }
+    }
+
+    public interface ISignalReceiver { void Notify_SignalReceived(Signal signal); }
+
+    public class SignalManager
+    {
+        public readonly List<ISignalReceiver> receivers = new List<ISignalReceiver>();
+        public void SendSignal(Signal signal) { foreach (var r in receivers.ToList()) r.Notify_SignalReceived(signal); }
+    }
+
+    public partial class Game
+    {
+        public readonly QuestManager questManager = new QuestManager();
+        public readonly SignalManager signalManager = new SignalManager();
+    }
+
+    public static partial class Find
+    {
+        private static readonly WorldTargeter worldTargeter = new WorldTargeter();
+        private static readonly Targeter targeter = new Targeter();
+        private static readonly WorldSelector worldSelector = new WorldSelector();
+        public static WorldTargeter WorldTargeter => worldTargeter;
+        public static Targeter Targeter => targeter;
+        public static WorldSelector WorldSelector => worldSelector;
+        public static QuestManager QuestManager => Current.Game?.questManager;
+        public static SignalManager SignalManager => Current.Game?.signalManager;
+    }
+
+    public static partial class GenDraw
+    {
+        public static void DrawWorldRadiusRing(int center, int radius) { }
+    }
+
+    public partial struct LocalTargetInfo
+    {
+        public GlobalTargetInfo ToGlobalTargetInfo(Map map) => HasThing ? new GlobalTargetInfo(Thing) : new GlobalTargetInfo(Cell, map);
+    }
+
+    public partial class ScribeSaver
+    {
+        /// <summary>The object saved as XML text, apart from any save in progress.</summary>
+        public string DebugOutputFor(IExposable saveable)
+        {
+            var (oldDoc, oldCur, oldMode) = (doc, cur, Scribe.mode);
+            doc = new XmlDocument();
+            cur = doc.CreateElement("saveable");
+            doc.AppendChild(cur);
+            Scribe.mode = LoadSaveMode.Saving;
+            Scribe_Deep.SaveInto(saveable);
+            var text = doc.OuterXml;
+            (doc, cur, Scribe.mode) = (oldDoc, oldCur, oldMode);
+            return text;
+        }
+    }
+}
