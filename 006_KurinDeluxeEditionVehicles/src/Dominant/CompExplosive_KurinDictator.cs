@@ -65,10 +65,10 @@ namespace KurinDeluxeEditionVehicles.Dominant
 
         public override void PostDestroy(DestroyMode mode, Map previousMap)
         {
-            // Only a kill sets off the strike; vanish, deconstruct and other destroy modes leave
-            // nothing. The spawn check is skipped because the parent is already off the map, and
-            // previousMap stands in for it.
-            if (mode == DestroyMode.KillFinalize) DetonateWarhead(previousMap, true);
+            // Only a kill sets off the strike; vanish, deconstruct, other destroy modes and the kill
+            // that ends a detonation leave nothing. The spawn check is skipped because the parent is
+            // already off the map, and previousMap stands in for it.
+            if (mode == DestroyMode.KillFinalize && !destroyedThroughDetonation) DetonateWarhead(previousMap, true);
         }
 
         private void StartWickSustainer()
@@ -106,7 +106,7 @@ namespace KurinDeluxeEditionVehicles.Dominant
             // Custom missile
             var missile = ThingMaker.MakeThing
                     (ThingDef.Named("Kurin_Dictator_Missile_Strike")) as KurinDictator_Strike;
-            GenSpawn.Spawn(missile, parent.Position, parent.Map);
+            GenSpawn.Spawn(missile, parent.Position, map);
             // Yield is set after spawning, so the strike's own spawn setup sees its default yield.
             missile.yield = 100f;
             

@@ -67,7 +67,7 @@ namespace Verse
         public virtual DamageResult Apply(DamageInfo dinfo, Thing victim)
         {
             var result = new DamageResult { hitThing = victim };
-            if (!def.harmsHealth || dinfo.Amount <= 0f) return result;
+            if (!def.harmsHealth || dinfo.Amount <= 0f || (!victim.def.useHitPoints && !(victim is Pawn))) return result;
             result.totalDamageDealt = dinfo.Amount;
             if (victim is Pawn pawn)
             {
