@@ -15,7 +15,7 @@ namespace Vehicles
     }
 
     [System.Flags]
-    public enum HandlingTypeFlags { None = 0, Movement = 1, Turret = 2 }
+    public enum HandlingTypeFlags { None = 0, Movement = 1 }
 
     public enum VehicleMovementStatus { Offline, Online }
 

@@ -46,7 +46,6 @@ namespace Verse
         public Vector3 exactPosition;
         public Vector3 linearScale = Vector3.one;
         public float Scale { get => linearScale.x; set => linearScale = new Vector3(value, 1f, value); }
-        public override Vector3 DrawPos => exactPosition;
     }
 
     public partial class MoteThrown : Mote
@@ -111,42 +110,11 @@ namespace Verse
             return new Vector3(v.x * cos + v.z * sin, v.y, v.z * cos - v.x * sin);
         }
     }
-}
 
-namespace Verse
-{
     public partial class TerrainAffordanceDef : Def { }
-}
 
-namespace Verse
-{
     public static partial class MaterialPool
     {
         public static Material MatFrom(string texPath, Shader shader, int renderQueue) => MatFrom(texPath, shader, Color.white);
-    }
-
-    /// <summary>Saves a global target by its cell and map, or else by its tile.</summary>
-    public static class Scribe_TargetInfo
-    {
-        public static void Look(ref GlobalTargetInfo value, string label)
-        {
-            if (Scribe.mode == LoadSaveMode.Saving)
-            {
-                Scribe.saver.EnterNode(label);
-                Scribe.saver.WriteElement("cell", Scribe.ToSaveString(value.Cell));
-                Scribe.saver.WriteElement("map", (value.Map?.uniqueID ?? -1).ToString());
-                Scribe.saver.WriteElement("tile", value.Tile.ToString());
-                Scribe.saver.ExitNode();
-            }
-            else if (Scribe.mode == LoadSaveMode.LoadingVars)
-            {
-                var node = Scribe.loader.curXmlParent?[label];
-                if (node == null) { value = GlobalTargetInfo.Invalid; return; }
-                var cell = (IntVec3)DirectXmlLoader.ParseValue(node["cell"].InnerText, typeof(IntVec3));
-                var mapId = int.Parse(node["map"].InnerText);
-                var map = Find.Maps?.FirstOrDefault(m => m.uniqueID == mapId);
-                value = map != null && cell.IsValid ? new GlobalTargetInfo(cell, map) : new GlobalTargetInfo(int.Parse(node["tile"].InnerText));
-            }
-        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the host game (RimWorld.Planet / Verse), not the real thing: choosing targets on the world and on a map
-// (the chosen action is kept for a test to call, as a click would), destroyed settlements, quests and signals.
+// (the chosen action is kept for a test to call, as a click would), destroyed settlements, quests and signals, saving targets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +65,7 @@ namespace RimWorld
 
     public partial class TargetingParameters
     {
-        public bool canTargetLocations, canTargetPawns, canTargetBuildings;
+        public bool canTargetLocations;
         public static TargetingParameters ForDropPodsDestination() => new TargetingParameters { canTargetLocations = true };
     }
 
@@ -150,6 +150,31 @@ namespace Verse
     public partial struct LocalTargetInfo
     {
         public GlobalTargetInfo ToGlobalTargetInfo(Map map) => HasThing ? new GlobalTargetInfo(Thing) : new GlobalTargetInfo(Cell, map);
+    }
+
+    /// <summary>Saves a global target by its cell and map, or else by its tile.</summary>
+    public static class Scribe_TargetInfo
+    {
+        public static void Look(ref GlobalTargetInfo value, string label)
+        {
+            if (Scribe.mode == LoadSaveMode.Saving)
+            {
+                Scribe.saver.EnterNode(label);
+                Scribe.saver.WriteElement("cell", Scribe.ToSaveString(value.Cell));
+                Scribe.saver.WriteElement("map", (value.Map?.uniqueID ?? -1).ToString());
+                Scribe.saver.WriteElement("tile", value.Tile.ToString());
+                Scribe.saver.ExitNode();
+            }
+            else if (Scribe.mode == LoadSaveMode.LoadingVars)
+            {
+                var node = Scribe.loader.curXmlParent?[label];
+                if (node == null) { value = GlobalTargetInfo.Invalid; return; }
+                var cell = (IntVec3)DirectXmlLoader.ParseValue(node["cell"].InnerText, typeof(IntVec3));
+                var mapId = int.Parse(node["map"].InnerText);
+                var map = Find.Maps?.FirstOrDefault(m => m.uniqueID == mapId);
+                value = map != null && cell.IsValid ? new GlobalTargetInfo(cell, map) : new GlobalTargetInfo(int.Parse(node["tile"].InnerText));
+            }
+        }
     }
 
     public partial class ScribeSaver
