@@ -128,16 +128,16 @@ namespace Verse
     {
         public readonly QuestManager questManager = new QuestManager();
         public readonly SignalManager signalManager = new SignalManager();
+        public readonly Targeter targeter = new Targeter();
+        public readonly WorldTargeter worldTargeter = new WorldTargeter();
+        public readonly WorldSelector worldSelector = new WorldSelector();
     }
 
     public static partial class Find
     {
-        private static readonly WorldTargeter worldTargeter = new WorldTargeter();
-        private static readonly Targeter targeter = new Targeter();
-        private static readonly WorldSelector worldSelector = new WorldSelector();
-        public static WorldTargeter WorldTargeter => worldTargeter;
-        public static Targeter Targeter => targeter;
-        public static WorldSelector WorldSelector => worldSelector;
+        public static WorldTargeter WorldTargeter => Current.Game?.worldTargeter;
+        public static Targeter Targeter => Current.Game?.targeter;
+        public static WorldSelector WorldSelector => Current.Game?.worldSelector;
         public static QuestManager QuestManager => Current.Game?.questManager;
         public static SignalManager SignalManager => Current.Game?.signalManager;
     }
