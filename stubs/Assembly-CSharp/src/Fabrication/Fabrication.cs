@@ -83,35 +83,13 @@ namespace Verse
         }
     }
 
-    /// <summary>Designations on a map, e.g. a building marked for deconstruction.</summary>
-    public class DesignationManager
-    {
-        public readonly List<Designation> designations = new List<Designation>();
-        public void AddDesignation(Designation d) => designations.Add(d);
-        public Designation DesignationOn(Thing t, DesignationDef def) => designations.FirstOrDefault(d => d.target.Thing == t && d.def == def);
-    }
-
-    public class Designation
-    {
-        public LocalTargetInfo target;
-        public DesignationDef def;
-        public Designation(LocalTargetInfo target, DesignationDef def) { this.target = target; this.def = def; }
-    }
-
-    public partial class DesignationDef : Def { }
-
-    public partial class Map
-    {
-        public readonly DesignationManager designationManager = new DesignationManager();
-    }
-
     public class Dialog_InfoCard : Window
     {
         public Thing thing;
         public Dialog_InfoCard(Thing thing) { this.thing = thing; }
     }
 
-    public static class GenDraw
+    public static partial class GenDraw
     {
         public struct FillableBarRequest
         {
@@ -164,16 +142,6 @@ namespace RimWorld
         }
     }
 
-    public partial class CompForbiddable : ThingComp
-    {
-        public bool Forbidden;
-    }
-
-    public static class ForbidUtility
-    {
-        public static bool IsForbidden(this Thing t, Pawn pawn) => t.TryGetComp<CompForbiddable>()?.Forbidden ?? false;
-    }
-
     public enum RotStage { Fresh, Rotting, Dessicated }
 
     public partial class CompProperties_Rottable : CompProperties
@@ -205,11 +173,6 @@ namespace RimWorld
         public static ThingCategoryDef CorpsesHumanlike;
     }
 
-    [DefOf]
-    public static partial class DesignationDefOf
-    {
-        public static DesignationDef Deconstruct;
-    }
 }
 
 namespace Verse.AI

@@ -135,6 +135,9 @@ namespace RimWorld
 
     public static class FireUtility
     {
+        /// <summary>A thing burns while a fire stands in its cell.</summary>
+        public static bool IsBurning(this Thing t) => t.Spawned && t.Position.GetThingList(t.Map).Any(x => x is Fire);
+
         public static bool Flammable(TerrainDef terrain) => terrain != null && terrain.burnable;
 
         /// <summary>A fire of the size in the cell, unless one burns there already.</summary>

@@ -8,7 +8,6 @@ using UnityEngine;
 
 namespace Verse
 {
-    public enum AltitudeLayer { Terrain, Floor, Item, Building, Pawn, Projectile, MoteOverhead }
 
     public partial class ThingDef
     {
