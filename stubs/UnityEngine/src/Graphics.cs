@@ -68,7 +68,9 @@ namespace UnityEngine
     public static class GUI
     {
         public static Color color = Color.white;
-        public static void DrawTexture(Rect position, Texture image) { }
+        /// <summary>Every texture drawn, in order, for a test to read.</summary>
+        public static readonly List<(Rect position, Texture image)> drawnTextures = new List<(Rect, Texture)>();
+        public static void DrawTexture(Rect position, Texture image) => drawnTextures.Add((position, image));
     }
 
     public static class Time

@@ -1,5 +1,6 @@
 // Stand-in for the host game (Verse.Sound), not the real thing: sounds play nothing; what was played is recorded for a test to read.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Verse.Sound
 {
@@ -21,7 +22,7 @@ namespace Verse.Sound
         public SoundInfo info;
         public bool Ended { get; private set; }
         public int lastMaintainTick;
-        public Sustainer(SoundDef def, SoundInfo info) { this.def = def; this.info = info; }
+        public Sustainer(SoundDef def, SoundInfo info) { this.def = def; this.info = info; Maintain(); }
         public void Maintain() => lastMaintainTick = Find.TickManager?.TicksGame ?? 0;
         public void End()
         {
@@ -39,6 +40,13 @@ namespace Verse.Sound
 
         public static void PlayOneShot(this SoundDef soundDef, SoundInfo info) { if (soundDef != null) played.Add((soundDef, info)); }
         public static void PlayOneShotOnCamera(this SoundDef soundDef, Map onlyThisMap = null) { if (soundDef != null) played.Add((soundDef, SoundInfo.OnCamera())); }
+        /// <summary>Run at the end of each tick: a per-tick sustainer not maintained this tick ends.</summary>
+        public static void EndUnmaintainedSustainers()
+        {
+            foreach (var s in sustainers.ToList())
+                if (s.info.Maintenance == MaintenanceType.PerTick && s.lastMaintainTick < (Find.TickManager?.TicksGame ?? 0)) s.End();
+        }
+
         public static Sustainer TrySpawnSustainer(this SoundDef soundDef, SoundInfo info)
         {
             if (soundDef == null) return null;

@@ -102,6 +102,7 @@ namespace Verse
             }
             game.world?.WorldTick();
             foreach (var c in game.components.ToList()) c.GameComponentTick();
+            Verse.Sound.SoundStarter.EndUnmaintainedSustainers();
         }
 
         public void DoTicks(int n) { for (var i = 0; i < n; i++) DoSingleTick(); }

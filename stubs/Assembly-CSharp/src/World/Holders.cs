@@ -262,7 +262,7 @@ namespace RimWorld
     }
 
     [DefOf]
-    public static class StatDefOf
+    public static partial class StatDefOf
     {
         public static StatDef MaxHitPoints;
         public static StatDef MarketValue;

@@ -96,7 +96,7 @@ namespace Verse
         public void Disable(string reason = null) { disabled = true; disabledReason = reason; }
     }
 
-    public class Command : Gizmo
+    public partial class Command : Gizmo
     {
         public string defaultLabel, defaultDesc;
         public Texture2D icon;
@@ -172,7 +172,7 @@ namespace Verse
     }
 
     /// <summary>A window: drawing draws nothing; while it is on the window stack a test can read it.</summary>
-    public abstract class Window
+    public abstract partial class Window
     {
         public bool forcePause, absorbInputAroundWindow, closeOnClickedOutside, doCloseButton, doCloseX;
         public virtual Vector2 InitialSize => new Vector2(500f, 500f);

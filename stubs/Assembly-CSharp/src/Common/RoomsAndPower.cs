@@ -1,0 +1,98 @@
+// Stand-in for the host game (Verse/RimWorld), not the real thing: rooms are the cells joined around a cell without crossing
+// impassable things; a power net is the power buildings joined by touching cells; buildings of a def near a cell.
+using System.Collections.Generic;
+using System.Linq;
+using RimWorld;
+
+namespace Verse
+{
+    /// <summary>A room, named by its lowest cell index: two rooms are equal when they hold the same cells.</summary>
+    public partial class Room
+    {
+        public Map map;
+        public int ID;
+        public int CellCount;
+        public override bool Equals(object o) => o is Room r && r.map == map && r.ID == ID;
+        public override int GetHashCode() => ID;
+        public static bool operator ==(Room a, Room b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Room a, Room b) => !(a == b);
+    }
+
+    public static partial class RegionAndRoomQuery
+    {
+        /// <summary>The room around the cell: every cell reached through the four neighbours without crossing an impassable thing; none in such a thing.</summary>
+        public static Room RoomAt(IntVec3 c, Map map, RegionType allowedRegionTypes = RegionType.Set_Passable)
+        {
+            bool Open(IntVec3 x) => x.InBounds(map) && !x.GetThingList(map).Any(t => t.def.passability == Traversability.Impassable);
+            if (map == null || !Open(c)) return null;
+            var seen = new HashSet<IntVec3> { c };
+            var queue = new Queue<IntVec3>();
+            queue.Enqueue(c);
+            while (queue.Count > 0)
+            {
+                var cur = queue.Dequeue();
+                foreach (var d in GenAdj.CardinalDirections)
+                    if (Open(cur + d) && seen.Add(cur + d)) queue.Enqueue(cur + d);
+            }
+            return new Room { map = map, ID = seen.Min(x => map.cellIndices.CellToIndex(x)), CellCount = seen.Count };
+        }
+
+        public static Room GetRoom(this Thing thing, RegionType allowedRegionTypes = RegionType.Set_Passable) => RoomAt(thing.PositionHeld, thing.MapHeld, allowedRegionTypes);
+    }
+
+    public static partial class GridsUtility
+    {
+        /// <summary>The building standing on the cell.</summary>
+        public static Building GetEdifice(this IntVec3 c, Map map) => c.GetFirstBuilding(map);
+    }
+
+    public partial class ListerBuldingOfDefInProximity
+    {
+        public Map map;
+        public ListerBuldingOfDefInProximity(Map map) { this.map = map; }
+        public List<Thing> GetForCell(IntVec3 cell, float radius, ThingDef def) =>
+            map.listerThings.ThingsOfDef(def).Where(t => t.Position.DistanceTo(cell) <= radius).ToList();
+    }
+
+    public partial class Map
+    {
+        private ListerBuldingOfDefInProximity listerBuldingOfDefInProximityInt;
+        public ListerBuldingOfDefInProximity listerBuldingOfDefInProximity => listerBuldingOfDefInProximityInt ??= new ListerBuldingOfDefInProximity(this);
+    }
+}
+
+namespace RimWorld
+{
+    using Verse;
+
+    /// <summary>Power buildings joined together; it has an active source while a generator gives power or a battery holds some.</summary>
+    public partial class PowerNet
+    {
+        public List<CompPower> connectors = new List<CompPower>();
+        public bool HasActivePowerSource => connectors.Any(c => c is CompPowerTrader t && t.PowerOn && t.PowerOutput > 0f || c is CompPowerBattery b && b.StoredEnergy > 0f);
+    }
+
+    public abstract partial class CompPower
+    {
+        /// <summary>The power buildings reached from this one through touching cells.</summary>
+        public PowerNet PowerNet
+        {
+            get
+            {
+                if (!parent.Spawned) return null;
+                var net = new PowerNet();
+                var queue = new Queue<CompPower>();
+                queue.Enqueue(this);
+                net.connectors.Add(this);
+                while (queue.Count > 0)
+                {
+                    var cur = queue.Dequeue().parent;
+                    foreach (var cell in cur.OccupiedRect().ExpandedBy(1).Cells.Where(c => c.InBounds(cur.Map)))
+                        foreach (var comp in cell.GetThingList(cur.Map).OfType<ThingWithComps>().SelectMany(t => t.GetComps<CompPower>()))
+                            if (!net.connectors.Contains(comp)) { net.connectors.Add(comp); queue.Enqueue(comp); }
+                }
+                return net;
+            }
+        }
+    }
+}
