@@ -23,18 +23,31 @@ namespace Verse
         /// <summary>The room around the cell: every cell reached through the four neighbours without crossing an impassable thing; none in such a thing.</summary>
         public static Room RoomAt(IntVec3 c, Map map, RegionType allowedRegionTypes = RegionType.Set_Passable)
         {
-            bool Open(IntVec3 x) => x.InBounds(map) && !x.GetThingList(map).Any(t => t.def.passability == Traversability.Impassable);
-            if (map == null || !Open(c)) return null;
-            var seen = new HashSet<IntVec3> { c };
+            if (map == null || !c.InBounds(map)) return null;
+            var cells = map.cellIndices;
+            var closed = new bool[cells.NumGridCells];
+            foreach (var t in map.listerThings.AllThings.Where(t => t.def.passability == Traversability.Impassable))
+                foreach (var x in t.OccupiedRect().Where(x => x.InBounds(map))) closed[cells.CellToIndex(x)] = true;
+            var start = cells.CellToIndex(c);
+            if (closed[start]) return null;
+            var room = new Room { map = map, ID = start };
             var queue = new Queue<IntVec3>();
             queue.Enqueue(c);
+            closed[start] = true;
             while (queue.Count > 0)
             {
                 var cur = queue.Dequeue();
+                room.CellCount++;
                 foreach (var d in GenAdj.CardinalDirections)
-                    if (Open(cur + d) && seen.Add(cur + d)) queue.Enqueue(cur + d);
+                {
+                    var next = cur + d;
+                    if (!next.InBounds(map) || closed[cells.CellToIndex(next)]) continue;
+                    closed[cells.CellToIndex(next)] = true;
+                    room.ID = System.Math.Min(room.ID, cells.CellToIndex(next));
+                    queue.Enqueue(next);
+                }
             }
-            return new Room { map = map, ID = seen.Min(x => map.cellIndices.CellToIndex(x)), CellCount = seen.Count };
+            return room;
         }
 
         public static Room GetRoom(this Thing thing, RegionType allowedRegionTypes = RegionType.Set_Passable) => RoomAt(thing.PositionHeld, thing.MapHeld, allowedRegionTypes);
