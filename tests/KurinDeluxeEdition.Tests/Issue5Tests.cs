@@ -206,7 +206,7 @@ namespace KurinDeluxeEdition.Tests
             unpowered.Destroy();
             PoweredLoudspeaker(map, new IntVec3(23, 0, 10));
             Assert.True(FailsAfterATick());
-            var walledOff = PoweredLoudspeaker(map, new IntVec3(16, 0, 10));
+            PoweredLoudspeaker(map, new IntVec3(16, 0, 10));
             foreach (var cell in new CellRect(14, 8, 6, 5).EdgeCells) TestGame.Spawn("Wall", map, cell);
             Assert.True(FailsAfterATick());
             PoweredLoudspeaker(map, new IntVec3(8, 0, 14));

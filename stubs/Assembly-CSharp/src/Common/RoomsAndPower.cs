@@ -11,7 +11,6 @@ namespace Verse
     {
         public Map map;
         public int ID;
-        public int CellCount;
         public override bool Equals(object o) => o is Room r && r.map == map && r.ID == ID;
         public override int GetHashCode() => ID;
         public static bool operator ==(Room a, Room b) => a is null ? b is null : a.Equals(b);
@@ -37,7 +36,6 @@ namespace Verse
             while (queue.Count > 0)
             {
                 var cur = queue.Dequeue();
-                room.CellCount++;
                 foreach (var d in GenAdj.CardinalDirections)
                 {
                     var next = cur + d;
