@@ -51,7 +51,7 @@ namespace KurinDeluxeEdition.Tests
             var s = ModSettings_Kurin.Instance;
             var saved = (s.kurinhelmetHidesEars, s.kurinArmorHidesTails, s.disableMaleKurins, s.vanillaKurinEyes, s.animatedKurinBodyParts);
             var pack = Mod_Kurin.Instance.Content;
-            var fresh = new[] { "Races.xml", "Apparel.xml", "DefOf/PawnKindDefs.xml" }
+            var fresh = new[] { "Races.xml", "Lilin.xml", "Apparel.xml", "DefOf/PawnKindDefs.xml" }
                 .SelectMany(f => DirectXmlLoader.DefsFromFile(Path.Combine(pack.RootDir, "Defs", f), pack)).ToList();
             var old = fresh.Select(d => GenDefDatabase.GetDef(d.GetType(), d.defName)).ToList();
             try

@@ -25,11 +25,6 @@ namespace RimWorld
         public void CopyFrom(StorageSettings other) => filter.CopyAllowancesFrom(other.filter);
     }
 
-    public abstract class PlaceWorker
-    {
-        public virtual AcceptanceReport AllowsPlacing(BuildableDef checkingDef, IntVec3 loc, Rot4 rot, Map map, Thing thingToIgnore = null, Thing thing = null) => AcceptanceReport.WasAccepted;
-    }
-
     public static class GenConstruct
     {
         /// <summary>The building a blueprint or frame def stands for, or the def itself.</summary>
@@ -50,27 +45,6 @@ namespace RimWorld
 
 namespace Verse
 {
-    public struct AcceptanceReport
-    {
-        private string reasonText;
-        private bool acceptedInt;
-        public AcceptanceReport(string reasonText) { acceptedInt = false; this.reasonText = reasonText; }
-        public bool Accepted => acceptedInt;
-        public string Reason => reasonText;
-        public static AcceptanceReport WasAccepted => new AcceptanceReport { acceptedInt = true };
-        public static AcceptanceReport WasRejected => new AcceptanceReport(null);
-        public static implicit operator AcceptanceReport(bool value) => value ? WasAccepted : WasRejected;
-        public static implicit operator AcceptanceReport(string value) => new AcceptanceReport(value);
-        public static implicit operator AcceptanceReport(TaggedString value) => new AcceptanceReport(value.RawText);
-    }
-
-    public partial class BuildableDef
-    {
-        public List<Type> placeWorkers;
-        private List<PlaceWorker> placeWorkersInstantiated;
-        public List<PlaceWorker> PlaceWorkers => placeWorkersInstantiated ??= (placeWorkers ?? new List<Type>()).Select(t => (PlaceWorker)Activator.CreateInstance(t)).ToList();
-    }
-
     public partial class ThingDef
     {
         public BuildingProperties building;

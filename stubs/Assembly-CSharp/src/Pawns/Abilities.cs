@@ -131,6 +131,9 @@ namespace Verse
 
     public static class MoteMaker
     {
+        /// <summary>Floating text: draws nothing.</summary>
+        public static void ThrowText(Vector3 loc, Map map, string text, float timeBeforeStartFadeout = -1f) { }
+
         /// <summary>Makes the mote and puts it on the thing's cell.</summary>
         public static Mote MakeAttachedOverlay(Thing thing, ThingDef moteDef, Vector3 offset, float scale = 1f, float solidTimeOverride = -1f)
         {

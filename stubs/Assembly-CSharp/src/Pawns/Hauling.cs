@@ -57,7 +57,7 @@ namespace Verse.AI
         public static void Is(string reason, string jobString = null) => Reason = reason;
     }
 
-    public static class ToilEffects
+    public static partial class ToilEffects
     {
         /// <summary>Progress bars are drawing only.</summary>
         public static Toil WithProgressBarToilDelay(this Toil toil, TargetIndex ind, bool interpolateBetweenActorAndTarget = false, float offsetZ = -0.5f) => toil;

@@ -52,19 +52,8 @@ namespace Verse
         public readonly List<Room> rooms = new List<Room>();
     }
 
-    public static partial class RegionAndRoomQuery
-    {
-        /// <summary>The map's room holding the thing's cell, or null outdoors.</summary>
-        public static Room GetRoom(this Thing thing, RegionType allowedRegionTypes = RegionType.Set_Passable) =>
-            thing.MapHeld?.rooms.FirstOrDefault(r => r.cells.Contains(thing.PositionHeld));
-    }
-
     public enum PawnPosture : byte { Standing, LayingOnGroundFaceUp, LayingOnGroundNormal, LayingInBed }
 
-    public static partial class PawnUtility
-    {
-        public static PawnPosture GetPosture(this Pawn p) => p.Dead || p.Downed ? PawnPosture.LayingOnGroundNormal : PawnPosture.Standing;
-    }
 }
 
 namespace Verse.AI

@@ -76,7 +76,7 @@ namespace Verse
         public readonly TerrainGrid terrainGrid = new TerrainGrid();
     }
 
-    public static class GridsUtility
+    public static partial class GridsUtility
     {
         public static List<Thing> GetThingList(IntVec3 c, Map map) => map.thingGrid.ThingsListAt(c);
         public static TerrainDef GetTerrain(IntVec3 c, Map map) => map.terrainGrid.TerrainAt(c);

@@ -151,7 +151,7 @@ namespace Verse
         }
     }
 
-    public static class GenMath
+    public static partial class GenMath
     {
         /// <summary>0 at both ends, 1 halfway.</summary>
         public static float InverseParabola(float x) => 4f * x * (1f - x);
