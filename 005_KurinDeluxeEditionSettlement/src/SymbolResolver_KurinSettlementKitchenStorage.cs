@@ -162,10 +162,10 @@ namespace KurinDeluxeEditionSettlement
                 // settlement's faction when it appears on the map.
                 t.SetFaction(rp.faction); // Assign the item to the faction
                 // WipeMode.Vanish removes whatever already occupies the target cells instead of
-                // displacing it. With forceKeepPositionEvenIfOccupied false, the cell given is the
-                // intended position. The rotation decides multi-cell footprints and the facing of
+                // displacing it. With forbidLeavings false, leavings are not forbidden. The cell
+                // given is the intended position. The rotation decides multi-cell footprints and the facing of
                 // the coolers and hoppers.
-                GenSpawn.Spawn(t, center + desc.offset, BaseGen.globalSettings.map, desc.rot, WipeMode.Vanish, respawningAfterLoad: false, forceKeepPositionEvenIfOccupied: false); // Spawn descriptors at actual locations (offset from center, item, item rot, false by default)
+                GenSpawn.Spawn(t, center + desc.offset, BaseGen.globalSettings.map, desc.rot, WipeMode.Vanish, respawningAfterLoad: false, forbidLeavings: false); // Spawn descriptors at actual locations (offset from center, item, item rot, false by default)
             }
         }
         /// <summary>

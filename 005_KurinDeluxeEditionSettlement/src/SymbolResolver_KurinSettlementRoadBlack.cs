@@ -23,7 +23,7 @@ namespace KurinDeluxeEditionSettlement
             bool? allowBridgeOnAnyImpassableTerrain = rp.allowBridgeOnAnyImpassableTerrain;
             foreach (IntVec3 c in rp.rect)
             {
-                bool? chanceToSkipFloor = rp.chanceToSkipFloor;
+                float? chanceToSkipFloor = rp.chanceToSkipFloor;
                 // A null chance skips nothing; otherwise each cell rolls on its own, so 0.25
                 // leaves about a quarter of the cells bare.
                 if (!chanceToSkipFloor.HasValue || !Rand.Chance(chanceToSkipFloor.Value))

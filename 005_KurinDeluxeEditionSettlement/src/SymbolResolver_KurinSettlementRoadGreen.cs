@@ -20,7 +20,7 @@ namespace KurinDeluxeEditionSettlement
             bool? allowBridgeOnAnyImpassableTerrain = rp.allowBridgeOnAnyImpassableTerrain;
             foreach (IntVec3 c in rp.rect)
             {
-                bool? chanceToSkipFloor = rp.chanceToSkipFloor;
+                float? chanceToSkipFloor = rp.chanceToSkipFloor;
                 // Null means no skipping; a value rolls separately per cell.
                 if (!chanceToSkipFloor.HasValue || !Rand.Chance(chanceToSkipFloor.Value))
                 {

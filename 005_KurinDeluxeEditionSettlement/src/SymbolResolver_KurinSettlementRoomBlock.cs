@@ -466,7 +466,7 @@ namespace KurinDeluxeEditionSettlement
                 thing.SetFaction(rp.faction);
                 // WipeMode.Vanish removes whatever already occupies the footprint without leaving
                 // any drops. This includes things from earlier resolvers at the same cells.
-                GenSpawn.Spawn(thing, center + spawnDescriptor.offset, BaseGen.globalSettings.map, spawnDescriptor.rot, WipeMode.Vanish, respawningAfterLoad: false, forbidLeavingTutorial: false);
+                GenSpawn.Spawn(thing, center + spawnDescriptor.offset, BaseGen.globalSettings.map, spawnDescriptor.rot, WipeMode.Vanish, respawningAfterLoad: false, forbidLeavings: false);
             }
         }
     }

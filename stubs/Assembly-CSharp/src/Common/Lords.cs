@@ -52,6 +52,7 @@ namespace Verse.AI.Group
         {
             curJob?.LordJobTick();
             curLordToil?.LordToilTick();
+            CheckTransitions();
         }
 
         public void ExposeData() { Scribe_Values.Look(ref loadID, "loadID"); }

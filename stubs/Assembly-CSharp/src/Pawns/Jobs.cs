@@ -261,8 +261,6 @@ namespace Verse.AI
         public static Danger NormalMaxDanger(this Pawn p) => Danger.Some;
     }
 
-    public enum TraverseMode : byte { ByPawn, PassDoors, NoPassClosedDoors, PassAllDestroyableThings }
-
     public static class ToilFailConditions
     {
         public static T FailOn<T>(this T f, Func<bool> condition) where T : IJobEndable { f.AddEndCondition(() => condition() ? JobCondition.Incompletable : JobCondition.Ongoing); return f; }

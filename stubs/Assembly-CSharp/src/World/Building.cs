@@ -86,7 +86,7 @@ namespace RimWorld
     }
 
     [DefOf]
-    public static class ThingDefOf
+    public static partial class ThingDefOf
     {
         public static ThingDef Corpse;
         public static ThingDef Explosion;

@@ -152,12 +152,13 @@ namespace Verse
                 _ => Cells.Where(c => c.x == r.minX).ToList(),
             };
         }
-        public IEnumerator<IntVec3> GetEnumerator() => Cells.GetEnumerator();
+        public Enumerator GetEnumerator() => new Enumerator(this);
+        IEnumerator<IntVec3> IEnumerable<IntVec3>.GetEnumerator() => GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
         public override string ToString() => $"({minX},{minZ},{maxX},{maxZ})";
     }
 
-    public static class GenGrid
+    public static partial class GenGrid
     {
         public static bool InBounds(this IntVec3 c, Map map) => c.x >= 0 && c.z >= 0 && c.x < map.Size.x && c.z < map.Size.z;
         public static List<Thing> GetThingList(this IntVec3 c, Map map) => map.thingGrid.ThingsListAt(c);

@@ -252,7 +252,7 @@ namespace Verse
         public virtual void Notify_SignalReceived(Signal signal) { }
     }
 
-    public static class ThingCompUtility
+    public static partial class ThingCompUtility
     {
         public static T TryGetComp<T>(this Thing thing) where T : ThingComp => (thing as ThingWithComps)?.GetComp<T>();
     }
@@ -271,7 +271,7 @@ namespace Verse
         }
     }
 
-    public static class GenSpawn
+    public static partial class GenSpawn
     {
         /// <summary>Puts the thing on the map's thing grid and calls SpawnSetup.</summary>
         public static Thing Spawn(Thing newThing, IntVec3 loc, Map map, Rot4 rot, WipeMode wipeMode = WipeMode.Vanish, bool respawningAfterLoad = false, bool forbidLeavings = false)

@@ -1,0 +1,74 @@
+// Stand-in for the host game (Verse/RimWorld), not the real thing: power conduits, and what map generation asks of things about to be spawned.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RimWorld;
+
+namespace Verse
+{
+    public static partial class GenSpawn
+    {
+        /// <summary>Whether a thing of the def placed there would cover a thing the predicate picks.</summary>
+        public static bool WouldWipeAnythingWith(IntVec3 thingPos, Rot4 thingRot, BuildableDef thingDef, Map map, Predicate<Thing> predicate) =>
+            GenAdj.OccupiedRect(thingPos, thingRot, ((ThingDef)thingDef).size).Cells.Any(c => c.GetThingList(map).Any(t => predicate(t)));
+    }
+
+    public partial struct CellRect
+    {
+        public int EdgeCellsCount => EdgeCells.Count();
+        public bool FullyContainedWithin(CellRect within) => minX >= within.minX && maxX <= within.maxX && minZ >= within.minZ && maxZ <= within.maxZ;
+    }
+
+    public partial struct CellRect
+    {
+        public struct Enumerator : IEnumerator<IntVec3>
+        {
+            private readonly IEnumerator<IntVec3> cells;
+            public Enumerator(CellRect rect) { cells = rect.Cells.GetEnumerator(); }
+            public IntVec3 Current => cells.Current;
+            object System.Collections.IEnumerator.Current => Current;
+            public bool MoveNext() => cells.MoveNext();
+            public void Reset() => cells.Reset();
+            public void Dispose() => cells.Dispose();
+        }
+    }
+
+    public partial struct IntVec3
+    {
+        public static IntVec3 FromVector3(UnityEngine.Vector3 v) => new IntVec3((int)v.x, 0, (int)v.z);
+    }
+
+    public static class GenMath
+    {
+        /// <summary>Rounds down or up at random, up with the chance of the fraction.</summary>
+        public static int RoundRandom(float f) => (int)f + (Rand.Value < f - (int)f ? 1 : 0);
+    }
+
+    public static partial class ThingCompUtility
+    {
+        public static bool HasComp<T>(this Thing thing) where T : ThingComp => thing.TryGetComp<T>() != null;
+    }
+}
+
+namespace RimWorld
+{
+    using Verse;
+
+    public partial class Building_Bed : Building
+    {
+        public bool ForPrisoners;
+    }
+
+    public partial class Building_SteamGeyser : Building { }
+
+    /// <summary>A conduit: carries power, draws none.</summary>
+    public partial class CompPowerTransmitter : CompPower { }
+
+    public static partial class ThingDefOf
+    {
+        public static ThingDef PowerConduit;
+        public static ThingDef Sandbags;
+        public static ThingDef Cloth;
+        public static ThingDef Wall;
+    }
+}
