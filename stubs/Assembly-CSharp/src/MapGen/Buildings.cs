@@ -6,8 +6,22 @@ using RimWorld;
 
 namespace Verse
 {
+    public partial class ThingDef
+    {
+        /// <summary>A building one cannot walk on (a wall, a door, a cooler): one to a cell.</summary>
+        public bool IsEdifice() => category == ThingCategory.Building && passability != Traversability.Standable;
+    }
+
     public static partial class GenSpawn
     {
+        /// <summary>An edifice takes the place of the edifices already in its cells.</summary>
+        private static void WipeExistingThings(Thing newThing, Map map)
+        {
+            if (!newThing.def.IsEdifice()) return;
+            foreach (var t in newThing.OccupiedRect().Cells.Where(c => c.InBounds(map)).SelectMany(c => c.GetThingList(map)).Distinct().ToList())
+                if (t != newThing && t.def.IsEdifice() && t.def.destroyable) t.Destroy();
+        }
+
         /// <summary>Whether a thing of the def placed there would cover a thing the predicate picks.</summary>
         public static bool WouldWipeAnythingWith(IntVec3 thingPos, Rot4 thingRot, BuildableDef thingDef, Map map, Predicate<Thing> predicate) =>
             GenAdj.OccupiedRect(thingPos, thingRot, ((ThingDef)thingDef).size).Cells.Any(c => c.GetThingList(map).Any(t => predicate(t)));

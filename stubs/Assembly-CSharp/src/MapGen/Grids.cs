@@ -101,7 +101,8 @@ namespace Verse
         public bool CanReachMapEdge(IntVec3 c, TraverseParms traverseParams)
         {
             if (!Passable(c)) return false;
-            var seen = new HashSet<IntVec3> { c };
+            var seen = new bool[map.cellIndices.NumGridCells];
+            seen[map.cellIndices.CellToIndex(c)] = true;
             var open = new Queue<IntVec3>();
             open.Enqueue(c);
             while (open.Count > 0)
@@ -111,14 +112,21 @@ namespace Verse
                 foreach (var d in GenAdj.CardinalDirections)
                 {
                     var next = cur + d;
-                    if (seen.Add(next) && Passable(next)) open.Enqueue(next);
+                    if (!next.InBounds(map) || seen[map.cellIndices.CellToIndex(next)]) continue;
+                    seen[map.cellIndices.CellToIndex(next)] = true;
+                    if (Passable(next)) open.Enqueue(next);
                 }
             }
             return false;
         }
 
-        private bool Passable(IntVec3 c) => c.InBounds(map) && map.terrainGrid.TerrainAt(c)?.passability != Traversability.Impassable
-            && !c.GetThingList(map).Any(t => t.def.passability == Traversability.Impassable);
+        private bool Passable(IntVec3 c)
+        {
+            if (!c.InBounds(map) || map.terrainGrid.TerrainAt(c)?.passability == Traversability.Impassable) return false;
+            foreach (var t in map.thingGrid.ThingsListAt(c))
+                if (t.def.passability == Traversability.Impassable) return false;
+            return true;
+        }
     }
 
     public partial class Map

@@ -36,7 +36,7 @@ namespace RimWorld.BaseGen
         }
     }
 
-    /// <summary>Spawns a thing of the faction on each edge cell in the map that holds no building yet.</summary>
+    /// <summary>Spawns a thing of the faction on each edge cell in the map that holds no edifice yet.</summary>
     public abstract class SymbolResolver_EdgeBuilding : SymbolResolver
     {
         protected abstract Thing MakeThing(ResolveParams rp);
@@ -46,7 +46,7 @@ namespace RimWorld.BaseGen
             var map = BaseGen.globalSettings.map;
             foreach (var c in rp.rect.EdgeCells)
             {
-                if (!c.InBounds(map) || c.GetThingList(map).Any(t => t.def.category == ThingCategory.Building)) continue;
+                if (!c.InBounds(map) || c.GetThingList(map).Any(t => t.def.IsEdifice())) continue;
                 var thing = MakeThing(rp);
                 thing.SetFaction(rp.faction);
                 GenSpawn.Spawn(thing, c, map);

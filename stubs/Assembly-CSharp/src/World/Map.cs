@@ -139,7 +139,20 @@ namespace Verse
         public bool InBounds(Map map) => minX >= 0 && minZ >= 0 && maxX < map.Size.x && maxZ < map.Size.z;
         public bool Overlaps(CellRect o) => !IsEmpty && !o.IsEmpty && minX <= o.maxX && maxX >= o.minX && minZ <= o.maxZ && maxZ >= o.minZ;
         public IEnumerable<IntVec3> Cells { get { for (var z = minZ; z <= maxZ; z++) for (var x = minX; x <= maxX; x++) yield return new IntVec3(x, 0, z); } }
-        public IEnumerable<IntVec3> EdgeCells { get { var r = this; return Cells.Where(c => c.x == r.minX || c.x == r.maxX || c.z == r.minZ || c.z == r.maxZ).ToList(); } }
+        /// <summary>Once around the edge: east along the bottom, north up the right side, west along the top, south down the left side.</summary>
+        public IEnumerable<IntVec3> EdgeCells
+        {
+            get
+            {
+                var cells = new List<IntVec3>();
+                if (IsEmpty) return cells;
+                for (var x = minX; x <= maxX; x++) cells.Add(new IntVec3(x, 0, minZ));
+                for (var z = minZ + 1; z <= maxZ; z++) cells.Add(new IntVec3(maxX, 0, z));
+                if (maxZ > minZ) for (var x = maxX - 1; x >= minX; x--) cells.Add(new IntVec3(x, 0, maxZ));
+                if (maxX > minX) for (var z = maxZ - 1; z > minZ; z--) cells.Add(new IntVec3(minX, 0, z));
+                return cells;
+            }
+        }
         public IEnumerable<IntVec3> Corners { get { yield return new IntVec3(minX, 0, minZ); yield return new IntVec3(minX, 0, maxZ); yield return new IntVec3(maxX, 0, maxZ); yield return new IntVec3(maxX, 0, minZ); } }
         public IEnumerable<IntVec3> GetEdgeCells(Rot4 dir)
         {

@@ -280,6 +280,7 @@ namespace Verse
             newThing.holdingOwner?.Remove(newThing);
             newThing.Rotation = rot;
             newThing.Position = loc;
+            if (wipeMode == WipeMode.Vanish) WipeExistingThings(newThing, map);
             newThing.SpawnSetup(map, respawningAfterLoad);
             return newThing;
         }
