@@ -61,8 +61,9 @@ namespace KurinDeluxeEdition.Tests
             Assert.NotNull(At(map, c + new IntVec3(-10, 0, -9), "PowerConduit"));
             Assert.True((c + new IntVec3(-10, 0, -9)).Roofed(map));
             // Rooms further out, a road and the granite perimeter without a gap.
-            Assert.NotNull(At(map, c + new IntVec3(-34 + 10, 0, 27 + 6) + new IntVec3(-8, 0, -6), "Door"));
-            Assert.Same(republic, At(map, c + new IntVec3(14 + 10, 0, 1 + 4) + new IntVec3(-7, 0, 3), "Bed").Faction);
+            IntVec3 Room(int x, int z, int w, int h) => new CellRect(c.x + x, c.z + z, w, h).CenterCell;
+            Assert.NotNull(At(map, Room(-34, 27, 21, 13) + new IntVec3(-8, 0, -6), "Door"));
+            Assert.Same(republic, At(map, Room(14, 1, 21, 9) + new IntVec3(-7, 0, 3), "Bed").Faction);
             Assert.Equal("TileMarble", map.terrainGrid.TerrainAt(c + new IntVec3(20, 0, -17)).defName);
             Assert.Same(KurinDefOf.Structure_Green, map.terrainGrid.ColorAt(c + new IntVec3(20, 0, -17)));
             var perimeter = new CellRect(c.x - 37, c.z - 46, 75, 93).EdgeCells.Where(x => x.InBounds(map)).ToList();
@@ -152,6 +153,7 @@ namespace KurinDeluxeEdition.Tests
         {
             TestGame.NewGame();
             var republic = Republic;
+            // The storages' and the jail hallway's roofs come from the gen step, not from the room.
             var rooms = new (string symbol, int w, int h, int x, int z, string thing, string floor, bool walled)[]
             {
                 ("StorageInner", 11, 7, 0, -3, "Door", "Concrete", true), ("Storage", 21, 19, -9, 9, "Door", "Concrete", true),
@@ -175,7 +177,7 @@ namespace KurinDeluxeEdition.Tests
                 Assert.True(thing != null && thing.Faction == republic, room.symbol);
                 var floors = rect.Cells.Select(x => map.terrainGrid.TerrainAt(x).defName).ToList();
                 Assert.True(room.floor == null ? floors.All(f => f == "Soil") : floors.Contains(room.floor), room.symbol);
-                Assert.True(room.walled == rect.CenterCell.Roofed(map) || room.symbol.StartsWith("Storage") || room.symbol == "JailHallway", room.symbol);
+                Assert.True((room.walled && !room.symbol.StartsWith("Storage") && room.symbol != "JailHallway") == rect.CenterCell.Roofed(map), room.symbol);
                 Assert.True(room.walled == rect.EdgeCells.All(x => x.GetThingList(map).Any(t => t.def.IsEdifice())), room.symbol);
                 Assert.True(!room.walled || rect.EdgeCells.Any(x => At(map, x, "Wall") != null), room.symbol);
                 if (room.symbol.Contains("Jail") && room.symbol != "JailHallway")

@@ -1,4 +1,4 @@
-// Stand-in for the host game (Verse/RimWorld), not the real thing: power conduits, and what map generation asks of things about to be spawned.
+// Stand-in for the host game (Verse/RimWorld), not the real thing: edifices wiped on spawn, beds, geysers, power conduits, and the cell, rect and rounding helpers map generation uses.
 using System;
 using System.Collections.Generic;
 using System.Linq;
