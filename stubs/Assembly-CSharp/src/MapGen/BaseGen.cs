@@ -40,7 +40,6 @@ namespace RimWorld.BaseGen
     {
         private readonly Stack<(string symbol, ResolveParams rp)> stack = new Stack<(string, ResolveParams)>();
         public bool Empty => stack.Count == 0;
-        public int Count => stack.Count;
         public void Push(string symbol, ResolveParams resolveParams, string customNameForPath = null) => stack.Push((symbol, resolveParams));
         public (string symbol, ResolveParams rp) Pop() => stack.Pop();
         public void Clear() => stack.Clear();

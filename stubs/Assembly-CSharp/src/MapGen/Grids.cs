@@ -31,7 +31,7 @@ namespace Verse
         public bool destroyable = true;
     }
 
-    /// <summary>A top layer per cell (a floor is laid over what was there, which stays underneath), and its paint colour.</summary>
+    /// <summary>The terrain of each cell (soil on a new map; a floor is laid over what was there, which stays underneath) and its paint colour.</summary>
     public class TerrainGrid
     {
         private readonly Map map;
@@ -49,7 +49,6 @@ namespace Verse
 
         private int Ind(IntVec3 c) => map.cellIndices.CellToIndex(c);
         public TerrainDef TerrainAt(IntVec3 c) => topGrid[Ind(c)];
-        public TerrainDef UnderTerrainAt(IntVec3 c) => underGrid[Ind(c)];
         public ColorDef ColorAt(IntVec3 c) => colorGrid[Ind(c)];
         public void SetTerrainColor(IntVec3 c, ColorDef color) => colorGrid[Ind(c)] = color;
 
@@ -144,7 +143,6 @@ namespace Verse
     {
         public static TerrainDef GetTerrain(this IntVec3 c, Map map) => map.terrainGrid.TerrainAt(c);
         public static bool Roofed(this IntVec3 c, Map map) => map.roofGrid.Roofed(c);
-        public static RoofDef GetRoof(this IntVec3 c, Map map) => map.roofGrid.RoofAt(c);
         public static bool SupportsStructureType(this IntVec3 c, Map map, TerrainAffordanceDef surfaceType) =>
             surfaceType == null || c.GetTerrain(map).affordances.Contains(surfaceType);
     }
