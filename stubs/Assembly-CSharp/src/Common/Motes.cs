@@ -62,27 +62,10 @@ namespace Verse
 
     public partial class RoofDef : Def { }
 
-    public class RoofGrid
-    {
-        private readonly Map map;
-        private readonly RoofDef[] roofs;
-        public RoofGrid(Map map) { this.map = map; roofs = new RoofDef[map.cellIndices.NumGridCells]; }
-        public RoofDef RoofAt(IntVec3 c) => c.InBounds(map) ? roofs[map.cellIndices.CellToIndex(c)] : null;
-        public bool Roofed(IntVec3 c) => RoofAt(c) != null;
-        public void SetRoof(IntVec3 c, RoofDef def) { if (c.InBounds(map)) roofs[map.cellIndices.CellToIndex(c)] = def; }
-    }
-
     public partial class Map
     {
         private MoteCounter moteCounterInt;
-        private RoofGrid roofGridInt;
         public MoteCounter moteCounter => moteCounterInt ??= new MoteCounter(this);
-        public RoofGrid roofGrid => roofGridInt ??= new RoofGrid(this);
-    }
-
-    public static class RoofUtility
-    {
-        public static bool Roofed(this IntVec3 c, Map map) => map.roofGrid.Roofed(c);
     }
 
 

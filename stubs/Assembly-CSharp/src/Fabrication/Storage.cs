@@ -25,7 +25,7 @@ namespace RimWorld
         public void CopyFrom(StorageSettings other) => filter.CopyAllowancesFrom(other.filter);
     }
 
-    public static class GenConstruct
+    public static partial class GenConstruct
     {
         /// <summary>The building a blueprint or frame def stands for, or the def itself.</summary>
         public static ThingDef BuiltDefOf(this ThingDef def) => def.entityDefToBuild as ThingDef ?? def;

@@ -43,27 +43,12 @@ namespace RimWorld
 {
     using Verse;
 
-    public partial class ThingSetMakerDef
-    {
-        public ThingSetMaker root;
-    }
-
-    public abstract class ThingSetMaker
-    {
-        public List<Thing> Generate()
-        {
-            var things = new List<Thing>();
-            Generate(things);
-            return things;
-        }
-        protected abstract void Generate(List<Thing> outThings);
-    }
 
     /// <summary>Makes one pawn of the kind, of no faction.</summary>
     public class ThingSetMaker_Pawn : ThingSetMaker
     {
         public PawnKindDef pawnKind;
-        protected override void Generate(List<Thing> outThings) => outThings.Add(PawnGenerator.GeneratePawn(pawnKind));
+        protected override void Generate(ThingSetMakerParams parms, List<Thing> outThings) => outThings.Add(PawnGenerator.GeneratePawn(pawnKind));
     }
 
     public partial class Need_MechEnergy : Need { public Need_MechEnergy(Pawn pawn) : base(pawn) { } }

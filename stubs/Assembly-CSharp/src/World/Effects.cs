@@ -61,19 +61,10 @@ namespace Verse
         public bool burnable;
     }
 
-    /// <summary>The terrain laid on each cell (none until laid).</summary>
-    public class TerrainGrid
-    {
-        private readonly Dictionary<IntVec3, TerrainDef> terrain = new Dictionary<IntVec3, TerrainDef>();
-        public TerrainDef TerrainAt(IntVec3 c) => terrain.TryGetValue(c, out var t) ? t : null;
-        public void SetTerrain(IntVec3 c, TerrainDef newTerr) => terrain[c] = newTerr;
-    }
-
     public partial class Map
     {
         public readonly FleckManager flecks = new FleckManager();
         public readonly EffecterMaintainer effecterMaintainer = new EffecterMaintainer();
-        public readonly TerrainGrid terrainGrid = new TerrainGrid();
     }
 
     public static partial class GridsUtility
