@@ -259,7 +259,7 @@ namespace KurinDeluxeEdition.KurinQuests
             }
         }
 
-        private QuestScriptDef GetNextSubquestDef(Quest quest)
+        internal QuestScriptDef GetNextSubquestDef(Quest quest)
         {
             ShuffleQueue(quest);
             // With no subquest defs, First throws. The catch in WorldComponentTick logs it and no
@@ -311,7 +311,7 @@ namespace KurinDeluxeEdition.KurinQuests
                    select q;
         }
 
-        private Slate InitSlate()
+        internal Slate InitSlate()
         {
             float num = 0f;
             // Uses a player home map's threat points when one exists, otherwise the world-level

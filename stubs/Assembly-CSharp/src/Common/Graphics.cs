@@ -31,7 +31,7 @@ namespace Verse
         }
     }
 
-    public static class MaterialPool
+    public static partial class MaterialPool
     {
         public static Material MatFrom(string texPath, Shader shader, Color color) =>
             new Material(shader) { name = texPath, color = color, mainTexture = ContentFinder<Texture2D>.Get(texPath) };

@@ -187,14 +187,14 @@ namespace Verse
         {
             for (var i = list.Count - 1; i > 0; i--) { var j = Rand.RangeInclusive(0, i); (list[i], list[j]) = (list[j], list[i]); }
         }
-        public static IEnumerable<T> InRandomOrder<T>(this IEnumerable<T> source) { var l = source.ToList(); l.Shuffle(); return l; }
+        public static IEnumerable<T> InRandomOrder<T>(this IEnumerable<T> source, IList<T> buffer = null) { var l = source.ToList(); l.Shuffle(); return l; }
         public static void RemoveAll<K, V>(this Dictionary<K, V> dict, Predicate<KeyValuePair<K, V>> pred)
         {
             foreach (var kv in dict.Where(kv => pred(kv)).ToList()) dict.Remove(kv.Key);
         }
     }
 
-    public static class GenText
+    public static partial class GenText
     {
         public static string ToStringPercent(this float f) => (f * 100f).ToString("F0", CultureInfo.InvariantCulture) + "%";
         public static string ToStringPercent(this float f, string format) => (f * 100f).ToString(format, CultureInfo.InvariantCulture) + "%";

@@ -22,7 +22,7 @@ namespace Verse
         public override string ToString() => RawText;
     }
 
-    public struct NamedArgument
+    public partial struct NamedArgument
     {
         public object arg;
         public string label;

@@ -46,7 +46,7 @@ namespace RimWorld
         public bool HostileTo(Faction other) => other != null && other != this && RelationKindWith(other) == FactionRelationKind.Hostile;
         public bool AllyOrNeutralTo(Faction other) => !HostileTo(other);
 
-        public FactionRelation RelationWith(Faction other)
+        public FactionRelation RelationWith(Faction other, bool allowNull = false)
         {
             var rel = relations.FirstOrDefault(r => r.other == other);
             if (rel == null && other != this)
@@ -65,12 +65,14 @@ namespace RimWorld
         /// <summary>Sets goodwill both ways; the relation follows the goodwill (hostile at -75 or less, ally at 75 or more, else neutral).</summary>
         public void SetGoodwillWith(Faction other, int goodwill)
         {
+            var wasHostile = HostileTo(other);
             foreach (var r in new[] { RelationWith(other), other.RelationWith(this) })
             {
                 r.baseGoodwill = System.Math.Max(-100, System.Math.Min(100, goodwill));
                 r.kind = def.permanentEnemy || other.def.permanentEnemy ? FactionRelationKind.Hostile
                     : r.baseGoodwill <= -75 ? FactionRelationKind.Hostile : r.baseGoodwill >= 75 ? FactionRelationKind.Ally : FactionRelationKind.Neutral;
             }
+            Notify_RelationKindChanged(other, wasHostile);
         }
 
         public bool TryAffectGoodwillWith(Faction other, int goodwillChange, bool canSendMessage = true, bool canSendHostilityLetter = true, HistoryEventDef reason = null, GlobalTargetInfo? lookTarget = null)
@@ -82,8 +84,10 @@ namespace RimWorld
 
         public void SetRelationDirect(Faction other, FactionRelationKind kind, bool canSendHostilityLetter = true, string reason = null, GlobalTargetInfo? lookTarget = null)
         {
+            var wasHostile = HostileTo(other);
             RelationWith(other).kind = kind;
             other.RelationWith(this).kind = kind;
+            Notify_RelationKindChanged(other, wasHostile);
         }
 
         public void ExposeData()

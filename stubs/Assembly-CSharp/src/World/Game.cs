@@ -101,6 +101,7 @@ namespace Verse
                 map.lordManager.LordManagerTick();
             }
             game.world?.WorldTick();
+            game.questManager.QuestManagerTick();
             foreach (var c in game.components.ToList()) c.GameComponentTick();
         }
 

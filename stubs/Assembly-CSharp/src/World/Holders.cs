@@ -30,7 +30,7 @@ namespace Verse
         void GetChildHolders(List<IThingHolder> outChildren);
     }
 
-    public abstract class ThingOwner : IExposable, IEnumerable<Thing>
+    public abstract partial class ThingOwner : IExposable, IEnumerable<Thing>
     {
         public IThingHolder owner;
         public IThingHolder Owner => owner;

@@ -86,7 +86,7 @@ namespace Verse
         public List<Thing> GetAllThings(Predicate<Thing> validator = null, bool lookInHaulSources = false) => all.Where(t => validator == null || validator(t)).ToList();
     }
 
-    public class MapPawns
+    public partial class MapPawns
     {
         private readonly Map map;
         public MapPawns(Map map) { this.map = map; }

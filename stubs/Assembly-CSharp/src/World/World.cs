@@ -61,8 +61,8 @@ namespace RimWorld.Planet
         private readonly List<WorldObject> worldObjects = new List<WorldObject>();
         public List<WorldObject> AllWorldObjects => worldObjects;
         public IEnumerable<MapParent> MapParents => worldObjects.OfType<MapParent>();
-        public IEnumerable<Settlement> Settlements => worldObjects.OfType<Settlement>();
-        public List<Settlement> SettlementBases => Settlements.ToList();
+        public List<Settlement> Settlements => worldObjects.OfType<Settlement>().ToList();
+        public List<Settlement> SettlementBases => Settlements;
         public IEnumerable<Site> Sites => worldObjects.OfType<Site>();
         public void Add(WorldObject o)
         {
@@ -97,10 +97,10 @@ namespace RimWorld.Planet
         public bool Spawned => Find.WorldObjects.Contains(this);
 
         public virtual void SetFaction(Faction newFaction) => factionInt = newFaction;
-        public virtual void PostMake() { if (ID < 0) ID = nextId++; creationGameTicks = Find.TickManager?.TicksGame ?? 0; }
+        public virtual void PostMake() { if (ID < 0) ID = nextId++; creationGameTicks = Find.TickManager?.TicksGame ?? 0; InitializeComps(); }
         public virtual void SpawnSetup() { }
         public virtual void PostRemove() { }
-        public virtual void Tick() { }
+        public virtual void Tick() { foreach (var c in comps.ToList()) c.CompTick(); }
         public virtual void Destroy()
         {
             if (Spawned) Find.WorldObjects.Remove(this);
@@ -111,6 +111,8 @@ namespace RimWorld.Planet
             Scribe_Defs.Look(ref def, "def");
             Scribe_Values.Look(ref ID, "ID", -1);
             Scribe_Values.Look(ref tileInt, "tile", -1);
+            if (Scribe.mode == LoadSaveMode.LoadingVars) InitializeComps();
+            foreach (var c in comps) c.PostExposeData();
         }
         public virtual string GetInspectString() => "";
         public virtual string GetDescription() => def?.description;
