@@ -87,7 +87,7 @@ namespace KurinDeluxeEdition.KurinQuests
                                 }
                                 if (KurinQuests_Utility.KIARepublicKurinsCount(map) > 0)
                                 {
-                                    foreach (Thing kurin in KurinQuests_Utility.TryFindKIARepublicKurins(map))
+                                    foreach (Thing kurin in KurinQuests_Utility.TryFindKIARepublicKurins(map).ToList())
                                     {
                                         if (kurin != null) KurinQuests_Utility.DropReinfonce(CellFinder.RandomClosewalkCellNear(kurin.PositionHeld, map, 24), map, 1, KurinDefOf.Kurin_TickRunnerMaker, false);
                                     }
