@@ -11,15 +11,14 @@ namespace RimWorld.QuestGen
     public class Slate
     {
         private readonly Dictionary<string, object> vars = new Dictionary<string, object>();
-        public T Get<T>(string name, T defaultValue = default, bool isAbsolute = false) => TryGet(name, out T v) ? v : defaultValue;
-        public bool TryGet<T>(string name, out T var, bool isAbsolute = false)
+        public T Get<T>(string name, T defaultValue = default) => TryGet(name, out T v) ? v : defaultValue;
+        public bool TryGet<T>(string name, out T var)
         {
             if (vars.TryGetValue(name, out var o) && o is T t) { var = t; return true; }
             var = default;
             return false;
         }
         public void Set<T>(string name, T var, bool isAbsolute = false) => vars[name] = var;
-        public bool Exists(string name, bool isAbsolute = false) => vars.ContainsKey(name);
     }
 
     public abstract class QuestNode

@@ -31,7 +31,6 @@ namespace RimWorld
         public bool hidden;
         public int appearanceTick = -1;
         public int acceptanceTick = -1;
-        public Pawn accepterPawn;
         private bool ended;
         private QuestEndOutcome endOutcome;
         private readonly List<QuestPart> parts = new List<QuestPart>();
@@ -52,7 +51,6 @@ namespace RimWorld
         {
             if (State != QuestState.NotYetAccepted) return;
             acceptanceTick = Find.TickManager.TicksGame;
-            accepterPawn = by;
             Find.SignalManager.SendSignal(new Signal(InitiateSignal));
         }
 
@@ -111,7 +109,6 @@ namespace RimWorld
         public virtual void Notify_QuestSignalReceived(Signal signal) { }
         public virtual void QuestPartTick() { }
         public virtual void Cleanup() { }
-        public virtual void AssignDebugData() { }
         public virtual void ExposeData() { Scribe_Values.Look(ref signalListenMode, "signalListenMode"); }
     }
 
@@ -206,17 +203,6 @@ namespace RimWorld
             subquest.parent = quest;
             if (!subquest.hidden && subquest.root.sendAvailableLetter) QuestUtility.SendLetterQuestAvailable(subquest);
         }
-
-        public override void ExposeData()
-        {
-            base.ExposeData();
-            Scribe_Values.Look(ref inSignalEnable, "inSignalEnable");
-            Scribe_Values.Look(ref enabled, "enabled");
-            Scribe_Values.Look(ref nextGenerationTick, "nextGenerationTick", -1);
-            Scribe_Values.Look(ref maxSuccessfulSubquests, "maxSuccessfulSubquests", -1);
-            Scribe_Collections.Look(ref subquestDefs, "subquestDefs", LookMode.Def);
-            Scribe_Collections.Look(ref outSignalsCompleted, "outSignalsCompleted", LookMode.Value);
-        }
     }
 
     public struct AcceptanceReport
@@ -227,9 +213,6 @@ namespace RimWorld
         public bool Accepted => acceptedInt;
         public string Reason => reasonTextInt;
         public static AcceptanceReport WasAccepted => new AcceptanceReport { acceptedInt = true };
-        public static AcceptanceReport WasRejected => new AcceptanceReport { acceptedInt = false };
-        public static implicit operator AcceptanceReport(bool value) => value ? WasAccepted : WasRejected;
-        public static implicit operator AcceptanceReport(string value) => new AcceptanceReport(value);
     }
 
     public struct RewardsGeneratorParams { }

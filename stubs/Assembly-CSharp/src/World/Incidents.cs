@@ -103,7 +103,7 @@ namespace RimWorld
     public static class DropPodUtility
     {
         /// <summary>The pod lands at the cell and opens: what it holds is put down around the cell.</summary>
-        public static void MakeDropPodAt(IntVec3 c, Map map, ActiveDropPodInfo info, Faction faction = null)
+        public static void MakeDropPodAt(IntVec3 c, Map map, ActiveDropPodInfo info)
         {
             foreach (var thing in info.innerContainer.ToList()) info.innerContainer.TryDrop(thing, c, map, ThingPlaceMode.Near, out _);
         }
@@ -119,7 +119,7 @@ namespace RimWorld
     public static class DropCellFinder
     {
         /// <summary>The nearest standable cell within 15 cells that holds no building or pawn (the maps have no fog or roofs).</summary>
-        public static bool TryFindDropSpotNear(IntVec3 center, Map map, out IntVec3 result, bool allowFogged, bool canRoofPunch, bool allowIndoors = true, IntVec2? size = null, bool mustBeReachableFromCenter = true)
+        public static bool TryFindDropSpotNear(IntVec3 center, Map map, out IntVec3 result, bool allowFogged, bool canRoofPunch, bool allowIndoors = true)
         {
             foreach (var c in GenRadial.RadialCellsAround(center, 15f, true))
                 if (c.InBounds(map) && c.Standable(map) && !c.GetThingList(map).Any(t => t is Building || t is Pawn)) { result = c; return true; }
@@ -136,8 +136,8 @@ namespace Verse
     public static partial class CellFinder
     {
         /// <summary>A random standable cell within the radius of the root (the root itself when there is none).</summary>
-        public static IntVec3 RandomClosewalkCellNear(IntVec3 root, Map map, int radius, Predicate<IntVec3> extraValidator = null) =>
-            GenRadial.RadialCellsAround(root, radius, true).Where(c => c.InBounds(map) && c.Standable(map) && (extraValidator == null || extraValidator(c))).TryRandomElement(out var cell) ? cell : root;
+        public static IntVec3 RandomClosewalkCellNear(IntVec3 root, Map map, int radius) =>
+            GenRadial.RadialCellsAround(root, radius, true).Where(c => c.InBounds(map) && c.Standable(map)).TryRandomElement(out var cell) ? cell : root;
     }
 
     public partial class Map : IIncidentTarget

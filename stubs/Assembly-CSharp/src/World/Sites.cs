@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using RimWorld.QuestGen;
 using UnityEngine;
 using Verse;
@@ -43,7 +42,6 @@ namespace RimWorld.Planet
     public partial class WorldObject
     {
         private List<WorldObjectComp> comps = new List<WorldObjectComp>();
-        public List<WorldObjectComp> AllComps => comps;
         public virtual bool ShowRelatedQuests => true;
         public virtual Texture2D ExpandingIcon => null;
         public virtual Material Material => null;
@@ -106,7 +104,7 @@ namespace RimWorld.Planet
 
     public partial class WorldGrid
     {
-        public int TraversalDistanceBetween(int start, int end, bool passImpassable, int maxDist = int.MaxValue) => Math.Min(TraversalDistanceBetween(start, end), maxDist);
+        public int TraversalDistanceBetween(int start, int end, bool passImpassable, int maxDist) => Math.Min(TraversalDistanceBetween(start, end), maxDist);
     }
 
     public enum TileFinderMode { Random, Near, Furthest }
@@ -139,7 +137,7 @@ namespace RimWorld.Planet
             return -1;
         }
 
-        public static bool IsValidTileForNewSettlement(int tile, StringBuilder reason = null) =>
+        public static bool IsValidTileForNewSettlement(int tile) =>
             Find.WorldGrid.InBounds(tile) && !Find.WorldObjects.AnyWorldObjectAt(tile);
     }
 
