@@ -187,7 +187,7 @@ namespace Verse
         {
             for (var i = list.Count - 1; i > 0; i--) { var j = Rand.RangeInclusive(0, i); (list[i], list[j]) = (list[j], list[i]); }
         }
-        public static IEnumerable<T> InRandomOrder<T>(this IEnumerable<T> source) { var l = source.ToList(); l.Shuffle(); return l; }
+        public static IEnumerable<T> InRandomOrder<T>(this IEnumerable<T> source, IList<T> buffer = null) { var l = source.ToList(); l.Shuffle(); return l; }
         public static void RemoveAll<K, V>(this Dictionary<K, V> dict, Predicate<KeyValuePair<K, V>> pred)
         {
             foreach (var kv in dict.Where(kv => pred(kv)).ToList()) dict.Remove(kv.Key);

@@ -78,11 +78,6 @@ namespace RimWorld
         public void GainAbility(AbilityDef def) => abilities.Add(new Ability(pawn, def));
     }
 
-    public partial class FactionDef
-    {
-        public float settlementGenerationWeight;
-    }
-
     [DefOf]
     public static partial class SkillDefOf
     {

@@ -25,7 +25,7 @@ namespace Verse
         public float expolosionPropagationSpeed = 1f;
     }
 
-    public static class GenThing
+    public static partial class GenThing
     {
         public static Vector3 TrueCenter(this Thing t) => t.OccupiedRect().CenterVector3 + Vector3.up * t.def.Altitude;
     }

@@ -60,6 +60,8 @@ namespace RimWorld
     [DefOf]
     public static partial class WorldObjectDefOf
     {
+        public static WorldObjectDef Settlement;
+        public static WorldObjectDef Site;
         public static WorldObjectDef DestroyedSettlement;
     }
 
@@ -77,11 +79,6 @@ namespace RimWorld
         public IEnumerable<GlobalTargetInfo> QuestLookTargets => lookTargets;
     }
 
-    public class QuestManager
-    {
-        private readonly List<Quest> quests = new List<Quest>();
-        public List<Quest> QuestsListForReading => quests;
-    }
 }
 
 namespace Verse
@@ -116,18 +113,8 @@ namespace Verse
         }
     }
 
-    public interface ISignalReceiver { void Notify_SignalReceived(Signal signal); }
-
-    public class SignalManager
-    {
-        public readonly List<ISignalReceiver> receivers = new List<ISignalReceiver>();
-        public void SendSignal(Signal signal) { foreach (var r in receivers.ToList()) r.Notify_SignalReceived(signal); }
-    }
-
     public partial class Game
     {
-        public readonly QuestManager questManager = new QuestManager();
-        public readonly SignalManager signalManager = new SignalManager();
         public readonly Targeter targeter = new Targeter();
         public readonly WorldTargeter worldTargeter = new WorldTargeter();
         public readonly WorldSelector worldSelector = new WorldSelector();
@@ -138,8 +125,6 @@ namespace Verse
         public static WorldTargeter WorldTargeter => Current.Game?.worldTargeter;
         public static Targeter Targeter => Current.Game?.targeter;
         public static WorldSelector WorldSelector => Current.Game?.worldSelector;
-        public static QuestManager QuestManager => Current.Game?.questManager;
-        public static SignalManager SignalManager => Current.Game?.signalManager;
     }
 
     public static partial class GenDraw
