@@ -99,7 +99,7 @@ namespace RimWorld
         public void Notify_SignalReceived(Signal signal) { foreach (var q in quests.ToList()) q.Notify_SignalReceived(signal); }
     }
 
-    public abstract class QuestPart : IExposable
+    public abstract partial class QuestPart : IExposable
     {
         public enum SignalListenMode { OngoingOnly, NotYetAcceptedOnly, OngoingOrNotYetAccepted, HistoricalOnly, Always }
 
