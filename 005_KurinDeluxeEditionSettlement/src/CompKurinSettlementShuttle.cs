@@ -87,4 +87,12 @@ internal partial class CompKurinSettlementShuttle : ThingComp
 		}
 		DropPodUtility.MakeDropPodAt(result, anyPlayerHomeMap, activeDropPodInfo);
 	}
+
+	/// <summary>
+	/// The shuttle leaves the map in its leaving skyfaller.
+	/// </summary>
+	private void SendAway()
+	{
+		SkyfallerMaker.SpawnSkyfaller(Props.leavingSkyfaller, parent, parent.Position, parent.Map);
+	}
 }

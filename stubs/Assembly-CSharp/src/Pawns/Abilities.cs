@@ -124,7 +124,7 @@ namespace Verse
 
     public partial class Mote : Thing { }
 
-    public static class MoteMaker
+    public static partial class MoteMaker
     {
         /// <summary>Floating text: draws nothing.</summary>
         public static void ThrowText(Vector3 loc, Map map, string text, float timeBeforeStartFadeout = -1f) { }

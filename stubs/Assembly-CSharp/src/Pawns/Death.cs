@@ -44,11 +44,13 @@ namespace RimWorld
     using Verse;
 
 
-    /// <summary>Makes one pawn of the kind, of no faction.</summary>
+    /// <summary>Makes one pawn of the kind, of the faction of the given def (of none without one).</summary>
     public class ThingSetMaker_Pawn : ThingSetMaker
     {
         public PawnKindDef pawnKind;
-        protected override void Generate(ThingSetMakerParams parms, List<Thing> outThings) => outThings.Add(PawnGenerator.GeneratePawn(pawnKind));
+        public FactionDef faction;
+        protected override void Generate(ThingSetMakerParams parms, List<Thing> outThings) =>
+            outThings.Add(PawnGenerator.GeneratePawn(pawnKind, faction == null ? null : Find.FactionManager.FirstFactionOfDef(faction)));
     }
 
     public partial class Need_MechEnergy : Need { public Need_MechEnergy(Pawn pawn) : base(pawn) { } }

@@ -14,7 +14,7 @@ namespace Verse
         public override void PostExposeData() { Scribe_Values.Look(ref Forbidden, "forbidden"); }
     }
 
-    public static class ForbidUtility
+    public static partial class ForbidUtility
     {
         /// <summary>Forbidden to a player's pawn when the thing's forbiddable comp says so.</summary>
         public static bool IsForbidden(this Thing t, Pawn pawn) => pawn.Faction == Faction.OfPlayer && (t.TryGetComp<CompForbiddable>()?.Forbidden ?? false);

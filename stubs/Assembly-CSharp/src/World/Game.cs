@@ -100,6 +100,7 @@ namespace Verse
                 }
                 foreach (var c in map.components.ToList()) c.MapComponentTick();
                 map.lordManager.LordManagerTick();
+                map.GameConditionManager.GameConditionManagerTick();
             }
             game.world?.WorldTick();
             game.questManager.QuestManagerTick();

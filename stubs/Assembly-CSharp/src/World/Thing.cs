@@ -25,6 +25,7 @@ namespace Verse
         public override void ResolveReferences()
         {
             foreach (var c in comps) c.ResolveReferences(this);
+            if (ingestible != null) ingestible.parent = this;
         }
         public override IEnumerable<string> ConfigErrors()
         {
