@@ -62,16 +62,6 @@ namespace RimWorld
         }
     }
 
-    /// <summary>A skyfaller taking off: when its time is up it leaves the map with what it holds.</summary>
-    public class FlyShipLeaving : Skyfaller
-    {
-        public override void Tick()
-        {
-            if (--ticksToImpact > 0) return;
-            innerContainer.ClearAndDestroyContents();
-            Destroy();
-        }
-    }
 }
 
 namespace Verse.AI

@@ -8,7 +8,7 @@ using Verse.AI.Group;
 
 namespace Verse
 {
-    public partial class Area
+    public abstract partial class Area
     {
         public readonly AreaManager areaManager;
         private readonly bool[] cells;
