@@ -7,7 +7,7 @@ using Verse.AI.Group;
 
 namespace RimWorld.BaseGen
 {
-    public struct ResolveParams
+    public partial struct ResolveParams
     {
         public CellRect rect;
         public Faction faction;
@@ -30,7 +30,7 @@ namespace RimWorld.BaseGen
         public float? edgeUnpolluteChance;
     }
 
-    public class GlobalSettings
+    public partial class GlobalSettings
     {
         public Map map;
     }

@@ -28,11 +28,12 @@ namespace Verse
 
     public static partial class MapGenerator
     {
-        /// <summary>A new map of the given size for the parent; each gen step runs in order with the random numbers seeded by the tile and its seed part.</summary>
+        /// <summary>A new map of the given size for the parent; each gen step (the generator's and the parent's extra ones) runs in order with the random numbers seeded by the tile and its seed part.</summary>
         public static Map GenerateMap(IntVec3 mapSize, MapParent parent, MapGeneratorDef mapGenerator)
         {
             var map = Current.Game.AddMap(mapSize, parent);
-            foreach (var step in mapGenerator.genSteps.OrderBy(s => s.order))
+            data.Clear();
+            foreach (var step in mapGenerator.genSteps.Concat(parent.ExtraGenStepDefs).OrderBy(s => s.order))
             {
                 Rand.PushState(map.Tile * 397 ^ step.genStep.SeedPart);
                 try { step.genStep.Generate(map, default); }
