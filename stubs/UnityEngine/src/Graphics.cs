@@ -1,4 +1,5 @@
-// Stand-in for the game engine (UnityEngine), not the real thing: assets are plain holders and drawing draws nothing.
+// Stand-in for the game engine (UnityEngine), not the real thing: assets are plain holders and drawing draws nothing;
+// the meshes drawn are recorded for a test to read.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -56,9 +57,11 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
-        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submesh, MaterialPropertyBlock props) { }
+        /// <summary>Every mesh drawn, in order: where, turned how, with what material.</summary>
+        public static readonly List<(Mesh mesh, Vector3 position, Quaternion rotation, Material material)> drawn = new List<(Mesh, Vector3, Quaternion, Material)>();
+        public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) => drawn.Add((mesh, position, rotation, material));
+        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) => drawn.Add((mesh, matrix.position, matrix.rotation, material));
+        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submesh, MaterialPropertyBlock props) => DrawMesh(mesh, matrix, material, layer);
     }
 
     public class Camera : Object { }

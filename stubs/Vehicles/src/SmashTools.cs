@@ -4,7 +4,7 @@ using UnityEngine;
 namespace SmashTools
 {
     /// <summary>A facing in eight directions; 0 to 3 are the four of Rot4.</summary>
-    public struct Rot8
+    public partial struct Rot8
     {
         private readonly byte rotInt;
         public Rot8(int rot) { rotInt = (byte)(((rot % 8) + 8) % 8); }

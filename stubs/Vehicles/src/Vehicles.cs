@@ -9,13 +9,13 @@ using Verse.AI;
 namespace Vehicles
 {
     /// <summary>A vehicle's def: a thing def with the roles its handlers fill.</summary>
-    public class VehicleDef : ThingDef
+    public partial class VehicleDef : ThingDef
     {
         public List<VehicleRole> roles = new List<VehicleRole>();
     }
 
     [System.Flags]
-    public enum HandlingTypeFlags { None = 0, Movement = 1 }
+    public enum HandlingTypeFlags { None = 0, Movement = 1, Turret = 2 }
 
     public enum VehicleMovementStatus { Offline, Online }
 
@@ -48,7 +48,7 @@ namespace Vehicles
 
     public class RetextureDef : Def { }
 
-    public class VehiclePawn : Pawn
+    public partial class VehiclePawn : Pawn
     {
         public List<VehicleHandler> handlers = new List<VehicleHandler>();
         public VehiclePathFollower vehiclePather;
@@ -57,11 +57,12 @@ namespace Vehicles
         public VehicleDef VehicleDef => def as VehicleDef;
         public Rot8 FullRotation => new Rot8(Rotation.AsInt);
 
-        /// <summary>A new vehicle gets its job tracker, its pather and one handler per role of its def.</summary>
+        /// <summary>A new vehicle gets its job tracker, its draft controller, its pather and one handler per role of its def.</summary>
         public override void PostMake()
         {
             base.PostMake();
             jobs = new Pawn_JobTracker(this);
+            drafter = new Pawn_DraftController(this);
             vehiclePather = new VehiclePathFollower(this);
             handlers = (VehicleDef?.roles ?? new List<VehicleRole>()).Select(r => new VehicleHandler(this, r)).ToList();
         }
@@ -70,7 +71,7 @@ namespace Vehicles
         public void SetRetexture(RetextureDef retexture) => this.retexture = retexture;
     }
 
-    public abstract class VehicleComp : ThingComp
+    public abstract partial class VehicleComp : ThingComp
     {
         public VehiclePawn Vehicle => parent as VehiclePawn;
     }

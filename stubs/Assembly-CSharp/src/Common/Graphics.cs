@@ -1,5 +1,5 @@
 // Stand-in for the host game (Verse), not the real thing: graphics are plain holders of a path, shader, size and colours;
-// textures are blank placeholders and nothing is drawn.
+// textures are blank placeholders; a graphic drawn draws its mesh (recorded by the engine's Graphics.drawn).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -54,7 +54,7 @@ namespace Verse
         public static Texture2D NewSolidColorTexture(Color color) => new Texture2D(1, 1) { name = "solid" };
     }
 
-    public static class MeshPool
+    public static partial class MeshPool
     {
         public static readonly Mesh plane10 = new Mesh { name = "plane10" };
         public static Mesh GridPlane(Vector2 size) => new Mesh { name = $"plane{size.x}x{size.y}" };
@@ -106,7 +106,7 @@ namespace Verse
         public virtual Material NodeGetMat(PawnDrawParms parms) => MatAt(parms.facing, parms.pawn);
         public virtual Mesh MeshAt(Rot4 rot) => MeshPool.GridPlane(drawSize);
         public virtual Graphic GetColoredVersion(Shader newShader, Color newColor, Color newColorTwo) => GraphicDatabase.Get(GetType(), path, newShader, drawSize, newColor, newColorTwo);
-        public virtual void Draw(Vector3 loc, Rot4 rot, Thing thing, float extraRotation = 0f) { }
+        public virtual void Draw(Vector3 loc, Rot4 rot, Thing thing, float extraRotation = 0f) => Graphics.DrawMesh(MeshAt(rot), loc, Quaternion.AngleAxis(extraRotation, Vector3.up), MatAt(rot, thing), 0);
         public virtual void DrawFromDef(Vector3 loc, Rot4 rot, ThingDef thingDef, float extraRotation = 0f) { }
         public override string ToString() => $"{GetType().Name}({path})";
     }

@@ -15,7 +15,7 @@ namespace Verse
         }
     }
 
-    public enum AltitudeLayer : byte { Terrain, Floor, Item, Building, Pawn, Projectile, Skyfaller, MoteLow, MoteOverhead, Weather, MetaOverlays }
+    public enum AltitudeLayer : byte { Terrain, Floor, Item, Building, Pawn, Projectile, Skyfaller, MoteLow, MoteOverhead, Weather, MetaOverlays, LowPlant }
 
     public static class Altitudes
     {

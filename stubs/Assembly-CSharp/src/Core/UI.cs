@@ -25,7 +25,7 @@ namespace Verse
         public override string ToString() => $"{kind}:{label}";
     }
 
-    public static class Widgets
+    public static partial class Widgets
     {
         public static readonly List<DrawnWidget> drawn = new List<DrawnWidget>();
         private static readonly List<string> queuedClicks = new List<string>();

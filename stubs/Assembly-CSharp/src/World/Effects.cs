@@ -22,7 +22,7 @@ namespace Verse
         public void CreateFleck(FleckCreationData fleckData) => created.Add(fleckData);
     }
 
-    public static class FleckMaker
+    public static partial class FleckMaker
     {
         public static bool ShouldSpawnMotesAt(this Vector3 loc, Map map, bool drawOffscreen = true) => map != null && loc.InBounds(map);
         public static void ThrowSmoke(Vector3 loc, Map map, float size) => Throw(loc, map, FleckDefOf.Smoke, size);
@@ -40,7 +40,7 @@ namespace Verse
         public readonly List<TargetInfo> triggeredAt = new List<TargetInfo>();
         public bool cleanedUp;
         public Effecter(EffecterDef def) { this.def = def; }
-        public void Trigger(TargetInfo A, TargetInfo B, int overrideSpawnTick = -1) => triggeredAt.Add(A);
+        public void Trigger(TargetInfo A, TargetInfo B, int overrideSpawnTick = -1) { triggeredAt.Add(A); A.Map?.effectersTriggered.Add(this); }
         public void Cleanup() => cleanedUp = true;
     }
 
@@ -79,7 +79,7 @@ namespace Verse
     public static class GridsUtility
     {
         public static List<Thing> GetThingList(IntVec3 c, Map map) => map.thingGrid.ThingsListAt(c);
-        public static TerrainDef GetTerrain(IntVec3 c, Map map) => map.terrainGrid.TerrainAt(c);
+        public static TerrainDef GetTerrain(this IntVec3 c, Map map) => map.terrainGrid.TerrainAt(c);
     }
 
     public class Gas : Thing { }
@@ -162,7 +162,7 @@ namespace RimWorld
     }
 
     [DefOf]
-    public static class FleckDefOf
+    public static partial class FleckDefOf
     {
         public static FleckDef Smoke;
         public static FleckDef MicroSparks;

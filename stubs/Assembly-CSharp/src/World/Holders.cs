@@ -86,7 +86,7 @@ namespace Verse
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ThingOwner<T> : ThingOwner where T : Thing
+    public partial class ThingOwner<T> : ThingOwner where T : Thing
     {
         private List<T> innerList = new List<T>();
         public ThingOwner() { }

@@ -162,7 +162,7 @@ namespace Verse
         public static float MagnitudeHorizontalSquared(this Vector3 v) => v.x * v.x + v.z * v.z;
     }
 
-    public static class Vector3Utility
+    public static partial class Vector3Utility
     {
         public static Vector3 Yto0(this Vector3 v) => new Vector3(v.x, 0f, v.z);
         /// <summary>Turned clockwise about the up axis by the angle in degrees.</summary>

@@ -87,7 +87,7 @@ namespace Verse
 
     public enum GizmoState { Clear, Mouseover, Interacted, OpenedFloatMenu }
 
-    public abstract class Gizmo
+    public abstract partial class Gizmo
     {
         public bool disabled;
         public string disabledReason;
@@ -96,7 +96,7 @@ namespace Verse
         public void Disable(string reason = null) { disabled = true; disabledReason = reason; }
     }
 
-    public class Command : Gizmo
+    public partial class Command : Gizmo
     {
         public string defaultLabel, defaultDesc;
         public Texture2D icon;
