@@ -20,10 +20,7 @@ namespace Verse
         public GizmoResult(GizmoState state) { State = state; }
     }
 
-    public struct GizmoRenderParms
-    {
-        public bool highLight, lowLight, isFirst, multipleSelected;
-    }
+    public struct GizmoRenderParms { }
 
     public partial class Command
     {
