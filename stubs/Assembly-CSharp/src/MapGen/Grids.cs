@@ -141,7 +141,6 @@ namespace Verse
 
     public static partial class GenGrid
     {
-        public static TerrainDef GetTerrain(this IntVec3 c, Map map) => map.terrainGrid.TerrainAt(c);
         public static bool Roofed(this IntVec3 c, Map map) => map.roofGrid.Roofed(c);
         public static bool SupportsStructureType(this IntVec3 c, Map map, TerrainAffordanceDef surfaceType) =>
             surfaceType == null || c.GetTerrain(map).affordances.Contains(surfaceType);

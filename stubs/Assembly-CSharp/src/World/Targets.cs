@@ -87,7 +87,7 @@ namespace Verse
 
     public enum GizmoState { Clear, Mouseover, Interacted, OpenedFloatMenu }
 
-    public abstract class Gizmo
+    public abstract partial class Gizmo
     {
         public bool disabled;
         public string disabledReason;
