@@ -984,10 +984,9 @@ namespace KurinDeluxeEdition
 				{
 					int costCondition = (int)(850f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 					int costConditionGold = (int)(85f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
-					// The duration is days times 60000 ticks times the multiplier after it is cast
-					// to int. With 15 days and a multiplier of 2.0 that is 15 × 60000 × 2 =
-					// 1800000 ticks.
-					int duration = (int)((float)days * 60000f * (int)ModSettings_Kurin.Instance.kurinCallsConditionsOffsetFloat);
+					// The duration is days times 60000 ticks times the multiplier. With 15 days and
+					// a multiplier of 0.5 that is 15 × 60000 × 0.5 = 450000 ticks.
+					int duration = (int)((float)days * 60000f * ModSettings_Kurin.Instance.kurinCallsConditionsOffsetFloat);
 					GameCondition condition = GameConditionMaker.MakeCondition(conditionDef, duration);
 					map.GameConditionManager.RegisterCondition(condition);
 					// These prices match the ones shown in the menu because both use the same base
@@ -1132,18 +1131,31 @@ namespace KurinDeluxeEdition
 
 			public static void LaunchBeam(int tile, LocalTargetInfo target, int map, Pawn pawn)
 			{
+				LaunchStrike(ThingDefOf.PowerBeam, "KurinRequestStarCruiserFiringBeam", tile, target, map, pawn);
+			}
+
+			/// <summary>
+			/// LaunchBeam's twin for the bombardment: same price, same support cooldown.
+			/// </summary>
+			public static void LaunchBombardment(int tile, LocalTargetInfo target, int map, Pawn pawn)
+			{
+				LaunchStrike(ThingDefOf.Bombardment, "KurinRequestStarCruiserFiringBombardment", tile, target, map, pawn);
+			}
+
+			private static void LaunchStrike(ThingDef strikeDef, string message, int tile, LocalTargetInfo target, int map, Pawn pawn)
+			{
 				// A valid cell target is tied to the loaded map whose uniqueID matches. Otherwise
 				// only the world tile is used.
 				Target = target.IsValid ? target.ToGlobalTargetInfo(Find.Maps.FirstOrDefault((Map x) => x.uniqueID == map)) : new GlobalTargetInfo(tile);
-				PowerBeam powerBeam = (PowerBeam)GenSpawn.Spawn(ThingDefOf.PowerBeam, Target.Cell, Target.Map, WipeMode.Vanish);
-				// The beam lasts 600 ticks, which is ten in-game seconds at 60 ticks per second.
-				powerBeam.duration = 600;
-				powerBeam.instigator = pawn;
-				powerBeam.StartStrike();
-				Messages.Message("KurinRequestStarCruiserFiringBeam".Translate(), MessageTypeDefOf.RejectInput, true);
+				OrbitalStrike strike = (OrbitalStrike)GenSpawn.Spawn(strikeDef, Target.Cell, Target.Map, WipeMode.Vanish);
+				// The strike lasts 600 ticks, which is ten in-game seconds at 60 ticks per second.
+				strike.duration = 600;
+				strike.instigator = pawn;
+				strike.StartStrike();
+				Messages.Message(message.Translate(), MessageTypeDefOf.RejectInput, true);
 				int costBeam = (int)(10850f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 				int costBeamGold = (int)(1085f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
-				// Payment is taken after the beam is spawned, in whichever currency the setting
+				// Payment is taken after the strike is spawned, in whichever currency the setting
 				// selects.
 				if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold)
 				{
@@ -1153,8 +1165,8 @@ namespace KurinDeluxeEdition
 				{
 					LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costBeamGold);
 				}
-				// The beam starts the three-day support cooldown shared with bombardment and peace
-				// talks.
+				// The strike starts the three-day support cooldown shared by the beam, the
+				// bombardment and peace talks.
 				KurinQuests_GameComponent.State.kurinSupportRequestDisabledUntil = Find.TickManager.TicksAbs + 180000;
 
 			}

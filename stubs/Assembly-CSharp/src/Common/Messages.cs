@@ -90,7 +90,7 @@ namespace Verse
     }
 
     /// <summary>A dialog option: a test chooses it by calling its action.</summary>
-    public class DiaOption
+    public partial class DiaOption
     {
         public string text;
         public System.Action action;

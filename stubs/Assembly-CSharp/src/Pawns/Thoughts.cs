@@ -51,7 +51,7 @@ namespace RimWorld
         public static bool HostileTo(this Thing a, Thing b) => a.Faction != null && b.Faction != null && a.Faction.HostileTo(b.Faction);
     }
 
-    public struct HistoryEvent
+    public partial struct HistoryEvent
     {
         public HistoryEventDef def;
         public HistoryEvent(HistoryEventDef def) { this.def = def; }
