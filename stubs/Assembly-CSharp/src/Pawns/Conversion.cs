@@ -28,7 +28,7 @@ namespace RimWorld
         public static string PawnNotAssignableReason(Pawn p, RitualRole role, Precept_Ritual ritual, RitualRoleAssignments assignments, TargetInfo ritualTarget, out bool stillAddToPawnList)
         {
             stillAddToPawnList = false;
-            return p.Downed ? "MessageRitualPawnDowned".Translate(p) : null;
+            return p.Downed ? "MessageRitualPawnDowned".Translate(p).Resolve() : null;
         }
     }
 
