@@ -141,8 +141,7 @@ namespace RimWorld
 
     public partial struct HistoryEvent
     {
-        public SignalArgs args;
-        public HistoryEvent(HistoryEventDef def, NamedArgument arg1) { this.def = def; args = new SignalArgs(arg1); }
+        public HistoryEvent(HistoryEventDef def, NamedArgument arg1) : this(def) { }
     }
 
     public static class HistoryEventArgsNames
@@ -178,13 +177,8 @@ namespace Verse
 
     public partial class WeatherManager
     {
-        public WeatherDef curWeather, lastWeather;
-
-        public void TransitionTo(WeatherDef newWeather)
-        {
-            lastWeather = curWeather;
-            curWeather = newWeather;
-        }
+        public WeatherDef curWeather;
+        public void TransitionTo(WeatherDef newWeather) => curWeather = newWeather;
     }
 
     public partial class Map
@@ -200,13 +194,13 @@ namespace Verse
     public class Dialog_MessageBox : Window
     {
         public TaggedString text;
-        public string title, buttonAText, buttonBText;
+        public string buttonAText, buttonBText;
         public Action buttonAAction, buttonBAction;
 
         public Dialog_MessageBox(TaggedString text, string buttonAText = null, Action buttonAAction = null, string buttonBText = null, Action buttonBAction = null, string title = null, bool buttonADestructive = false, Action acceptAction = null, Action cancelAction = null, WindowLayer layer = WindowLayer.Dialog)
         {
             this.text = text; this.buttonAText = buttonAText; this.buttonAAction = buttonAAction;
-            this.buttonBText = buttonBText; this.buttonBAction = buttonBAction; this.title = title;
+            this.buttonBText = buttonBText; this.buttonBAction = buttonBAction;
         }
 
         public override void DoWindowContents(Rect inRect)
