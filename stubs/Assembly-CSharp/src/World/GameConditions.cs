@@ -28,6 +28,7 @@ namespace RimWorld
     {
         public Map ownerMap;
         private readonly List<GameCondition> activeConditions = new List<GameCondition>();
+        public List<GameCondition> ActiveConditions => activeConditions;
         public GameConditionManager(Map map) { ownerMap = map; }
         public bool ConditionIsActive(GameConditionDef def) => activeConditions.Any(c => c.def == def);
 

@@ -104,19 +104,16 @@ namespace RimWorld
     }
 
     /// <summary>The orbital power beam: for its duration it burns the things within its radius, then goes.</summary>
-    public partial class PowerBeam : ThingWithComps
+    public partial class PowerBeam
     {
         public const float Radius = 3f;
-        public int duration;
-        private int ticksLeft;
-        public void StartStrike() => ticksLeft = duration;
 
         public override void Tick()
         {
-            if (ticksLeft <= 0) return;
-            foreach (var t in GenRadial.RadialDistinctThingsAround(Position, Map, Radius, true).Where(t => t != this && t.def.category != ThingCategory.Mote).ToList())
-                t.TakeDamage(new DamageInfo(DamageDefOf.Flame, 1f));
-            if (--ticksLeft <= 0) Destroy();
+            if (startTick >= 0)
+                foreach (var t in GenRadial.RadialDistinctThingsAround(Position, Map, Radius, true).Where(t => t != this && t.def.category != ThingCategory.Mote).ToList())
+                    t.TakeDamage(new DamageInfo(DamageDefOf.Flame, 1f));
+            base.Tick();
         }
     }
 
@@ -146,6 +143,5 @@ namespace RimWorld
     public static partial class ThingDefOf
     {
         public static ThingDef MealFine;
-        public static ThingDef PowerBeam;
     }
 }
