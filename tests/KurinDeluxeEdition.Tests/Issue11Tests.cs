@@ -8,6 +8,7 @@ using RimWorld;
 using RimWorld.Planet;
 using UnityEngine;
 using Verse;
+using KurinDeluxeEdition.KurinQuests.KurinTradingRequests;
 using Xunit;
 
 namespace KurinDeluxeEdition.Tests
@@ -51,7 +52,7 @@ namespace KurinDeluxeEdition.Tests
             box.DoWindowContents(new Rect(0f, 0f, 400f, 300f));
         }
 
-        /// <summary>Stands in for the trading shuttles' incident worker (issue 10): records the defs fired.</summary>
+        /// <summary>A shuttle incident that fails, for the menu's failure path (the real one fails only without a player home map, which the menu itself needs).</summary>
         private class ShuttleWorker : IncidentWorker
         {
             public static readonly List<IncidentDef> fired = new List<IncidentDef>();
@@ -139,7 +140,7 @@ namespace KurinDeluxeEdition.Tests
         [Fact]
         public void TradingShuttlesFireTheirIncidentForGoodwillOrSilverAndStartTheShuttleCooldown()
         {
-            With(true, 1f, 1f, () => WithShuttleWorker(true, () =>
+            With(true, 1f, 1f, () =>
             {
                 var (map, negotiator) = Setup(silver: 1000);
                 var shuttles = Menu(negotiator)[0].link.options;
@@ -151,11 +152,13 @@ namespace KurinDeluxeEdition.Tests
                 shuttles[5].action();
                 Assert.Equal(94, Republic.PlayerGoodwill);
                 Assert.Equal(650, Amount(map, "Silver"));
-                Assert.Equal(new[] { KurinDefOf.Kurin_ResellerTradingShuttle, KurinDefOf.Kurin_ExoticTradingShuttle, KurinDefOf.Kurin_StandardTradingShuttle }, ShuttleWorker.fired);
+                TestGame.Tick(121);
+                Assert.Equal(new[] { "Reseller", "Exotic", "Standard" }, map.listerThings.ThingsOfDef(ThingDef.Named("Kurin_TradingShuttle"))
+                    .Select(t => t.TryGetComp<CompKurinTradingRequests>().kurinTradeShuttle.TraderKind.defName.Replace("Kurin_TradingShuttle_", "")));
                 Assert.Equal(3, Find.HistoryEventsManager.events.Count(e => e.def == KurinDefOf.Kurin_RequestedTrading));
                 Assert.Equal(20000, State.kurinShuttleRequestDisabledUntil);
                 Assert.Equal("WaitTime 8 hours", Menu(negotiator)[0].disabledReason);
-            }));
+            });
         }
 
         [Fact]

@@ -16,15 +16,6 @@ namespace KurinDeluxeEdition.Tests
     [Collection("Game")]
     public class Issue4Tests
     {
-        public Issue4Tests()
-        {
-            // The part's patches for these jobs, applied once as the start-up applies them.
-            foreach (var type in typeof(CompComfortSomeone).Assembly.GetTypes().Where(t => t.IsDefined(typeof(HarmonyPatch), false)
-                && (t.Namespace == "KurinDeluxeEdition.ThoughtWorker_Kurin" || t.Namespace == "KurinDeluxeEdition.KurinTradingPrinciple")))
-                if (!Harmony.GetAllPatchedMethods().Any(m => Harmony.GetPatchInfo(m).Postfixes.Any(p => p.PatchMethod.DeclaringType == type)))
-                    new Harmony("Elvomex.KTTFDE").CreateClassProcessor(type).Patch();
-        }
-
         private static Pawn Kurin(Map map, int x, Faction faction = null) => TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(x, 0, 10), faction);
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
         private static Faction Pirates => TestGame.FactionOf("Pirate");

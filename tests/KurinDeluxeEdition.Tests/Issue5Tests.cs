@@ -22,14 +22,6 @@ namespace KurinDeluxeEdition.Tests
 
         private static int CountOf(Map map, string def) => map.listerThings.ThingsOfDef(ThingDef.Named(def)).Sum(t => t.stackCount);
 
-        /// <summary>The part's patch, as its start-up applies it (applied here once when the start has not).</summary>
-        private static void EnsureButcherPatch()
-        {
-            var info = Harmony.GetPatchInfo(AccessTools.Method(typeof(Pawn), nameof(Pawn.ButcherProducts)));
-            if (info == null || info.Postfixes.All(p => p.PatchMethod.DeclaringType != typeof(HarmonyPatches_ButcherProducts)))
-                new Harmony("KurinDeluxeEdition.Tests").CreateClassProcessor(typeof(HarmonyPatches_ButcherProducts)).Patch();
-        }
-
         /// <summary>A party (the part's ritual behaviour) at the target with the given guests.</summary>
         private static LordJob_Ritual StartParty(Map map, Thing target, int durationTicks, params Pawn[] guests)
         {
@@ -120,7 +112,6 @@ namespace KurinDeluxeEdition.Tests
         public void ButcheringAnyLilinGivesLilinLeatherInPlaceOfFoxLeather()
         {
             TestGame.NewGame();
-            EnsureButcherPatch();
             foreach (var kind in LilinKinds)
             {
                 var lilin = PawnGenerator.GeneratePawn(DefDatabase<PawnKindDef>.GetNamed(kind));

@@ -23,14 +23,6 @@ namespace KurinDeluxeEdition.Tests
         private const string TailMiddle = "Kurin/Tail/Middle/Wag_0", TailSide = "Kurin/Tail/Side/Wag", EarA = "Kurin/Ear/A/Twitch",
             EarB = "Kurin/Ear/B/Twitch", KimiriFluff = "Kimiri/Head/Fluff", LilinFluff = "Lilin/Wool/Fluff", LilinStatic = "Lilin/Wool/Static";
 
-        public Issue6Tests()
-        {
-            // The mod's PatchAll applies the apparel patch at start-up; until it runs, apply the class's patch the same way.
-            var target = AccessTools.Method(typeof(ApparelGraphicRecordGetter), nameof(ApparelGraphicRecordGetter.TryGetGraphicApparel));
-            if (Harmony.GetPatchInfo(target)?.Postfixes.Any(p => p.PatchMethod.DeclaringType == typeof(HarmonyPatches_TryGetGraphicApparel)) != true)
-                new Harmony("Issue6Tests").CreateClassProcessor(typeof(HarmonyPatches_TryGetGraphicApparel)).Patch();
-        }
-
         private static bool handlerCopied;
 
         /// <summary>A copy of KurinHandler's static constructor (the runtime runs a type's own one only once).</summary>
