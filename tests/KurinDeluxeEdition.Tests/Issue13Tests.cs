@@ -154,16 +154,7 @@ namespace KurinDeluxeEdition.Tests
             var shuttle = TestGame.Spawn("Kurin_Shuttle_MotherlandEvac", map, new IntVec3(30, 0, 30), republic);
             TestGame.Tick(100);
 
-            var path = Path.Combine(Path.GetTempPath(), "kurin-issue13-" + System.Guid.NewGuid().ToString("N") + ".xml");
-            Scribe.saver.InitSaving(path, "savegame");
-            var saved = shuttle;
-            Scribe_Deep.Look(ref saved, "thing");
-            Scribe.saver.FinalizeSaving();
-            Scribe.loader.InitLoading(path);
-            Thing loaded = null;
-            Scribe_Deep.Look(ref loaded, "thing");
-            Scribe.loader.FinalizeLoading();
-            File.Delete(path);
+            var loaded = TestGame.SaveAndLoad(shuttle);
             GenSpawn.Spawn(loaded, new IntVec3(30, 0, 30), other, Rot4.North, respawningAfterLoad: true);
 
             while (shuttle.Spawned) TestGame.Tick(1);

@@ -187,16 +187,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(180f, idle.rotation.eulerAngles.y, 3);
 
             melee.shellCount = 0;
-            var path = Path.Combine(Path.GetTempPath(), "issue15-" + System.Guid.NewGuid().ToString("N") + ".xml");
-            Thing saved = made;
-            Scribe.saver.InitSaving(path, "savegame");
-            Scribe_Deep.Look(ref saved, "thing");
-            Scribe.saver.FinalizeSaving();
-            Scribe.loader.InitLoading(path);
-            Thing loaded = null;
-            Scribe_Deep.Look(ref loaded, "thing");
-            Scribe.loader.FinalizeLoading();
-            File.Delete(path);
+            var loaded = TestGame.SaveAndLoad<Thing>(made);
             Assert.Equal(1, Turret((VehiclePawn)loaded, "melee").shellCount);
         }
 

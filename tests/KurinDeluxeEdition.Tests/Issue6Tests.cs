@@ -163,14 +163,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(rolled, Part(kurin, EarA) != null);
             Assert.Equal(!rolled, Part(kurin, EarB) != null);
 
-            var file = Path.Combine(Path.GetTempPath(), "issue6-" + Guid.NewGuid().ToString("N") + ".xml");
-            Scribe.saver.InitSaving(file, "savegame");
-            Scribe_Deep.Look(ref kurin, "pawn");
-            Scribe.saver.FinalizeSaving();
-            Pawn loaded = null;
-            Scribe.loader.InitLoading(file);
-            Scribe_Deep.Look(ref loaded, "pawn");
-            Scribe.loader.FinalizeLoading();
+            var loaded = TestGame.SaveAndLoad(kurin);
             GenSpawn.Spawn(loaded, new IntVec3(12, 0, 12), map, Rot4.South, respawningAfterLoad: true);
             Assert.True(loaded.GetComp<CompKurin>().earInitialized);
             Assert.Equal(rolled, loaded.GetComp<CompKurin>().earTypeA);

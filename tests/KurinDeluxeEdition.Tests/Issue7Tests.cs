@@ -319,18 +319,7 @@ namespace KurinDeluxeEdition.Tests
             steel.stackCount = 4;
             fab.ingredients.TryAdd(steel);
 
-            var path = Path.Combine(Path.GetTempPath(), "kurin-issue7-" + System.Guid.NewGuid().ToString("N") + ".xml");
-            Scribe.saver.InitSaving(path, "savegame");
-            Thing saved = fab;
-            Scribe_Deep.Look(ref saved, "thing");
-            Scribe.saver.FinalizeSaving();
-            Scribe.loader.InitLoading(path);
-            Thing loaded = null;
-            Scribe_Deep.Look(ref loaded, "thing");
-            Scribe.loader.FinalizeLoading();
-            File.Delete(path);
-
-            var copy = (Building_KurinFabricatorAdvanced)loaded;
+            var copy = (Building_KurinFabricatorAdvanced)TestGame.SaveAndLoad<Thing>(fab);
             Assert.Equal((PrintingStage.Filling, "Kurin_PrintComponentIndustrial", "ComponentIndustrial"), (copy.printingStage, copy.lastDef.defName, copy.thingPrinted.def.defName));
             Assert.Equal(4, copy.ingredients.TotalStackCountOfDef(ThingDef.Named("Steel")));
             Assert.Equal(("Steel", 10), copy.ingredientsUtility.PendingRequests().Select(r => (r.thingDef.defName, r.amount)).Single());

@@ -210,18 +210,8 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewMap();
             var site = FireCamp("Kurin_EnemyCamp");
             var ticksLeft = site.GetComponent<TimeoutComp>().TicksLeft;
-            var path = Path.Combine(Path.GetTempPath(), "kurin-site-" + Guid.NewGuid().ToString("N") + ".xml");
-            Scribe.saver.InitSaving(path, "savegame");
-            Scribe_Deep.Look(ref site, "site");
-            Scribe.saver.FinalizeSaving();
             Find.WorldObjects.Remove(site);
-
-            Site loaded = null;
-            Scribe.loader.InitLoading(path);
-            Scribe.loader.RegisterReferenceable(Republic);
-            Scribe_Deep.Look(ref loaded, "site");
-            Scribe.loader.FinalizeLoading();
-            File.Delete(path);
+            var loaded = TestGame.SaveAndLoad(site, Republic);
             loaded.SetFaction(TestGame.FactionOf("Pirate"));
             Find.WorldObjects.Add(loaded);
 

@@ -47,5 +47,22 @@ namespace KurinDeluxeEdition.Tests
         }
 
         public static void Tick(int ticks) => Find.TickManager.DoTicks(ticks);
+
+        /// <summary>Saves the object to an XML file with Scribe and loads a new copy of it back, as a save and a load of the game do;
+        /// the objects given are the ones its references may point at.</summary>
+        public static T SaveAndLoad<T>(T saved, params ILoadReferenceable[] referenceables) where T : IExposable
+        {
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "kurin-save-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            Scribe.saver.InitSaving(path, "savegame");
+            Scribe_Deep.Look(ref saved, "saved");
+            Scribe.saver.FinalizeSaving();
+            var loaded = default(T);
+            Scribe.loader.InitLoading(path);
+            foreach (var r in referenceables) Scribe.loader.RegisterReferenceable(r);
+            Scribe_Deep.Look(ref loaded, "saved");
+            Scribe.loader.FinalizeLoading();
+            System.IO.File.Delete(path);
+            return loaded;
+        }
     }
 }
