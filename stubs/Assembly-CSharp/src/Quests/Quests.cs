@@ -306,7 +306,7 @@ namespace Verse
         public static QuestManager QuestManager => Current.Game?.questManager;
         public static SignalManager SignalManager => Current.Game?.signalManager;
         public static UniqueIDsManager UniqueIDsManager => Current.Game?.uniqueIDsManager;
-        public static Map AnyPlayerHomeMap => Maps?.FirstOrDefault(m => m.IsPlayerHome);
+        public static Map AnyPlayerHomeMap => Current.Game?.AnyPlayerHomeMap;
     }
 
     public abstract partial class Letter
