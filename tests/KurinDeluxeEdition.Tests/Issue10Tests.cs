@@ -60,7 +60,6 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewGame();
             var map = TestGame.NewMap();
             var slate = new Slate();
-            slate.Set("map", map);
             var quest = QuestUtility.GenerateQuestAndMakeAvailable(TradeRequest, slate);
 
             var shuttle = slate.Get<Thing>("shuttle");
@@ -187,7 +186,6 @@ namespace KurinDeluxeEdition.Tests
             Assert.False(TradeRequest.CanRun(new Slate()));
             var map = TestGame.NewMap();
             var slate = new Slate();
-            slate.Set("map", map);
             Assert.True(TradeRequest.CanRun(slate));
             var quest = QuestUtility.GenerateQuestAndMakeAvailable(TradeRequest, slate);
             quest.Accept(null);

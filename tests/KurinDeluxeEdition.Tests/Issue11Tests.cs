@@ -147,8 +147,10 @@ namespace KurinDeluxeEdition.Tests
                 Assert.Equal(11, shuttles.Count);
                 shuttles[4].action();
                 Assert.Equal(99, Republic.PlayerGoodwill);
+                TestGame.Tick(121);
                 shuttles[1].action();
                 Assert.Equal(94, Republic.PlayerGoodwill);
+                TestGame.Tick(121);
                 shuttles[5].action();
                 Assert.Equal(94, Republic.PlayerGoodwill);
                 Assert.Equal(650, Amount(map, "Silver"));
@@ -156,7 +158,7 @@ namespace KurinDeluxeEdition.Tests
                 Assert.Equal(new[] { "Reseller", "Exotic", "Standard" }, map.listerThings.ThingsOfDef(ThingDef.Named("Kurin_TradingShuttle"))
                     .Select(t => t.TryGetComp<CompKurinTradingRequests>().kurinTradeShuttle.TraderKind.defName.Replace("Kurin_TradingShuttle_", "")));
                 Assert.Equal(3, Find.HistoryEventsManager.events.Count(e => e.def == KurinDefOf.Kurin_RequestedTrading));
-                Assert.Equal(20000, State.kurinShuttleRequestDisabledUntil);
+                Assert.Equal(20242, State.kurinShuttleRequestDisabledUntil);
                 Assert.Equal("WaitTime 8 hours", Menu(negotiator)[0].disabledReason);
             });
         }

@@ -41,6 +41,16 @@ public class CompKurinTradingRequests : ThingComp
 		});
 	}
 
+	public override void PostExposeData()
+	{
+		Scribe_Deep.Look(ref kurinTradeShuttle, "kurinTradeShuttle");
+		Scribe_References.Look(ref tradingRequestStandard, "tradingRequestStandard");
+		Scribe_References.Look(ref tradingRequestExotic, "tradingRequestExotic");
+		Scribe_References.Look(ref tradingRequestFood, "tradingRequestFood");
+		Scribe_References.Look(ref tradingRequestMedical, "tradingRequestMedical");
+		Scribe_References.Look(ref tradingRequestReseller, "tradingRequestReseller");
+	}
+
 	/// <summary>Once the quest of its request has ended and cleaned up its parts, the shuttle drops the link and leaves.</summary>
 	public override void CompTickRare()
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the host game (RimWorld.QuestGen), not the real thing: slate references in quest nodes, a node picked at random, debug data of quest parts.
+// Stand-in for the host game (RimWorld.QuestGen), not the real thing: slate references in quest nodes, a node picked at random, the player's home map as the slate's map, debug data of quest parts.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
@@ -30,6 +30,19 @@ namespace RimWorld.QuestGen
         {
             if (nodes.Where(n => n.TestRun(QuestGen.slate)).TryRandomElement(out var node)) node.Run();
         }
+    }
+
+    /// <summary>Puts a player home map into the slate as "map"; runs only where there is one.</summary>
+    public class QuestNode_GetMap : QuestNode
+    {
+        protected override bool TestRunInt(Slate slate)
+        {
+            var map = Find.AnyPlayerHomeMap;
+            slate.Set("map", map);
+            return map != null;
+        }
+
+        protected override void RunInt() => TestRunInt(QuestGen.slate);
     }
 }
 

@@ -99,7 +99,7 @@ namespace RimWorld
         public void Notify_SignalReceived(Signal signal) { foreach (var q in quests.ToList()) q.Notify_SignalReceived(signal); }
     }
 
-    public abstract partial class QuestPart : IExposable
+    public abstract partial class QuestPart : IExposable, ILoadReferenceable
     {
         public enum SignalListenMode { OngoingOnly, NotYetAcceptedOnly, OngoingOrNotYetAccepted, HistoricalOnly, Always }
 
@@ -110,6 +110,7 @@ namespace RimWorld
         public virtual void QuestPartTick() { }
         public virtual void Cleanup() { }
         public virtual void ExposeData() { Scribe_Values.Look(ref signalListenMode, "signalListenMode"); }
+        public string GetUniqueLoadID() => "QuestPart_" + quest.id + "_" + quest.PartsListForReading.IndexOf(this);
     }
 
     /// <summary>Ends its quest with the outcome when its signal arrives.</summary>

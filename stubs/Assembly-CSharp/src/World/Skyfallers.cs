@@ -20,6 +20,13 @@ namespace RimWorld
             Destroy();
             foreach (var t in innerContainer.ToList()) GenSpawn.Spawn(t, cell, map);
         }
+
+        public override void ExposeData()
+        {
+            base.ExposeData();
+            Scribe_Deep.Look(ref innerContainer, "innerContainer", this);
+            Scribe_Values.Look(ref ticksToImpact, "ticksToImpact");
+        }
     }
 
     public static class SkyfallerMaker
