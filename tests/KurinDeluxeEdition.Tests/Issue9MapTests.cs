@@ -66,7 +66,9 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewMap();
             Assert.True(DefDatabase<IncidentDef>.GetNamed("Kurin_EnemyCamp").Worker.TryExecute(new IncidentParms()));
             var map = MapGenerator.GenerateMap(new IntVec3(100, 1, 100), Find.WorldObjects.Sites.Last(), DefDatabase<MapGeneratorDef>.GetNamed("Encounter"));
-            Assert.Empty(map.listerThings.AllThings);
+            Assert.Equal(6, All(map, "Turret_MiniTurret").Count);
+            Assert.Equal(3, All(map, "Turret_Mortar").Count);
+            Assert.Empty(All(map, "Turret_Autocannon").Concat(All(map, "Wall")));
             Assert.Empty(Log.errors);
         }
 

@@ -43,18 +43,30 @@ namespace KurinDeluxeEdition.Tests
             return Find.WorldObjects.Sites.Last();
         }
 
-        /// <summary>Opens the site's map with one of its pawns and a colonist; kills the pawn; returns the silver dropped.</summary>
+        /// <summary>Opens the site's map (generated with its camp) with a colonist; kills the camp's defenders; returns the silver dropped.</summary>
         private static int DefeatCamp(Site site)
         {
-            var map = Current.Game.AddMap(new IntVec3(60, 1, 60), site);
-            var enemy = TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(40, 0, 40), site.Faction);
+            var map = MapGenerator.GenerateMap(new IntVec3(100, 1, 100), site, DefDatabase<MapGeneratorDef>.GetNamed("Encounter"));
+            var enemies = map.mapPawns.SpawnedPawnsInFaction(site.Faction);
+            Assert.NotEmpty(enemies);
             TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(10, 0, 10));
+            foreach (var enemy in enemies.Skip(1)) enemy.Kill(null);
             TestGame.Tick(3);
             Assert.Empty(map.listerThings.ThingsOfDef(ThingDefOf.Silver));
             Assert.Equal(0, Republic.PlayerGoodwill);
-            enemy.Kill(null);
+            enemies[0].Kill(null);
             TestGame.Tick(3);
             return map.listerThings.ThingsOfDef(ThingDefOf.Silver).Sum(t => t.stackCount);
+        }
+
+        /// <summary>The player accepts the subquest, visits its site, kills the hostile pawns there and leaves.</summary>
+        private static void PlayOut(Quest sub)
+        {
+            sub.Accept(null);
+            var map = MapGenerator.GenerateMap(new IntVec3(60, 1, 60), Find.WorldObjects.Sites.Last(), DefDatabase<MapGeneratorDef>.GetNamed("Encounter"));
+            foreach (var enemy in map.mapPawns.AllPawnsSpawned.Where(p => p.HostileTo(Faction.OfPlayer)).ToList()) enemy.Kill(null);
+            TestGame.Tick(1);
+            Current.Game.DeinitAndRemoveMap(map, false);
         }
 
         [Fact]
@@ -211,8 +223,7 @@ namespace KurinDeluxeEdition.Tests
             var site = FireCamp("Kurin_EnemyCamp");
             var ticksLeft = site.GetComponent<TimeoutComp>().TicksLeft;
             Find.WorldObjects.Remove(site);
-            var loaded = TestGame.SaveAndLoad(site, Republic);
-            loaded.SetFaction(TestGame.FactionOf("Pirate"));
+            var loaded = TestGame.SaveAndLoad(site, Republic, TestGame.FactionOf("Pirate"));
             Find.WorldObjects.Add(loaded);
 
             Assert.Equal(ticksLeft, loaded.GetComponent<TimeoutComp>().TicksLeft);
@@ -251,7 +262,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(new[] { "KurinQuest_EndGameQuest_EnemyCamp", "KurinQuest_EndGameQuest_ReceptionCamp" }, generator.subquestDefs.Select(d => d.defName).OrderBy(n => n));
             Assert.Equal(24, generator.maxSuccessfulSubquests);
             var choices = parts.OfType<QuestPart_Choice>().ToList();
-            Assert.Equal(2, choices.Count);
+            Assert.Single(choices);
             var reward = Assert.IsType<Reward_KurinEndGameShip>(Assert.Single(Assert.Single(choices[0].choices).rewards));
             Assert.Equal("KurinEndGameShipRewardDesc", reward.GetDescription(default));
             Assert.Single(reward.StackElements);
@@ -261,8 +272,8 @@ namespace KurinDeluxeEdition.Tests
             core.Accept(null);
             for (var i = 0; i < 40 && core.State == QuestState.Ongoing; i++)
             {
-                JumpTo(Find.TickManager.TicksGame + 150000);
-                foreach (var sub in core.GetSubquests().Where(q => q.State == QuestState.NotYetAccepted).ToList()) sub.End(QuestEndOutcome.Success);
+                JumpTo((i + 1) * 150000);
+                foreach (var sub in core.GetSubquests().Where(q => q.State == QuestState.NotYetAccepted).ToList()) PlayOut(sub);
             }
 
             Assert.Equal(QuestState.EndedSuccess, core.State);

@@ -24,14 +24,16 @@ namespace RimWorld.BaseGen
         public int minLandingPads;
     }
 
-    /// <summary>A faction's settlement on the rect: mini turrets and mortars within the edge defence width of its edge, its defenders (worth the pawn group points) and its stockpile.</summary>
+    /// <summary>A faction's settlement on the rect: mini turrets and mortars within the edge defence width of its edge, its defenders (worth the pawn group points, or a default when none are given) and its stockpile.</summary>
     public class SymbolResolver_Settlement : SymbolResolver
     {
+        private static readonly FloatRange DefaultPawnsPoints = new FloatRange(400f, 800f);
+
         public override void Resolve(ResolveParams rp)
         {
             var map = BaseGen.globalSettings.map;
             var pawns = rp;
-            pawns.pawnGroupMakerParams = new PawnGroupMakerParms { tile = map.Tile, faction = rp.faction, points = rp.settlementPawnGroupPoints ?? 0f, inhabitants = true, seed = rp.settlementPawnGroupSeed };
+            pawns.pawnGroupMakerParams = new PawnGroupMakerParms { tile = map.Tile, faction = rp.faction, points = rp.settlementPawnGroupPoints ?? DefaultPawnsPoints.RandomInRange, inhabitants = true, seed = rp.settlementPawnGroupSeed };
             BaseGen.symbolStack.Push("pawnGroup", pawns);
             var stockpile = rp;
             stockpile.thingSetMakerDef = rp.thingSetMakerDef ?? ThingSetMakerDefOf.MapGen_DefaultStockpile;

@@ -1,7 +1,8 @@
-// Stand-in for the host game (Verse/RimWorld.Planet), not the real thing: the gen steps a site's parts add to its map, and the values gen steps hand on to each other.
+// Stand-in for the host game (Verse/RimWorld.Planet), not the real thing: the gen steps a site's parts add to its map, the values gen steps hand on to each other, and a gen step that pushes a symbol.
 using System.Collections.Generic;
 using System.Linq;
 using RimWorld;
+using RimWorld.BaseGen;
 using RimWorld.Planet;
 
 namespace Verse
@@ -23,6 +24,20 @@ namespace Verse
         }
 
         public static void SetVar<T>(string name, T var) => data[name] = var;
+    }
+
+    /// <summary>Pushes its symbol on the whole map, for the map's faction, and resolves it.</summary>
+    public class GenStep_Symbol : GenStep
+    {
+        public string symbol;
+        public override int SeedPart => 1731520389;
+
+        public override void Generate(Map map, GenStepParams parms)
+        {
+            BaseGen.globalSettings.map = map;
+            BaseGen.symbolStack.Push(symbol, new ResolveParams { rect = map.BoundsRect, faction = map.ParentFaction });
+            BaseGen.Generate();
+        }
     }
 }
 

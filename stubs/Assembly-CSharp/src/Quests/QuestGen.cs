@@ -161,4 +161,13 @@ namespace RimWorld.QuestGen
             return part;
         }
     }
+
+    /// <summary>Ends the quest with the outcome when the signal arrives ("var.Event": the event of the slate's object).</summary>
+    public class QuestNode_End : QuestNode
+    {
+        public string inSignal;
+        public QuestEndOutcome outcome;
+        protected override bool TestRunInt(Slate slate) => true;
+        protected override void RunInt() => QuestGen_End.End(QuestGen.quest, outcome, QuestGenUtility.HardcodedSignalWithQuestID(inSignal));
+    }
 }

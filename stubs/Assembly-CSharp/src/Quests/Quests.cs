@@ -248,6 +248,7 @@ namespace RimWorld
         public static void AddQuestTag(object target, string questTag)
         {
             if (target is Faction faction) (faction.questTags ??= new List<string>()).Add(questTag);
+            else if (target is WorldObject worldObject) (worldObject.questTags ??= new List<string>()).Add(questTag);
         }
 
         public static void SendQuestTargetSignals(List<string> questTags, string signalPart, NamedArgument arg1)
@@ -287,6 +288,36 @@ namespace RimWorld
         private int nextQuestID, nextLordID;
         public int GetNextQuestID() => nextQuestID++;
         public int GetNextLordID() => nextLordID++;
+    }
+}
+
+namespace RimWorld.Planet
+{
+    using Verse;
+
+    /// <summary>Events of world objects the quests follow: a site's enemies all defeated, a map parent's map removed.</summary>
+    public partial class WorldObject
+    {
+        public List<string> questTags;
+    }
+
+    public partial class MapParent
+    {
+        public virtual void Notify_MyMapRemoved(Map map) => QuestUtility.SendQuestTargetSignals(questTags, "MapRemoved", this.Named("SUBJECT"));
+    }
+
+    public partial class Site
+    {
+        private bool allEnemiesDefeatedSignalSent;
+
+        /// <summary>Once its map holds no hostile pawn that is neither dead nor downed, the site tells its quests, once.</summary>
+        public override void Tick()
+        {
+            base.Tick();
+            if (allEnemiesDefeatedSignalSent || !HasMap || Map.mapPawns.AllPawnsSpawned.Any(p => !p.Downed && p.HostileTo(Faction.OfPlayer))) return;
+            allEnemiesDefeatedSignalSent = true;
+            QuestUtility.SendQuestTargetSignals(questTags, "AllEnemiesDefeated", this.Named("SUBJECT"));
+        }
     }
 }
 

@@ -47,6 +47,14 @@ namespace Verse
             return map;
         }
 
+        /// <summary>Takes the map out of the game, as when the player leaves it; its parent hears of it.</summary>
+        public void DeinitAndRemoveMap(Map map, bool notifyPlayer)
+        {
+            maps.Remove(map);
+            if (currentMap == map) currentMap = null;
+            map.Parent?.Notify_MyMapRemoved(map);
+        }
+
         public virtual void ExposeData()
         {
             Scribe_Deep.Look(ref history, "history");

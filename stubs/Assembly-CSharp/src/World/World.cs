@@ -111,6 +111,7 @@ namespace RimWorld.Planet
             Scribe_Defs.Look(ref def, "def");
             Scribe_Values.Look(ref ID, "ID", -1);
             Scribe_Values.Look(ref tileInt, "tile", -1);
+            Scribe_References.Look(ref factionInt, "faction");
             if (Scribe.mode == LoadSaveMode.LoadingVars) InitializeComps();
             foreach (var c in comps) c.PostExposeData();
         }
