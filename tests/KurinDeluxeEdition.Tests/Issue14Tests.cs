@@ -28,7 +28,7 @@ namespace KurinDeluxeEdition.Tests
             dominant.handlers[0].handlers.TryAdd(PawnGenerator.GeneratePawn(DefDatabase<PawnKindDef>.GetNamed("Colonist"), Faction.OfPlayer));
 
         /// <summary>A manned Dominant, deployed through its comp's gizmo and job, with one missile ready.</summary>
-        private static VehiclePawn_KurinDominant ReadyDominant(Map map)
+        internal static VehiclePawn_KurinDominant ReadyDominant(Map map)
         {
             var dominant = SpawnDominant(map);
             Man(dominant);
@@ -39,9 +39,9 @@ namespace KurinDeluxeEdition.Tests
             return dominant;
         }
 
-        private static List<string> Labels(Thing thing) => thing.GetGizmos().OfType<Command>().Select(c => c.defaultLabel).ToList();
+        internal static List<string> Labels(Thing thing) => thing.GetGizmos().OfType<Command>().Select(c => c.defaultLabel).ToList();
 
-        private static void Click(Thing thing, string label) =>
+        internal static void Click(Thing thing, string label) =>
             thing.GetGizmos().OfType<Command>().Single(c => c.defaultLabel == label).ProcessInput(Event.current);
 
         private static bool Said(string key) => Messages.received.Any(m => m.text.StartsWith(key));
@@ -75,7 +75,7 @@ namespace KurinDeluxeEdition.Tests
             var dominant = SpawnDominant(map);
             var colonist = TestGame.SpawnPawn("Colonist", map, new IntVec3(10, 0, 10));
             var item = TestGame.Spawn("Kurin_Dictator_Missile", map, new IntVec3(12, 0, 12));
-            var giver = (WorkGiver_Scanner)DefDatabase<WorkGiverDef>.GetNamed("Kurin_LoadKurinDominant").Worker;
+            var giver = TestGame.WorkGiver("Hauling", "Kurin_LoadKurinDominant");
 
             var job = giver.TryGiveJob(colonist);
             Assert.Equal(KurinVehicleDefOf.LoadKurinDominant, job.def);
@@ -108,7 +108,7 @@ namespace KurinDeluxeEdition.Tests
             var map = TestGame.NewMap();
             var dominant = SpawnDominant(map);
             var colonist = TestGame.SpawnPawn("Colonist", map, new IntVec3(10, 0, 10));
-            var giver = (WorkGiver_Scanner)DefDatabase<WorkGiverDef>.GetNamed("Kurin_LoadKurinDominant").Worker;
+            var giver = TestGame.WorkGiver("Hauling", "Kurin_LoadKurinDominant");
 
             Assert.Null(giver.TryGiveJob(colonist));
             Assert.Equal("kurindominantmissingmissile dictator missile", JobFailReason.Reason);

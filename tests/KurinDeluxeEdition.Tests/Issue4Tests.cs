@@ -116,7 +116,7 @@ namespace KurinDeluxeEdition.Tests
             var map = TestGame.NewMap();
             var user = Kurin(map, 10);
             var tool = (ThingWithComps)TestGame.Spawn("Kurin_Tool", map, new IntVec3(12, 0, 14));
-            foreach (var effect in tool.GetComps<CompUseEffect>()) effect.DoEffect(user);
+            tool.GetComp<CompUsable>().UsedBy(user);
             var played = SoundStarter.played.Single();
             Assert.Equal("Kurin_Sound_Tool", played.def.defName);
             Assert.Equal(tool.Position, played.info.Maker.Cell);

@@ -18,7 +18,7 @@ namespace KurinDeluxeEdition.Tests
     {
         private static readonly string[] LilinKinds = { "Lilin", "Lilin_PaleBrown", "Lilin_DesertSand", "Lilin_PinkBrown", "Lilin_DarkGrey", "Lilin_LightGrey" };
 
-        private static WorkGiver_Scanner ShearGiver => (WorkGiver_Scanner)DefDatabase<WorkGiverDef>.GetNamed("Kurin_ShearLilin").Worker;
+        private static WorkGiver_Scanner ShearGiver => TestGame.WorkGiver("Handling", "Kurin_ShearLilin");
 
         private static int CountOf(Map map, string def) => map.listerThings.ThingsOfDef(ThingDef.Named(def)).Sum(t => t.stackCount);
 

@@ -30,7 +30,7 @@ namespace KurinDeluxeEdition.Tests
         }
 
         private static Job JobFrom(string workGiver, Pawn pawn) =>
-            ((WorkGiver_Scanner)DefDatabase<WorkGiverDef>.GetNamed(workGiver).Worker).TryGiveJob(pawn);
+            TestGame.WorkGiver("Hauling", workGiver).TryGiveJob(pawn);
 
         private static void Haul(string workGiver, Pawn pawn)
         {
@@ -322,7 +322,7 @@ namespace KurinDeluxeEdition.Tests
             var copy = (Building_KurinFabricatorAdvanced)TestGame.SaveAndLoad<Thing>(fab);
             Assert.Equal((PrintingStage.Filling, "Kurin_PrintComponentIndustrial", "ComponentIndustrial"), (copy.printingStage, copy.lastDef.defName, copy.thingPrinted.def.defName));
             Assert.Equal(4, copy.ingredients.TotalStackCountOfDef(ThingDef.Named("Steel")));
-            Assert.Equal(("Steel", 10), copy.ingredientsUtility.PendingRequests().Select(r => (r.thingDef.defName, r.amount)).Single());
+            Assert.Equal(("Steel", 6), copy.ingredientsUtility.PendingRequests().Select(r => (r.thingDef.defName, r.amount)).Single());
             var more = ThingMaker.MakeThing(ThingDef.Named("Steel"));
             more.stackCount = 6;
             copy.ingredients.TryAdd(more);

@@ -48,6 +48,10 @@ namespace KurinDeluxeEdition.Tests
 
         public static void Tick(int ticks) => Find.TickManager.DoTicks(ticks);
 
+        /// <summary>A work giver as the host reaches it: through the work type its def names.</summary>
+        public static WorkGiver_Scanner WorkGiver(string workType, string workGiver) =>
+            (WorkGiver_Scanner)DefDatabase<WorkTypeDef>.GetNamed(workType).workGiversByPriority.Find(g => g.defName == workGiver).Worker;
+
         /// <summary>Saves the object to an XML file with Scribe and loads a new copy of it back, as a save and a load of the game do;
         /// the objects given are the ones its references may point at.</summary>
         public static T SaveAndLoad<T>(T saved, params ILoadReferenceable[] referenceables) where T : IExposable

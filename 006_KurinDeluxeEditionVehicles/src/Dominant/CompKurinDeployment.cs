@@ -9,7 +9,7 @@ namespace KurinDeluxeEditionVehicles.Dominant
 {
     /// <summary>
     /// Whether the vehicle stands deployed. Its gizmo gives the vehicle the KurinVehicleDeployment job,
-    /// whose end flips the state.
+    /// whose end flips the state; it is hidden while deploying and while a launch is under way.
     /// </summary>
     public class CompKurinDeployment : VehicleComp
     {
@@ -17,7 +17,8 @@ namespace KurinDeluxeEditionVehicles.Dominant
 
         public override IEnumerable<Gizmo> CompGetGizmosExtra()
         {
-            if (parent.Faction != Faction.OfPlayer || Vehicle.CurJobDef == KurinVehicleDefOf.KurinVehicleDeployment)
+            if (parent.Faction != Faction.OfPlayer || Vehicle.CurJobDef == KurinVehicleDefOf.KurinVehicleDeployment
+                || (parent is VehiclePawn_KurinDominant dominant && dominant.launchStage != LaunchStage.Idle))
             {
                 yield break;
             }

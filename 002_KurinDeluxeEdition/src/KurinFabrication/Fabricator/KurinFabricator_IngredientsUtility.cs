@@ -19,11 +19,12 @@ public class KurinFabricator_IngredientsUtility : IExposable
     }
 
     /// <summary>
-    /// The requests of which the container holds fewer than amount.
+    /// What is still missing of each request of which the container holds fewer than amount.
     /// </summary>
     public IEnumerable<KurinFabricator_RequestUtility> PendingRequests()
     {
-        return ingredients.Where(request => container.TotalStackCountOfDef(request.thingDef) < request.amount).ToList();
+        return ingredients.Where(request => container.TotalStackCountOfDef(request.thingDef) < request.amount)
+            .Select(request => new KurinFabricator_RequestUtility { thingDef = request.thingDef, amount = request.amount - container.TotalStackCountOfDef(request.thingDef) }).ToList();
     }
 
     public void ExposeData()

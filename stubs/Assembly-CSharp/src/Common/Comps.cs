@@ -9,7 +9,6 @@ namespace RimWorld
     {
         public float basePowerConsumption;
         public bool transmitsPower;
-        public CompProperties_Power() { compClass = typeof(CompPowerTrader); }
     }
 
     public partial class CompProperties_Battery : CompProperties_Power

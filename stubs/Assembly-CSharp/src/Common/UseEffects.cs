@@ -10,4 +10,15 @@ namespace RimWorld
     {
         public virtual void DoEffect(Pawn usedBy) { }
     }
+
+    public partial class CompProperties_Usable : CompProperties { }
+
+    /// <summary>Makes the item usable: a pawn using it runs each of its use effects.</summary>
+    public partial class CompUsable : ThingComp
+    {
+        public void UsedBy(Pawn p)
+        {
+            foreach (var effect in parent.GetComps<CompUseEffect>()) effect.DoEffect(p);
+        }
+    }
 }

@@ -54,6 +54,13 @@ namespace Verse
 {
     using RimWorld;
 
+    /// <summary>The host reaches a work giver only through the work type its def names.</summary>
+    public partial class WorkTypeDef
+    {
+        public List<WorkGiverDef> workGiversByPriority = new List<WorkGiverDef>();
+        public override void ResolveReferences() => workGiversByPriority = DefDatabase<WorkGiverDef>.AllDefs.Where(g => g.workType == this).ToList();
+    }
+
     public static class GenClosest
     {
         public static Thing ClosestThingReachable(IntVec3 root, Map map, ThingRequest thingReq, PathEndMode peMode, TraverseParms traverseParams, float maxDistance = 9999f, Predicate<Thing> validator = null, IEnumerable<Thing> customGlobalSearchSet = null, int searchRegionsMin = 0, int searchRegionsMax = -1, bool forceAllowGlobalSearch = false, RegionType traversableRegionTypes = RegionType.Set_Passable, bool ignoreEntirelyForbiddenRegions = false, bool lookInHaulSources = false)
