@@ -187,7 +187,7 @@ namespace KurinDeluxeEditionSettlement
             Faction faction = ((map.ParentFaction != null && map.ParentFaction != Faction.OfPlayer) ? map.ParentFaction : Find.FactionManager.RandomEnemyFaction());
             // Clipping can shrink rect on small maps. Every later loop over rect, and the firefoam
             // count, use the clipped size.
-            rect = rect.ClipInsideMap(map);
+            rect.ClipInsideMap(map);
             BaseGen.globalSettings.map = map;
             // ResolveParams is a struct. Each "parmsN = resolveParams" below is an independent
             // copy, and Push stores the value as it is at that moment.

@@ -165,7 +165,7 @@ namespace KurinDeluxeEditionSettlement
             // 109 tall (z from c.z - 54 to c.z + 54). Near the top or bottom map edge it can stick
             // out, so it is clipped here. Everything below that uses rect, including the firefoam
             // count, works on the clipped size.
-            rect = rect.ClipInsideMap(map);
+            rect.ClipInsideMap(map);
             BaseGen.globalSettings.map = map;
             ResolveParams resolveParams = default;
             resolveParams.rect = rect;

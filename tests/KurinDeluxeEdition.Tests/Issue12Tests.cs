@@ -309,7 +309,6 @@ namespace KurinDeluxeEdition.Tests
             Pawn Soldier(int x) => TestGame.SpawnPawn("Kurin_Soldier", map, new IntVec3(x, 0, 5), republic);
             var turning = LordMaker.MakeNewLord(republic, new LordJob_DefendKurinSettlement(republic, map.Center, true), map, new[] { Soldier(1) });
             var staying = LordMaker.MakeNewLord(republic, new LordJob_DefendKurinSettlement_Worker(republic, map.Center, false), map, new[] { Soldier(2) });
-            TestGame.Tick(1);
             Assert.Same(KurinDefOf.KurinSettlement_DefendDuty, turning.ownedPawns[0].mindState.duty.def);
             Assert.Equal(map.Center, turning.ownedPawns[0].mindState.duty.focus.Cell);
 

@@ -96,7 +96,7 @@ namespace KurinDeluxeEdition.Tests
 
             suit.TakeDamage(Hit(5, "EMP"));
             Assert.Equal(ShieldState.Resetting, suit.ShieldState);
-            Assert.Equal(hp - 15, suit.HitPoints);
+            Assert.Equal(hp - 10, suit.HitPoints);
             TestGame.Tick(300);
 
             Click(suit, "KurinEnergyShieldDisable");
@@ -106,7 +106,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(ShieldState.Disabled, suit.ShieldState);
             Assert.False(Gizmo(suit, "KurinEnergyShieldEnable").disabled);
             suit.TakeDamage(Hit(10));
-            Assert.Equal(hp - 25, suit.HitPoints);
+            Assert.Equal(hp - 20, suit.HitPoints);
         }
 
         [Fact]

@@ -144,7 +144,6 @@ namespace KurinDeluxeEdition.Tests
             ghoul.gender = Gender.Female;
             ghoul.mutant = new Pawn_MutantTracker(ghoul, ghoulDef);
             ghoul.health.AddHediff(ghoulDef.givesHediff);
-            ghoul.genes.genes.Add(KurinDefOf.Kurin_Gene_Tail_Left);
             Assert.True(recipe.Worker.AvailableOnNow(ghoul));
 
             recipe.Worker.ApplyOnPawn(ghoul, null, doctor, new List<Thing>(), null);

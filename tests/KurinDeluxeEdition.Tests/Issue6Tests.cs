@@ -38,7 +38,7 @@ namespace KurinDeluxeEdition.Tests
 
         /// <summary>Runs the start-up def edits again with the given settings on freshly loaded races, render trees, apparel and
         /// pawn kinds, then puts the loaded defs and the settings back.</summary>
-        private static void WithStartUpEdits(bool on, Action<ModSettings_Kurin> configure, Action check)
+        internal static void WithStartUpEdits(bool on, Action<ModSettings_Kurin> configure, Action check)
         {
             var s = ModSettings_Kurin.Instance;
             var saved = (s.kurinhelmetHidesEars, s.kurinArmorHidesTails, s.disableMaleKurins, s.vanillaKurinEyes, s.animatedKurinBodyParts);
@@ -70,11 +70,11 @@ namespace KurinDeluxeEdition.Tests
         private static string[] Parts(string tree, PawnRenderNodeTagDef tag) =>
             DefDatabase<PawnRenderTreeDef>.GetNamed(tree).root.children.Find(c => c.tagDef == tag).children.Select(Key).ToArray();
 
-        private static Pawn Spawn(string kind, Map map, Gender gender = Gender.Female, float age = 25f, string bodyType = "Female")
+        private static Pawn Spawn(string kind, Map map, Gender gender = Gender.Female, float age = 25f, string bodyType = null)
         {
             var pawn = PawnGenerator.GeneratePawn(new PawnGenerationRequest(DefDatabase<PawnKindDef>.GetNamed(kind), Faction.OfPlayer, fixedGender: gender));
             pawn.ageTracker.ageBiologicalTicksInt = (long)(age * GenDate.TicksPerYear);
-            if (pawn.story != null) pawn.story.bodyType = DefDatabase<BodyTypeDef>.GetNamed(bodyType);
+            if (bodyType != null) pawn.story.bodyType = DefDatabase<BodyTypeDef>.GetNamed(bodyType);
             return (Pawn)GenSpawn.Spawn(pawn, new IntVec3(10, 0, 10), map);
         }
 
@@ -294,12 +294,12 @@ namespace KurinDeluxeEdition.Tests
         {
             TestGame.NewGame();
             var map = TestGame.NewMap();
-            var teenBoy = Spawn("Kimiri_Colonist", map, Gender.Male, 15f, "Male");
+            var teenBoy = Spawn("Kimiri_Colonist", map, Gender.Male, 15f);
             Near(new Vector3(-0.09f, 0f, -0.149f), Part(teenBoy, KimiriFluff, Rot4.East).offset);
             Near(new Vector3(0.09f, 0f, -0.149f), Part(teenBoy, KimiriFluff, Rot4.West).offset);
             Near(new Vector3(0f, 0f, -0.149f), Part(teenBoy, KimiriFluff, Rot4.South).offset);
             Near(Vector3.zero, Part(Spawn("Kimiri_Colonist", map, Gender.Female, 15f), KimiriFluff).offset);
-            Near(Vector3.zero, Part(Spawn("Kimiri_Colonist", map, Gender.Male, 25f, "Male"), KimiriFluff).offset);
+            Near(Vector3.zero, Part(Spawn("Kimiri_Colonist", map, Gender.Male, 25f), KimiriFluff).offset);
 
             var hulk = Spawn("Kurin_Colonist", map, bodyType: "Hulk");
             Assert.Equal(10f, Angle(Part(hulk, TailMiddle, Rot4.North).rotation), 3);
@@ -355,7 +355,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal("Kurin/Apparel/Shirt/Shirt_Thin", Look(kurin, "Kurin_Apparel_Shirt").path);
             Assert.Equal("Kurin/Apparel/Cap/Striped", Look(kurin, "Kurin_Apparel_Cap", "Kurin/Apparel/Cap/Striped").path);
 
-            var teenBoy = Spawn("Kurin_Colonist", map, Gender.Male, 15f, "Male");
+            var teenBoy = Spawn("Kurin_Colonist", map, Gender.Male, 15f);
             Assert.Equal("Kurin/Apparel/Casual/Casual_MaleKurinTeenReplaced_Male", Look(teenBoy, "Kurin_Apparel_CasualWear").path);
             var teenGirl = Spawn("Kimiri_Colonist", map, Gender.Female, 15f);
             Assert.Equal("Kurin/Apparel/Casual/Casual_FemaleKurinTeenReplaced_Female", Look(teenGirl, "Kurin_Apparel_CasualWear").path);

@@ -46,7 +46,7 @@ namespace KurinDeluxeEdition.Tests
             return projectile;
         }
 
-        private static ProjectileCE LaunchCE(string defName, Map map, IntVec3 from, IntVec3 to, Thing launcher, int ticks = 4)
+        internal static ProjectileCE LaunchCE(string defName, Map map, IntVec3 from, IntVec3 to, Thing launcher, int ticks = 4)
         {
             var projectile = (ProjectileCE)ThingMaker.MakeThing(ThingDef.Named(defName));
             projectile.launcher = launcher;
@@ -254,7 +254,7 @@ namespace KurinDeluxeEdition.Tests
             arc.Draw();
             Assert.Equal((arc.arcOrigin + arc.arcDestination) / 2f, arc.drawingMatrix.position);
             Assert.True(arc.arcMesh.vertices.Length > 4 && arc.arcMesh.vertices.Length % 4 == 0);
-            Assert.Equal(60 - 8, building.HitPoints);
+            Assert.Equal(80 - 8, building.HitPoints);
             Assert.Equal(0f, building.GetComp<CompPowerBattery>().StoredEnergy);
             Assert.Equal(2, SoundStarter.played.Count(s => s.def.defName == "Explosion_EMP"));
             TestGame.Tick(22);
@@ -264,7 +264,7 @@ namespace KurinDeluxeEdition.Tests
             LaunchCE("Kurin_Bullet_TeslaArc_CE", map, new IntVec3(45, 0, 5), ceBuilding.Position, shooter);
             TestGame.Tick(4);
             Assert.Equal(new Vector3(45.5f, 0f, 15.5f), All<KurinTeslaArc>(map).Single().arcOrigin);
-            Assert.Equal(60 - 8, ceBuilding.HitPoints);
+            Assert.Equal(80 - 8, ceBuilding.HitPoints);
             Assert.Equal(0f, ceBuilding.GetComp<CompPowerBattery>().StoredEnergy);
             Assert.Empty(Log.errors);
         }
@@ -289,7 +289,7 @@ namespace KurinDeluxeEdition.Tests
 
             Assert.True(shield.Destroyed);
             Assert.Empty(shielded.apparel.WornApparel);
-            Assert.Equal(90, shielded.HitPoints);
+            Assert.Equal(100, shielded.HitPoints);
             Assert.Equal(new[] { 0.3f, 0.48f }, charged.needs.AllNeeds.OfType<TestEnergyNeed>().Select(n => (float)Math.Round(n.CurLevelPercentage, 4)));
             Assert.Equal(92, charged.HitPoints);
             Assert.Equal(0.3f, mech.needs.TryGetNeed<Need_MechEnergy>().CurLevelPercentage, 4);

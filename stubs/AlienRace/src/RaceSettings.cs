@@ -7,6 +7,7 @@ namespace AlienRace
     public partial class ThingDef_AlienRace : ThingDef
     {
         public AlienSettings alienRace = new AlienSettings();
+        public override float MaleProbability => alienRace.generalSettings.maleGenderProbability;
     }
 
     public partial class AlienSettings

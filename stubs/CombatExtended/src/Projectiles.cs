@@ -49,6 +49,8 @@ namespace CombatExtended
             Destroy();
         }
 
+        /// <summary>The host's draw reaches the framework's own (public) DrawAt.</summary>
+        public override void Draw() => DrawAt(DrawPos);
         public new virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
 
         /// <summary>The pawn's suppression grows by the projectile's suppression factor times the multiplier.</summary>

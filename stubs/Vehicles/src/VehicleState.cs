@@ -41,6 +41,7 @@ namespace Vehicles
         public List<string> upgrades = new List<string>();
         public CompProperties_UpgradeTree Props => (CompProperties_UpgradeTree)props;
         public bool NodeUnlocked(UpgradeNode node) => node != null && upgrades.Contains(node.key);
+        public override void PostExposeData() => Scribe_Collections.Look(ref upgrades, "upgrades", LookMode.Value);
 
         public void FinishUnlock(UpgradeNode node)
         {

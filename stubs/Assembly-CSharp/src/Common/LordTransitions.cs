@@ -21,11 +21,13 @@ namespace Verse.AI.Group
     public partial class Lord
     {
         private bool? hostileToPlayer;
+        private bool HostileToPlayerNow => faction != null && faction.HostileTo(Faction.OfPlayer);
 
-        /// <summary>On the lord's tick: a FactionRelationsChanged signal when its faction's hostility to the player changed since the last tick, then a Tick signal.</summary>
+        /// <summary>On the lord's tick: a FactionRelationsChanged signal when its faction's hostility to the player changed since its job was set
+        /// or the last tick, then a Tick signal.</summary>
         public void CheckTransitions()
         {
-            var hostile = faction != null && faction.HostileTo(Faction.OfPlayer);
+            var hostile = HostileToPlayerNow;
             if (hostileToPlayer.HasValue && hostileToPlayer != hostile) CheckTransitionOnSignal(new TriggerSignal(TriggerSignalType.FactionRelationsChanged));
             hostileToPlayer = hostile;
             CheckTransitionOnSignal(new TriggerSignal(TriggerSignalType.Tick));

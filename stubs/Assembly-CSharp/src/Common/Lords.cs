@@ -24,6 +24,7 @@ namespace Verse.AI.Group
         {
             curJob = lordJob;
             curJob.lord = this;
+            hostileToPlayer = HostileToPlayerNow;
             graph = lordJob.CreateGraph();
             graph.lord = this;
             foreach (var t in graph.lordToils) t.lord = this;

@@ -61,6 +61,7 @@ namespace RimWorld
     public static class BodyTypeDefOf
     {
         public static BodyTypeDef Male;
+        public static BodyTypeDef Female;
         public static BodyTypeDef Hulk;
     }
 

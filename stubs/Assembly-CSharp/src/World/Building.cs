@@ -30,13 +30,14 @@ namespace Verse
     {
         public static Pawn GeneratePawn(PawnKindDef kindDef, Faction faction = null) => GeneratePawn(new PawnGenerationRequest(kindDef, faction));
 
-        /// <summary>A pawn of the kind's race, with the trackers its intelligence calls for and the needs the race's NeedDefs name.</summary>
+        /// <summary>A pawn of the kind's race, with the trackers its intelligence calls for and the needs the race's NeedDefs name;
+        /// a humanlike gets the body type of its gender, a style tracker, a melanin and a hair colour gene.</summary>
         public static Pawn GeneratePawn(PawnGenerationRequest request)
         {
             var race = request.KindDef.race;
             var pawn = (Pawn)ThingMaker.MakeThing(race);
             pawn.kindDef = request.KindDef;
-            pawn.gender = request.FixedGender ?? request.KindDef.fixedGender ?? (Rand.Value < (race.race.maleProbability) ? Gender.Male : Gender.Female);
+            pawn.gender = request.FixedGender ?? request.KindDef.fixedGender ?? (Rand.Value < race.MaleProbability ? Gender.Male : Gender.Female);
             pawn.health = new Pawn_HealthTracker(pawn);
             pawn.records = new Pawn_RecordsTracker(pawn);
             pawn.ageTracker = new Pawn_AgeTracker(pawn);
@@ -58,6 +59,10 @@ namespace Verse
                 pawn.skills = new Pawn_SkillTracker(pawn);
                 pawn.ideo = new Pawn_IdeoTracker(pawn);
                 pawn.genes = new Pawn_GeneTracker(pawn);
+                pawn.style = new Pawn_StyleTracker();
+                pawn.story.bodyType = pawn.gender == Gender.Female ? BodyTypeDefOf.Female : BodyTypeDefOf.Male;
+                pawn.genes.genes.Add(DefDatabase<GeneDef>.AllDefs.Where(g => g.skinColorBase.HasValue).RandomElement());
+                pawn.genes.genes.Add(DefDatabase<GeneDef>.AllDefs.Where(g => g.hairColorOverride.HasValue).RandomElement());
                 pawn.Name = new NameTriple("First", pawn.kindDef.defName + pawn.thingIDNumber, "Last");
             }
             foreach (var need in DefDatabase<NeedDef>.AllDefs.Where(n => n.Applies(pawn))) pawn.needs.AddNeed(need);
@@ -70,6 +75,12 @@ namespace Verse
     {
         public float maleProbability = 0.5f;
         public ThingDef corpseDef;
+    }
+
+    public partial class ThingDef
+    {
+        /// <summary>The chance that a new pawn of this race is male; a framework's race def may give its own.</summary>
+        public virtual float MaleProbability => race.maleProbability;
     }
 }
 

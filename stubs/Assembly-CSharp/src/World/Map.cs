@@ -135,7 +135,8 @@ namespace Verse
         public bool Contains(IntVec3 c) => c.x >= minX && c.x <= maxX && c.z >= minZ && c.z <= maxZ;
         public CellRect ExpandedBy(int dist) => new CellRect(minX - dist, minZ - dist, Width + dist * 2, Height + dist * 2);
         public CellRect ContractedBy(int dist) => ExpandedBy(-dist);
-        public CellRect ClipInsideMap(Map map) => FromLimits(Math.Max(minX, 0), Math.Max(minZ, 0), Math.Min(maxX, map.Size.x - 1), Math.Min(maxZ, map.Size.z - 1));
+        /// <summary>Clips this rect to the map's bounds in place and returns it.</summary>
+        public CellRect ClipInsideMap(Map map) => this = FromLimits(Math.Max(minX, 0), Math.Max(minZ, 0), Math.Min(maxX, map.Size.x - 1), Math.Min(maxZ, map.Size.z - 1));
         public bool InBounds(Map map) => minX >= 0 && minZ >= 0 && maxX < map.Size.x && maxZ < map.Size.z;
         public bool Overlaps(CellRect o) => !IsEmpty && !o.IsEmpty && minX <= o.maxX && maxX >= o.minX && minZ <= o.maxZ && maxZ >= o.minZ;
         public IEnumerable<IntVec3> Cells { get { for (var z = minZ; z <= maxZ; z++) for (var x = minX; x <= maxX; x++) yield return new IntVec3(x, 0, z); } }
