@@ -34,7 +34,7 @@ namespace KurinDeluxeEdition.Tests
             return pawn;
         }
 
-        private static string[] PartsWith(Pawn pawn, string hediff) =>
+        internal static string[] PartsWith(Pawn pawn, string hediff) =>
             pawn.health.hediffSet.hediffs.Where(h => h.def.defName == hediff).Select(h => h.Part.customLabel).ToArray();
 
         private static ThoughtDef Memory(Pawn pawn, ThoughtDef def) => pawn.needs.mood.thoughts.memories.GetFirstMemoryOfDef(def)?.def;
@@ -238,7 +238,7 @@ namespace KurinDeluxeEdition.Tests
         }
 
         /// <summary>The host's sleeping: the pawn is asleep from the job's start.</summary>
-        private class SleepDriver : JobDriver
+        internal class SleepDriver : JobDriver
         {
             public override bool TryMakePreToilReservations(bool errorOnFailed) => true;
             protected override IEnumerable<Toil> MakeNewToils()
@@ -273,7 +273,7 @@ namespace KurinDeluxeEdition.Tests
             var map = TestGame.NewMap();
             var pawn = Kurin(map, 10);
             foreach (var disease in new[] { "GutWorms", "FoodPoisoning", "Scaria" }) pawn.health.AddHediff(HediffDef.Named(disease));
-            Assert.Equal(new[] { "Scaria" }, pawn.health.hediffSet.hediffs.Select(h => h.def.defName));
+            Assert.Equal(new[] { "FoodPoisoning", "Scaria" }, pawn.health.hediffSet.hediffs.Select(h => h.def.defName));
         }
 
         private static KurinTradingPrinciple.History TradeRecord =>

@@ -46,7 +46,7 @@ namespace KurinDeluxeEdition.Tests
             return projectile;
         }
 
-        private static ProjectileCE LaunchCE(string defName, Map map, IntVec3 from, IntVec3 to, Thing launcher, int ticks = 4)
+        internal static ProjectileCE LaunchCE(string defName, Map map, IntVec3 from, IntVec3 to, Thing launcher, int ticks = 4)
         {
             var projectile = (ProjectileCE)ThingMaker.MakeThing(ThingDef.Named(defName));
             projectile.launcher = launcher;

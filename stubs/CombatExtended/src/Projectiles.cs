@@ -50,6 +50,8 @@ namespace CombatExtended
         }
 
         public new virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
+        /// <summary>The projectile is drawn through its own DrawAt.</summary>
+        public override void Draw() => DrawAt(DrawPos);
 
         /// <summary>The pawn's suppression grows by the projectile's suppression factor times the multiplier.</summary>
         public void ApplySuppression(Pawn pawn, float suppressionMultiplier = 1f) =>

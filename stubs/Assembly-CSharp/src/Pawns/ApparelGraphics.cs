@@ -73,7 +73,7 @@ namespace RimWorld
 
     public static class ApparelGraphicRecordGetter
     {
-        /// <summary>The worn graphic: the worn path with the body type's suffix (none for overhead apparel), in the apparel's shader and colours.</summary>
+        /// <summary>The worn graphic: the worn path with the body type's suffix (none for overhead and belt apparel), in the apparel's shader and colours.</summary>
         public static bool TryGetGraphicApparel(Apparel apparel, BodyTypeDef bodyType, out ApparelGraphicRecord rec)
         {
             var path = apparel.StyleDef?.wornGraphicPath ?? apparel.def.apparel.wornGraphicPath;
@@ -82,7 +82,7 @@ namespace RimWorld
                 rec = new ApparelGraphicRecord(null, null);
                 return false;
             }
-            if (apparel.def.apparel.LastLayer != ApparelLayerDefOf.Overhead) path += "_" + bodyType.defName;
+            if (apparel.def.apparel.LastLayer != ApparelLayerDefOf.Overhead && apparel.def.apparel.LastLayer != ApparelLayerDefOf.Belt) path += "_" + bodyType.defName;
             var graphic = GraphicDatabase.Get<Graphic_Multi>(path, apparel.def.graphicData?.shaderType?.Shader ?? ShaderDatabase.Cutout,
                 apparel.def.graphicData?.drawSize ?? Vector2.one, apparel.DrawColor, apparel.DrawColorTwo);
             rec = new ApparelGraphicRecord(graphic, apparel);
