@@ -52,8 +52,6 @@ namespace CombatExtended
         /// <summary>The host's draw reaches the framework's own (public) DrawAt.</summary>
         public override void Draw() => DrawAt(DrawPos);
         public new virtual void DrawAt(Vector3 drawLoc, bool flip = false) { }
-        /// <summary>The projectile is drawn through its own DrawAt.</summary>
-        public override void Draw() => DrawAt(DrawPos);
 
         /// <summary>The pawn's suppression grows by the projectile's suppression factor times the multiplier.</summary>
         public void ApplySuppression(Pawn pawn, float suppressionMultiplier = 1f) =>
