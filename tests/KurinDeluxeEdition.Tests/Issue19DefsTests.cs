@@ -46,12 +46,12 @@ namespace KurinDeluxeEdition.Tests
             {
                 var apparel = (Apparel)ThingMaker.MakeThing(ThingDef.Named(defName));
                 kurin.apparel.Wear(apparel);
-                Assert.True(ApparelGraphicRecordGetter.TryGetGraphicApparel(apparel, BodyTypeDefOf.Male, out var rec));
+                Assert.True(ApparelGraphicRecordGetter.TryGetGraphicApparel(apparel, kurin.story.bodyType, out var rec));
                 return rec.graphic.path;
             }
             Assert.Equal("Kurin/Apparel/Helmet/Military", Worn("Kurin_Overhead_Military_Helmet"));
             Assert.Equal("Kurin/Apparel/Helmet/Tactical", Worn("Kurin_Overhead_Tactical_Helmet"));
-            Assert.Equal("Kurin/Apparel/TacticalArmor/TacticalArmor_Male", Worn("Kurin_Apparel_TacticalArmor"));
+            Assert.Equal("Kurin/Apparel/TacticalArmor/TacticalArmor_" + kurin.story.bodyType.defName, Worn("Kurin_Apparel_TacticalArmor"));
             Assert.Equal("Kurin/Apparel/Backpack/Backpack", Worn("Kurin_Apparel_Backpack"));
         }
 

@@ -141,7 +141,6 @@ namespace KurinDeluxeEdition.Tests
             var recipe = DefDatabase<RecipeDef>.GetNamed("Kurin_CureGhoulism");
             var ghoulDef = DefDatabase<MutantDef>.GetNamed("Ghoul");
             var ghoul = Kurin(map, 11, Republic);
-            ghoul.gender = Gender.Female;
             ghoul.mutant = new Pawn_MutantTracker(ghoul, ghoulDef);
             ghoul.health.AddHediff(ghoulDef.givesHediff);
             Assert.True(recipe.Worker.AvailableOnNow(ghoul));
@@ -149,7 +148,7 @@ namespace KurinDeluxeEdition.Tests
             recipe.Worker.ApplyOnPawn(ghoul, null, doctor, new List<Thing>(), null);
             Assert.False(ghoul.IsMutant);
             Assert.False(ghoul.health.hediffSet.HasHediff(ghoulDef.givesHediff));
-            Assert.Same(KurinDefOf.Kurin_Head_Female, ghoul.story.headType);
+            Assert.Same(ghoul.gender == Gender.Female ? KurinDefOf.Kurin_Head_Female : KurinDefOf.Kurin_Head_Male, ghoul.story.headType);
             Assert.Empty(ghoul.genes.genes);
             Assert.True(ghoul.health.hediffSet.HasHediff(HediffDefOf.ResurrectionSickness));
             Assert.Equal(35, Republic.PlayerGoodwill);
