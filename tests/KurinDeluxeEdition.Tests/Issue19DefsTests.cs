@@ -56,7 +56,7 @@ namespace KurinDeluxeEdition.Tests
         }
 
         [Fact]
-        public void WorkingFabricatorsALoadedDominantAndTheCombatExtendedFlareDraw()
+        public void WorkingFabricatorsAndALoadedDominantDraw()
         {
             TestGame.NewGame();
             var map = TestGame.NewMap();
@@ -75,9 +75,6 @@ namespace KurinDeluxeEdition.Tests
             dominant.DynamicDrawPhaseAt(DrawPhase.Draw, dominant.DrawPos);
             Assert.Contains(Graphics.drawn, d => d.material.name == "Kurin/Vehicle/Dominant/Missile/Texture");
 
-            var shooter = TestGame.SpawnPawn("Colonist", map, new IntVec3(40, 0, 5));
-            Issue8Tests.LaunchCE("Kurin_Projectile_Flare_CE", map, new IntVec3(40, 0, 5), new IntVec3(40, 0, 15), shooter).Draw();
-            Assert.Contains(Graphics.drawn, d => d.material.name == "Things/Projectile/Kurin_Flare");
             Assert.Empty(Log.errors);
         }
 

@@ -70,6 +70,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal("Things/Projectile/Kurin_Flare", drawn.material.name);
             Assert.Equal(flare.DrawPos.x, drawn.position.x, 4);
             Assert.True(drawn.position.z > flare.DrawPos.z + 1f);
+            Assert.Empty(Log.errors);
         }
 
         [Fact]

@@ -23,8 +23,8 @@ public class KurinFabricator_IngredientsUtility : IExposable
     /// </summary>
     public IEnumerable<KurinFabricator_RequestUtility> PendingRequests()
     {
-        return ingredients.Where(request => container.TotalStackCountOfDef(request.thingDef) < request.amount)
-            .Select(request => new KurinFabricator_RequestUtility { thingDef = request.thingDef, amount = request.amount - container.TotalStackCountOfDef(request.thingDef) }).ToList();
+        return ingredients.Select(request => new KurinFabricator_RequestUtility { thingDef = request.thingDef, amount = request.amount - container.TotalStackCountOfDef(request.thingDef) })
+            .Where(missing => missing.amount > 0).ToList();
     }
 
     public void ExposeData()
