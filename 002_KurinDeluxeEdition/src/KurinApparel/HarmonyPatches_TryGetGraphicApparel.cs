@@ -54,7 +54,7 @@ namespace KurinDeluxeEdition.KurinApparel
             {
                 // Each later step overwrites this, so the last applicable source wins: def path,
                 // then comp path, then random worn texture.
-                string pathDEF = rec.graphic.path;
+                string pathDEF = rec.graphic != null ? rec.graphic.path : BaseContent.PlaceholderImagePath;
                 if ((WornGraphicPath(apparel) != null && hasBodyType == true))
                 {
                     pathDEF = WornGraphicPath(apparel) + "_" + bodyType.defName;
