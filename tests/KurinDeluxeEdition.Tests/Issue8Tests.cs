@@ -165,9 +165,13 @@ namespace KurinDeluxeEdition.Tests
             var silver = TestGame.Spawn("Silver", map, new IntVec3(40, 0, 10));
             foreach (var (gas, x) in new[] { ("Kurin_Gas_Toxic", 10), ("Kurin_Gas_Incendiary", 20), ("Kurin_Gas_Incendiary", 22), ("Kurin_Gas_Cryo", 30), ("Kurin_Gas_Dissolving", 40) })
                 GenSpawn.Spawn(ThingDef.Named(gas), new IntVec3(x, 0, 10), map);
+            var potato = TestGame.Spawn("Plant_Potato", map, new IntVec3(40, 0, 10));
+            potato.HitPoints = 10;
             var hediff = DefDatabase<HediffDef>.GetNamed("Kurin_Gas_Hediff");
 
             TestGame.Tick(250);
+
+            Assert.True(potato.Destroyed);
 
             Assert.Equal(0.2f, gassed.health.hediffSet.GetFirstHediffOfDef(hediff).Severity, 4);
             Assert.NotNull(burning.GetAttachment(ThingDefOf.Fire));

@@ -92,7 +92,7 @@ namespace KurinDeluxeEdition.KurinArmory.Gas
             }
             // Read before looping, because effects in the loop can change the cell.
             TerrainDef terrain = GridsUtility.GetTerrain(base.Position, Map);
-            List<Thing> thingList2 = GridsUtility.GetThingList(base.Position, Map);
+            List<Thing> thingList2 = new List<Thing>(GridsUtility.GetThingList(base.Position, Map));
             if (thingList2.Count == 0 || thingList2 == null)
             {
                 return;
@@ -202,11 +202,10 @@ namespace KurinDeluxeEdition.KurinArmory.Gas
                 {
                     if (pawn.health.hediffSet.HasHediff(hediffToAdd, part))
                     {
-                        // Raises every hediff of this def, not only the one on this part, so with
-                        // several parts the existing ones gain severity once per part.
+                        // Raises only the hediff of this def that sits on this part.
                         for (int i = 0; i < pawn.health.hediffSet.hediffs.Count; i++)
                         {
-                            if (pawn.health.hediffSet.hediffs[i].def == hediffToAdd)
+                            if (pawn.health.hediffSet.hediffs[i].def == hediffToAdd && pawn.health.hediffSet.hediffs[i].Part == part)
                             {
                                 pawn.health.hediffSet.hediffs[i].Severity += adjustedSeverity;
                             }
