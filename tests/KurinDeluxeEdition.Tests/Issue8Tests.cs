@@ -228,6 +228,7 @@ namespace KurinDeluxeEdition.Tests
             TestGame.Tick(30);
             glower.Draw();
             Assert.NotNull(glower.glowerMesh);
+            Assert.Equal(3f, glower.drawingMatrix.scale.x * (glower.glowerMesh.vertices[2].x - glower.glowerMesh.vertices[0].x), 3);
             Assert.True(glower.Opacity > 0.99f);
             TestGame.Tick(20);
             Assert.InRange(glower.Opacity, 0.45f, 0.55f);

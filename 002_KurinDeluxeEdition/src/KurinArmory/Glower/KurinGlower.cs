@@ -156,7 +156,7 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
                 Vector3 s = this.glowerSize * kurinGlowerModExtension.size;
 
                 drawingMatrix.SetTRS(drawPos + this.glowerOffset, quaternion, s);
-                glowerMesh = MeshMakerPlanes.NewPlaneMesh(kurinGlowerModExtension.size);
+                glowerMesh = MeshMakerPlanes.NewPlaneMesh(1f);
             }
         }
 
