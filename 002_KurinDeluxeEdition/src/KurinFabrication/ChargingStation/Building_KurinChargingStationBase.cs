@@ -309,8 +309,8 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 				{
 					if (compPowerTrader.PowerOn)
 					{
-						// nextResourceTick counts down once per rare tick, not once per game tick.
-						nextResourceTick--;
+						// nextResourceTick counts game ticks in steps of tickOffset.
+						nextResourceTick -= tickOffset;
 						if (nextResourceTick <= 0)
 						{
 							nextResourceTick = resourceTick;

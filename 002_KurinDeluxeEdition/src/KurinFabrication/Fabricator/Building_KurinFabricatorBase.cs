@@ -160,7 +160,7 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 		public virtual void StartPrinting()
 		{
 			// Starts the countdown from printingTime and schedules the first ingredient
-			// consumption resourceTick rare ticks away.
+			// consumption resourceTick game ticks away.
 			printingTicksLeft = CraftingTicks;
 			nextResourceTick = resourceTick;
 			printingStage = PrintingStage.Working;
@@ -263,9 +263,9 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 					case PrintingStage.Working:
 						if (compPowerTrader.PowerOn)
 						{
-							// Counts rare ticks, not game ticks, so the first consumption comes
-							// after resourceTick rare ticks.
-							nextResourceTick--;
+							// Counts game ticks in steps of tickOffset, so the first consumption
+							// comes after resourceTick game ticks.
+							nextResourceTick -= tickOffset;
 							if (nextResourceTick <= 0)
 							{
 								nextResourceTick = resourceTick;
