@@ -44,12 +44,12 @@ namespace KurinDeluxeEdition.KurinQuests.KurinPracticalHelping
             if (!caravan.Spawned || caravan.pather.Moving) 
                 return null;
 
-            // One random map parent is taken from those with the helping component and a Republic
-            // faction, and only that one is tested against the caravan's tile.
-            MapParent_KurinPracticalHelping settlementToView = (MapParent_KurinPracticalHelping)Find.WorldObjects.MapParents.Where(settlement => settlement != null && settlement.GetComponent<WorldObjectCompKurinPracticalHelping>() != null && settlement.Faction.def.defName.Contains("Kurin_Faction_Republic")).RandomElementWithFallback();
+            // The first map parent on the caravan's tile with the helping component and a Republic
+            // faction is taken, and only that one is tested.
+            MapParent_KurinPracticalHelping settlementToView = (MapParent_KurinPracticalHelping)Find.WorldObjects.MapParents.Where(settlement => settlement != null && settlement.Tile == caravan.Tile && settlement.GetComponent<WorldObjectCompKurinPracticalHelping>() != null && settlement.Faction.def.defName.Contains("Kurin_Faction_Republic")).FirstOrDefault();
 
             // A settlement of the caravan's own faction is never treated as one being helped.
-            if (settlementToView.Tile == caravan.Tile && settlementToView.Faction != caravan.Faction)
+            if (settlementToView != null && settlementToView.Tile == caravan.Tile && settlementToView.Faction != caravan.Faction)
                 return settlementToView;
 
             return null;
