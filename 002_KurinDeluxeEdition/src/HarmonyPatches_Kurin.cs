@@ -1313,7 +1313,7 @@ namespace KurinDeluxeEdition
 				// All of these must hold: the race is Kurin, the pawn has the furious trait, and
 				// its ideoligion has the Kurinism meme. Other pawns fall through to the original
 				// check.
-				if (target != null && target.Pawn != null && target.Pawn.kindDef.race.defName == "Kurin" && target.Pawn.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && target.Pawn.Ideo.HasMeme(KurinDefOf.Kurin_Kurinism))
+				if (target != null && target.Pawn != null && target.Pawn.kindDef.race.defName == "Kurin" && target.Pawn.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && target.Pawn.Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
 				{
 					__result = false;
 					return false;
@@ -1355,7 +1355,7 @@ namespace KurinDeluxeEdition
 				{
 					// This uses the same three-part pawn test as the convert ability, and it
 					// applies only to rituals sourced from the "ConversionRitual" ability.
-					if (ritual?.def.sourceAbilityDef?.defName == "ConversionRitual" && p.kindDef.race.defName == "Kurin" && p.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && p.Ideo.HasMeme(KurinDefOf.Kurin_Kurinism))
+					if (ritual?.def.sourceAbilityDef?.defName == "ConversionRitual" && p.kindDef.race.defName == "Kurin" && p.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && p.Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
 					{
 						__result = "KurinFuriousKurinRejectsConversion".Translate();
 					}
@@ -1371,7 +1371,7 @@ namespace KurinDeluxeEdition
 			{
 				// Only conversion attempts are blocked. Every other interaction keeps its original
 				// result.
-				if (pawn != null && interactionDef == KurinDefOf.ConvertIdeoAttempt && pawn.kindDef.race.defName == "Kurin" && pawn.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && pawn.Ideo.HasMeme(KurinDefOf.Kurin_Kurinism))
+				if (pawn != null && interactionDef == KurinDefOf.ConvertIdeoAttempt && pawn.kindDef.race.defName == "Kurin" && pawn.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && pawn.Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
 				{
 					__result = false;
 				}

@@ -49,7 +49,7 @@ namespace KurinDeluxeEdition.KurinQuests
             List<Pawn> allFreeColonists = map.mapPawns.AllHumanlikeSpawned;
             for (int i = 0; i < allFreeColonists.Count; i++)
             {
-                if (allFreeColonists[i].def.defName == "Kurin" && allFreeColonists[i].story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && allFreeColonists[i].Ideo.HasMeme(KurinDefOf.Kurin_Kurinism))
+                if (allFreeColonists[i].def.defName == "Kurin" && allFreeColonists[i].story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && allFreeColonists[i].Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
                 {
                     num++;
                 }
@@ -122,7 +122,7 @@ namespace KurinDeluxeEdition.KurinQuests
 
         public static IEnumerable<Pawn> TryFindAllFuriousKurinsWithKurinism(Map map)
         {
-            return map.mapPawns.AllHumanlikeSpawned.Where((Pawn x) => x.def.defName == "Kurin" && x.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && x.Ideo.HasMeme(KurinDefOf.Kurin_Kurinism));
+            return map.mapPawns.AllHumanlikeSpawned.Where((Pawn x) => x.def.defName == "Kurin" && x.story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && x.Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true);
         }
 
         /// <summary>
