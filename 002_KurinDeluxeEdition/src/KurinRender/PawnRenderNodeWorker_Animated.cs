@@ -24,7 +24,7 @@ namespace KurinDeluxeEdition.KurinRender
             if (node is PawnRenderNode_Animated animatedNode && animatedNode.CurrentLine.drawData != null)
             {
                 Vector3 value = animatedNode.CurrentLine.drawData.OffsetForRot(parms.facing);
-                if (node.Props.drawData.scaleOffsetByBodySize && parms.pawn.story != null)
+                if (node.Props.drawData != null && node.Props.drawData.scaleOffsetByBodySize && parms.pawn.story != null)
                 {
                     Vector2 size = parms.pawn.story.bodyType.bodyGraphicScale;
                     // Averages the body graphic scale, so a scale of (1.2, 0.8) leaves the offset
