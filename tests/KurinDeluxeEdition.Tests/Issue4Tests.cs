@@ -328,6 +328,11 @@ namespace KurinDeluxeEdition.Tests
             LoadGame(file);
             Assert.Equal(-9999999, TradeRecord.tickSinceLastTrading);
             File.Delete(file);
+
+            // A new game starts without the last game's trade.
+            Assert.True(deal.TryExecute(out traded) && traded);
+            TestGame.NewGame();
+            Assert.Equal(-9999999, TradeRecord.tickSinceLastTrading);
         }
 
         [Fact]

@@ -34,6 +34,15 @@ internal class HarmonyPatches_KurinTradingPrinciple
             history.ExposeData();
         }
     }
+
+    [HarmonyPatch(typeof(RimWorld.History), MethodType.Constructor)]
+    public static class HarmonyPatches_Constructor
+    {
+        public static void Postfix()
+        {
+            history = new History();
+        }
+    }
 }
 
 public class History : IExposable
