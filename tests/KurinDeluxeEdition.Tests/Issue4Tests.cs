@@ -356,6 +356,12 @@ namespace KurinDeluxeEdition.Tests
             Assert.Same(KurinDefOf.Kimiri_SowedPlant, Memory(kimiri, KurinDefOf.Kimiri_SowedPlant));
             Assert.Null(Memory(kimiri, KurinDefOf.Kurin_StrangeKurinSowedPlant));
             Assert.Empty(plain.needs.mood.thoughts.memories.Memories);
+
+            // Sowing again after others have sowed gives one more thought, not one per toil.
+            var again = JobMaker.MakeJob(DefDatabase<JobDef>.GetNamed("Sow"), new IntVec3(strange.Position.x, 0, 30));
+            again.plantDefToSow = ThingDef.Named("Plant_Potato");
+            strange.jobs.StartJob(again);
+            Assert.Equal(2, strange.needs.mood.thoughts.memories.NumMemoriesOfDef(KurinDefOf.Kurin_StrangeKurinSowedPlant));
         }
 
         [Fact]

@@ -18,15 +18,24 @@ namespace KurinDeluxeEdition.ThoughtWorker_Kurin
         {
             foreach (var sowToil in sowToils)
             {
+                var sownBefore = float.MaxValue;
+                sowToil.AddPreInitAction(() =>
+                {
+                    if (sowToil.actor?.records != null)
+                    {
+                        sownBefore = sowToil.actor.records.GetValue(RecordDefOf.PlantsSown);
+                    }
+                });
                 // Finish actions run whenever the toil ends, including interrupted ones, so the
-                // history count below decides whether a thought is given.
+                // actor's sown-plant record below decides whether a thought is given.
                 sowToil.AddFinishAction(() =>
                 {
                     var recentCountWithinTicks =
                         Find.HistoryEventsManager.GetRecentCountWithinTicks(HistoryEventDefOf.SowedPlant);
-                    // Thoughts are given only if some plant was sowed recently, counted across all
-                    // pawns rather than this actor.
-                    if (sowToil.actor != null && recentCountWithinTicks > 0)
+                    // Thoughts are given only if this actor's sown-plant record rose during this
+                    // toil.
+                    if (sowToil.actor?.records != null && recentCountWithinTicks > 0 &&
+                        sowToil.actor.records.GetValue(RecordDefOf.PlantsSown) > sownBefore)
                     {
                         GiveStrangeKurinThought(sowToil.actor);
                         GiveKimiriThought(sowToil.actor);

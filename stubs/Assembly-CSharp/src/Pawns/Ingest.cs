@@ -175,6 +175,7 @@ namespace RimWorld
     public static partial class RecordDefOf
     {
         public static RecordDef NutritionEaten;
+        public static RecordDef PlantsSown;
     }
 
     [DefOf]

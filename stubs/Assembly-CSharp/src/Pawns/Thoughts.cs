@@ -84,6 +84,7 @@ namespace RimWorld
             sow.initAction = () =>
             {
                 GenSpawn.Spawn(job.plantDefToSow, job.targetA.Cell, pawn.Map);
+                pawn.records.Increment(RecordDefOf.PlantsSown);
                 Find.HistoryEventsManager.RecordEvent(new HistoryEvent(HistoryEventDefOf.SowedPlant));
             };
             yield return sow;
