@@ -289,6 +289,10 @@ namespace KurinDeluxeEdition.Tests
             mech.needs.AddNeed(new NeedDef { defName = "MechEnergy", needClass = typeof(Need_MechEnergy) });
             foreach (var target in new[] { shielded, charged, mech })
                 Launch("Kurin_Bullet_TeslaArc", map, target.Position - new IntVec3(0, 0, 10), target, target);
+            var ceShielded = Spawn(Kind(), map, new IntVec3(40, 0, 20));
+            var ceShield = (Apparel)Make("Issue8ShieldBelt", ThingCategory.Item, typeof(Apparel), new CompProperties(typeof(CompShield)));
+            ceShielded.apparel.Wear(ceShield);
+            var ceBullet = LaunchCE("Kurin_Bullet_TeslaArc_CE", map, new IntVec3(40, 0, 10), ceShielded.Position, ceShielded);
 
             TestGame.Tick(5);
 
@@ -298,7 +302,8 @@ namespace KurinDeluxeEdition.Tests
             Assert.Equal(new[] { 0.3f, 0.48f }, charged.needs.AllNeeds.OfType<TestEnergyNeed>().Select(n => (float)Math.Round(n.CurLevelPercentage, 4)));
             Assert.Equal(92, charged.HitPoints);
             Assert.Equal(0.3f, mech.needs.TryGetNeed<Need_MechEnergy>().CurLevelPercentage, 4);
-            Assert.Equal(3, All<KurinTeslaArc>(map).Length);
+            Assert.True(ceShield.Destroyed && ceBullet.Destroyed);
+            Assert.Equal(4, All<KurinTeslaArc>(map).Length);
             Assert.Empty(Log.errors);
         }
 

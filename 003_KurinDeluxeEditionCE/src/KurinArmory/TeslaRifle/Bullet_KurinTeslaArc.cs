@@ -68,8 +68,8 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
                     }
 
 					// A pawn wearing any shield apparel takes an EMP stun and that apparel is
-					// damaged by its full max hit points, then the method returns early, skipping
-					// the energy drains and base.Impact.
+					// damaged by its full max hit points, then base.Impact runs and the method
+					// returns early, skipping the energy drains.
 					if (hitThing is Pawn pawn && pawn.apparel != null && pawn.apparel.WornApparel != null)
 					{
 						foreach (Apparel apparel in pawn.apparel.WornApparel)
@@ -84,6 +84,7 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 									float advanceAmount = (float) apparel.MaxHitPoints;
 									apparel.TakeDamage(new DamageInfo(DamageDefOf.Deterioration, advanceAmount, 999f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
 								}
+								base.Impact(hitThing);
 								return;
 							}
 						}
