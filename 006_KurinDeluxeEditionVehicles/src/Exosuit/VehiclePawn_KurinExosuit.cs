@@ -94,9 +94,8 @@ namespace KurinDeluxeEditionVehicles.Exosuit
         {
             get
             {
-                // Handlers are checked in order, and this returns false as soon as it reaches a
-                // handler whose role is not "driver", even if a later handler holds a linked
-                // pilot.
+                // Handlers are checked in order, and any handler whose role is not "driver" is
+                // skipped, so a linked pilot in a later driver handler is still found.
                 if (!handlers.NullOrEmpty())
                 {
                     foreach (VehicleHandler handler in handlers)
@@ -108,7 +107,7 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                         }
                         else
                         {
-                            return false;
+                            continue;
                         }
                         foreach (Pawn pilot in pilots)
                         {
