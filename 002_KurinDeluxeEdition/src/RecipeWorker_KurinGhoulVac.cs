@@ -65,7 +65,7 @@ public class RecipeWorker_KurinGhoulVac : RecipeWorker
             {
                 pawn.health.AddHediff(hediff2);
                 Messages.Message("MessagePawnResurrected".Translate(pawn), pawn, MessageTypeDefOf.PositiveEvent);
-                MoteMaker.MakeAttachedOverlay((Thing)pawn, ThingDefOf.Mote_ResurrectFlash, Vector3.zero);
+                MoteMaker.MakeAttachedOverlay(pawn, ThingDefOf.Mote_ResurrectFlash, Vector3.zero);
             }
         }
     }

@@ -179,7 +179,7 @@ namespace KurinDeluxeEditionSettlement
             // Only factions of Industrial tech or higher get firefoam poppers, and only with a 75%
             // chance. The count is about one per 400 cells. An unclipped 91 by 109 rect has 9919
             // cells, which gives 24.8, randomly rounded to 24 or 25.
-            int num = (livefaction.def.techLevel >= TechLevel.Industrial) ? (Rand.Chance(0.75f) ? GenMath.RoundRandom((float)resolveParams.rect.Area / 400f) : 0) : 0;
+            int num = (livefaction.def.techLevel >= TechLevel.Industrial) ? (Rand.Chance(0.75f) ? GenMath.RoundRandom(resolveParams.rect.Area / 400f) : 0) : 0;
             for (int i = 0; i < num; i++)
             {
                 // ResolveParams is a struct, so each assignment from resolveParams is an

@@ -379,7 +379,7 @@ namespace KurinDeluxeEditionSettlement {
 				// spawning, which toggles their switch state. The two standing lamps here are
 				// exempt and keep their default state.
 				if (thing.HasComp<CompFlickable>()) {
-					if ((string)thing.def.defName != "Heater" && (string)thing.def.defName != "StandingLamp") {
+					if (thing.def.defName != "Heater" && thing.def.defName != "StandingLamp") {
 						thing.TryGetComp<CompFlickable>().DoFlick();
 					};
 				};

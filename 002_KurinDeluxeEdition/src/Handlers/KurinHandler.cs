@@ -151,21 +151,21 @@ namespace KurinDeluxeEdition.Handlers
                     (ThingDef.Named("Kurin") as ThingDef_AlienRace).alienRace.generalSettings.alienPartGenerator.bodyAddons.RemoveAll(bodyAddon => bodyAddon.path == "Kurin/Tail/A/Texture" || bodyAddon.path == "Kurin/Tail/B/Texture" || bodyAddon.path == "Kurin/Tail/C/Texture" || bodyAddon.path == "Kurin/Tail/D/Texture" || bodyAddon.path == "Kurin/Ear/LA" || bodyAddon.path == "Kurin/Ear/RA" || bodyAddon.path == "Kurin/Ear/LB" || bodyAddon.path == "Kurin/Ear/RB");
                     Log.Message("[KurinDeluxeEdition] giving animated body parts to kurins");
 
-                    (DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Lilin_RenderTree") as PawnRenderTreeDef).root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Body).children.RemoveAll(x => x.nodeClass == typeof(PawnRenderNode_LilinBodyPart));
+                    DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Lilin_RenderTree").root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Body).children.RemoveAll(x => x.nodeClass == typeof(PawnRenderNode_LilinBodyPart));
                     Log.Message("[KurinDeluxeEdition] giving animated body parts to lilins");
                 }
                 else if (ModSettings_Kurin.Instance.animatedKurinBodyParts == false)
                 {
                     // Find returns null if no render tree has this defName. The next line then
                     // throws, and the Lilin step in this branch is skipped with it.
-                    PawnRenderTreeDef tree = (DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Kurin_RenderTree") as PawnRenderTreeDef);
+                    PawnRenderTreeDef tree = DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Kurin_RenderTree");
                     // Animated nodes sit under both the Body and Head nodes, so both are cleared
                     // to leave only the static addons drawing.
                     tree.root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Body).children.RemoveAll(x => x is PawnRenderNodeProperties_Animated);
                     tree.root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Head).children.RemoveAll(x => x is PawnRenderNodeProperties_Animated);
                     Log.Message("[KurinDeluxeEdition] giving static body parts to kurins");
 
-                    (DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Lilin_RenderTree") as PawnRenderTreeDef).root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Body).children.RemoveAll(x => x is PawnRenderNodeProperties_Animated);
+                    DefDatabase<PawnRenderTreeDef>.AllDefsListForReading.Find(x => x.defName == "Lilin_RenderTree").root.children.Find(x => x.tagDef == PawnRenderNodeTagDefOf.Body).children.RemoveAll(x => x is PawnRenderNodeProperties_Animated);
                     Log.Message("[KurinDeluxeEdition] giving static body parts to lilins");
                 }
             }

@@ -93,7 +93,7 @@ namespace KurinDeluxeEdition.KurinApparel
                 }
             }
             //Casual Clothing Age Check
-            DefModExtension_KurinInator kurinInator = ((Def)apparel.def).GetModExtension<DefModExtension_KurinInator>();
+            DefModExtension_KurinInator kurinInator = apparel.def.GetModExtension<DefModExtension_KurinInator>();
             // This runs after the comp block and replaces rec.graphic again, so for teen Kurin and
             // Kimiri the replacement art wins even on items with a comp.
             if (((kurinInator != null && (hasBodyType == true)) && (apparel.Wearer.ageTracker.CurLifeStage.defName == "HumanlikeTeenager")))

@@ -136,22 +136,22 @@ namespace KurinDeluxeEdition.KurinRender
         /// </summary>
         public bool TryGetNormalAnimationLine(out PawnRenderNodeProperties_Animated.AnimationData line)
         {
-            return ((List<PawnRenderNodeProperties_Animated.AnimationData>)this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => !a.sleepGraphics && !a.enragedGraphics && !a.lowMoodGraphics)).TryRandomElement(out line);
+            return this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => !a.sleepGraphics && !a.enragedGraphics && !a.lowMoodGraphics).TryRandomElement(out line);
         }
 
         public bool TryGetSleepAnimationLine(out PawnRenderNodeProperties_Animated.AnimationData line)
         {
-            return ((List<PawnRenderNodeProperties_Animated.AnimationData>)this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.sleepGraphics)).TryRandomElement(out line);
+            return this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.sleepGraphics).TryRandomElement(out line);
         }
 
         public bool TryGetEnragedAnimationLine(out PawnRenderNodeProperties_Animated.AnimationData line)
         {
-            return ((List<PawnRenderNodeProperties_Animated.AnimationData>)this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.enragedGraphics)).TryRandomElement(out line);
+            return this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.enragedGraphics).TryRandomElement(out line);
         }
 
         public bool TryGetLowMoodAnimationLine(out PawnRenderNodeProperties_Animated.AnimationData line)
         {
-            return ((List<PawnRenderNodeProperties_Animated.AnimationData>)this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.lowMoodGraphics)).TryRandomElement(out line);
+            return this.Props.animationData.FindAll((PawnRenderNodeProperties_Animated.AnimationData a) => a.lowMoodGraphics).TryRandomElement(out line);
         }
 
 

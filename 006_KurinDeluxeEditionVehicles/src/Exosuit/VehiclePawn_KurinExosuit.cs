@@ -371,7 +371,7 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                 }
 
                 // This turns the bubble one degree per game tick, a full turn every 360 ticks.
-                float angle = (float)(Find.TickManager.TicksGame % 360);
+                float angle = Find.TickManager.TicksGame % 360;
                 Matrix4x4 matrix;
                 matrix = default(Matrix4x4);
 
@@ -394,7 +394,7 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                     Matrix4x4 matrix2;
                     matrix2 = default(Matrix4x4);
                     matrix2.SetTRS(drawPos, Quaternion.AngleAxis(lastAbsorbAngle, Vector3.up), s);
-                    float excess = 1f - (float)num / 24f;
+                    float excess = 1f - num / 24f;
                     Graphics.DrawMesh(MeshPool.plane10, matrix2, FadedMaterialPool.FadedVersionOf(material, excess), 0);
                 }
             }

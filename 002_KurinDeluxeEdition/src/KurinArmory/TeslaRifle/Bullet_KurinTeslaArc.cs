@@ -122,7 +122,7 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
 							{
 								if (apparel.HitPoints > 0)
 								{
-									float maxHit = (float)apparel.MaxHitPoints;
+									float maxHit = apparel.MaxHitPoints;
 									// Deterioration equal to the item's full max hit points, with
 									// armor penetration 999, is meant to bring the shield apparel
 									// to zero in one hit.

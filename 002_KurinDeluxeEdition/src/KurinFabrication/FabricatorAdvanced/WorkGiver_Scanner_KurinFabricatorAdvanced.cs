@@ -83,7 +83,7 @@ public class WorkGiver_Scanner_KurinFabricatorAdvanced : WorkGiver_Scanner
                 // int for the haul count.
                 return new Job(WorkGiverProperties.jobDef, job, fabricator)
                 {
-                    count = (int)request.amount
+                    count = request.amount
                 };
             }
         }

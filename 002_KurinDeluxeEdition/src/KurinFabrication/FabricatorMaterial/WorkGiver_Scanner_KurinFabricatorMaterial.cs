@@ -68,7 +68,7 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial {
 					if (thing != null) {
 						// If amount is fractional, the cast drops it, e.g. 2.7 becomes 2.
 						return new Job(WorkGiverProperties.jobDef, thing, fabricator) {
-							count = (int) request.amount
+							count = request.amount
 						};
 					}
 				}

@@ -32,7 +32,7 @@ public class Building_KurinFoodApparatus : Building_KurinFabricatorBase
         {
             // Cached on first use with the colour for the Progress at that moment. Both ends are
             // blue, so Lerp(blue, blue, t) is blue for any t.
-            if ((UnityEngine.Object) this.barFilledCachedMat == (UnityEngine.Object) null)
+            if (this.barFilledCachedMat == null)
                 this.barFilledCachedMat = SolidColorMaterials.SimpleSolidColorMaterial(Color.Lerp(Building_KurinFoodApparatus.BarZeroProgressColor, Building_KurinFoodApparatus.BarFinishedProgressColor, this.Progress));
             return this.barFilledCachedMat;
         }

@@ -72,7 +72,7 @@ public class WorkGiver_Scanner_KurinFoodApparatus : WorkGiver_Scanner
                 var thing = FindIngredient(pawn, building_KurinFoodApparatus, instance);
                 // The job is for the first request that has a reachable ingredient. The cast drops
                 // fractions, so an amount of 7.9 asks for 7.
-                if (thing != null) return new Job(WorkGiverProperties.jobDef, thing, fabricator){count = (int) instance.amount};
+                if (thing != null) return new Job(WorkGiverProperties.jobDef, thing, fabricator){count = instance.amount};
             }
         }
         return null;

@@ -25,7 +25,7 @@ public class WorldObjectCompProperties_WorldObjectCompKurinEnemyCamp : WorldObje
         // because IsAssignableFrom(null) is false.
         if (!typeof(MapParent).IsAssignableFrom(parentDef.worldObjectClass))
         {
-            yield return ((Def)parentDef).defName + " has WorldObjectCompProperties_WorldObjectCompKurinEnemyCamp but it's not MapParent.";
+            yield return parentDef.defName + " has WorldObjectCompProperties_WorldObjectCompKurinEnemyCamp but it's not MapParent.";
         }
     }
 }

@@ -21,6 +21,6 @@ internal class QuestNode_KurinTradingRequestsFoodExecute : QuestNode
       questPart.shuttle = IncidentWorker_KurinTradingRequests.MakeFoodTradingShuttle(questPart.map);
     // The quest part lands the shuttle when this signal tag arrives.
     questPart.inSignal = slate.Get<string>(name: "inSignal");
-    QuestGen.quest.AddPart((QuestPart) questPart);
+    QuestGen.quest.AddPart(questPart);
   }
 }

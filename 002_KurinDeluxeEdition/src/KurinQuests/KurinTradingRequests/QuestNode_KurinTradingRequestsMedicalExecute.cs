@@ -21,6 +21,6 @@ internal class QuestNode_KurinTradingRequestsMedicalExecute : QuestNode
       questPart.shuttle = IncidentWorker_KurinTradingRequests.MakeMedicalTradingShuttle(questPart.map);
     // This tag must match the signal the quest fires, or the shuttle never lands.
     questPart.inSignal = slate.Get<string>(name: "inSignal");
-    QuestGen.quest.AddPart((QuestPart) questPart);
+    QuestGen.quest.AddPart(questPart);
   }
 }

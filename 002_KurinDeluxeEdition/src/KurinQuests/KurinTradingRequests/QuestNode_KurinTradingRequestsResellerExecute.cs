@@ -22,6 +22,6 @@ internal class QuestNode_KurinTradingRequestsResellerExecute : QuestNode
       questPart.shuttle = IncidentWorker_KurinTradingRequests.MakeResellerTradingShuttle(questPart.map);
     // Read from the slate key "inSignal", not from a node field.
     questPart.inSignal = slate.Get<string>(name: "inSignal");
-    QuestGen.quest.AddPart((QuestPart) questPart);
+    QuestGen.quest.AddPart(questPart);
   }
 }

@@ -21,6 +21,6 @@ internal class QuestNode_KurinTradingRequestsStandardExecute : QuestNode
       questPart.shuttle = IncidentWorker_KurinTradingRequests.MakeStandardTradingShuttle(questPart.map);
     // Taken from the slate key "inSignal" of the enclosing quest.
     questPart.inSignal = slate.Get<string>(name: "inSignal");
-    QuestGen.quest.AddPart((QuestPart) questPart);
+    QuestGen.quest.AddPart(questPart);
   }
 }

@@ -27,14 +27,14 @@ internal class QuestPart_KurinTradingRequestsExotic : QuestPart
     IncidentWorker_KurinTradingRequests.LandTradingShuttle(this.map, this.shuttle);
     // Dropping the reference makes a repeated signal build a fresh shuttle. Cleanup then clears
     // the link only for a shuttle that never landed.
-    this.shuttle = (Thing) null;
+    this.shuttle = null;
   }
 
   public override void ExposeData()
   {
     base.ExposeData();
     Scribe_Values.Look<string>(ref this.inSignal, "inSignal");
-    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", (object[]) Array.Empty<object>());
+    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", Array.Empty<object>());
     Scribe_References.Look<Map>(ref this.map, "map");
   }
 

@@ -24,7 +24,7 @@ internal class QuestPart_KurinTradingRequestsFood : QuestPart
     if (comp != null)
       comp.tradingRequestFood = this;
     IncidentWorker_KurinTradingRequests.LandTradingShuttle(this.map, this.shuttle);
-    this.shuttle = (Thing) null;
+    this.shuttle = null;
   }
 
   public override void ExposeData()
@@ -33,7 +33,7 @@ internal class QuestPart_KurinTradingRequestsFood : QuestPart
     Scribe_Values.Look<string>(ref this.inSignal, "inSignal");
     // Deep-saved because the unlanded shuttle exists only inside this part. The map is saved as a
     // reference to an existing map.
-    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", (object[]) Array.Empty<object>());
+    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", Array.Empty<object>());
     Scribe_References.Look<Map>(ref this.map, "map");
   }
 

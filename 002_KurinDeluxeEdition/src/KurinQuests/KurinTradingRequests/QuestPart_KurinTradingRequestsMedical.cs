@@ -25,7 +25,7 @@ internal class QuestPart_KurinTradingRequestsMedical : QuestPart
     if (comp != null)
       comp.tradingRequestMedical = this;
     IncidentWorker_KurinTradingRequests.LandTradingShuttle(this.map, this.shuttle);
-    this.shuttle = (Thing) null;
+    this.shuttle = null;
   }
 
   public override void ExposeData()
@@ -33,7 +33,7 @@ internal class QuestPart_KurinTradingRequestsMedical : QuestPart
     base.ExposeData();
     Scribe_Values.Look<string>(ref this.inSignal, "inSignal");
     // Scribe_Deep writes the whole shuttle, since it is not spawned anywhere until it lands.
-    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", (object[]) Array.Empty<object>());
+    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", Array.Empty<object>());
     Scribe_References.Look<Map>(ref this.map, "map");
   }
 

@@ -26,14 +26,14 @@ internal class QuestPart_KurinTradingRequestsReseller : QuestPart
       comp.tradingRequestReseller = this;
     IncidentWorker_KurinTradingRequests.LandTradingShuttle(this.map, this.shuttle);
     // Clearing the reference keeps a landed shuttle from being landed or deep-saved a second time.
-    this.shuttle = (Thing) null;
+    this.shuttle = null;
   }
 
   public override void ExposeData()
   {
     base.ExposeData();
     Scribe_Values.Look<string>(ref this.inSignal, "inSignal");
-    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", (object[]) Array.Empty<object>());
+    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", Array.Empty<object>());
     Scribe_References.Look<Map>(ref this.map, "map");
   }
 

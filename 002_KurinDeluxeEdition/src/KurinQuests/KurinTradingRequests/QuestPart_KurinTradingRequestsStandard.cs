@@ -25,14 +25,14 @@ internal class QuestPart_KurinTradingRequestsStandard : QuestPart
       comp.tradingRequestStandard = this;
     IncidentWorker_KurinTradingRequests.LandTradingShuttle(this.map, this.shuttle);
     // After landing the map owns the shuttle, so this part stops holding it.
-    this.shuttle = (Thing) null;
+    this.shuttle = null;
   }
 
   public override void ExposeData()
   {
     base.ExposeData();
     Scribe_Values.Look<string>(ref this.inSignal, "inSignal");
-    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", (object[]) Array.Empty<object>());
+    Scribe_Deep.Look<Thing>(ref this.shuttle, "shuttle", Array.Empty<object>());
     Scribe_References.Look<Map>(ref this.map, "map");
   }
 

@@ -81,7 +81,7 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 								// add -raw deterioration to simulate shield discharging
 								if (apparel != null && apparel.HitPoints > 0)
 								{
-									float advanceAmount = (float) apparel.MaxHitPoints;
+									float advanceAmount = apparel.MaxHitPoints;
 									apparel.TakeDamage(new DamageInfo(DamageDefOf.Deterioration, advanceAmount, 999f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
 								}
 								base.Impact(hitThing);
