@@ -313,12 +313,11 @@ namespace KurinDeluxeEdition.KurinQuests
 
         internal Slate InitSlate()
         {
-            float num = 0f;
             // Uses a player home map's threat points when one exists, otherwise the world-level
             // value.
-            num = ((Find.AnyPlayerHomeMap == null) ? StorytellerUtility.DefaultThreatPointsNow(Find.World) : StorytellerUtility.DefaultThreatPointsNow(Find.AnyPlayerHomeMap));
+            float points = ((Find.AnyPlayerHomeMap == null) ? StorytellerUtility.DefaultThreatPointsNow(Find.World) : StorytellerUtility.DefaultThreatPointsNow(Find.AnyPlayerHomeMap));
             Slate slate = new Slate();
-            slate.Set("points", num, false);
+            slate.Set("points", points, false);
             return slate;
         }
     }

@@ -251,8 +251,7 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
     public override void TickRare()
     {
         base.TickRare();
-        int amount;
-        ThingDef thingDef = MissileDef(out amount);
+        ThingDef thingDef = MissileDef(out _);
         if (missilesAmount < missilesCap && thingDef == null)
         {
             missilesAmount++;

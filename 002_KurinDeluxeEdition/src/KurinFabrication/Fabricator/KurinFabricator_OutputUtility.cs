@@ -6,12 +6,6 @@ public static class KurinFabricator_OutputUtility
 {
     public static Thing PrintProduct(ThingDef thingDef, int tile)
     {
-        if (tile > -1)
-        {
-            var theAlmightyMap = Verse.Current.Game?.FindMap(tile);
-        }
-
-
         // The item comes from the def alone. A null result from MakeThing is returned to the
         // caller as is.
         var thing = ThingMaker.MakeThing(thingDef);

@@ -16,7 +16,6 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEndGameShip
         /// </summary>
         protected override void RunInt()
         {
-            Slate slate = QuestGen.slate;
             var choice = new QuestPart_Choice();
             var newChoice = new QuestPart_Choice.Choice();
             newChoice.rewards.Add(new Reward_KurinEndGameShip());

@@ -31,14 +31,14 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
             Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
             Faction faction2 = Find.FactionManager.OfPlayer;
 
-            return ((faction != null && !faction.HostileTo(faction2) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false);
+            return ((faction != null && !faction.HostileTo(faction2) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out _, minDist, maxDist, false, TileFinderMode.Random, -1, false);
         }
 
         protected override bool TryExecuteWorker(IncidentParms parms)
         {
             // The tile found in CanFireNowSub is discarded, so a tile is searched again; random
             // mode can pick a different one.
-            if (!TileFinder.TryFindNewSiteTile(out int num, minDist, maxDist, false, TileFinderMode.Random, -1, false))
+            if (!TileFinder.TryFindNewSiteTile(out int siteTile, minDist, maxDist, false, TileFinderMode.Random, -1, false))
             {
                 return false;
             }
@@ -47,9 +47,9 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
             // quest giver.
             Faction faction2 = Find.FactionManager.RandomEnemyFaction(false, false, false, TechLevel.Industrial);
             Site site = (WorldObjectMaker.MakeWorldObject(KurinDefOf.KurinEnemyCamp_WorldObject) as Site);
-            site.Tile = num;
+            site.Tile = siteTile;
             
-            site.AddPart(new SitePart(site, KurinDefOf.KurinLargeEnemyCamp_SitePart, KurinDefOf.KurinLargeEnemyCamp_SitePart.Worker.GenerateDefaultParams(StorytellerUtility.DefaultSiteThreatPointsNow(), num, faction)));
+            site.AddPart(new SitePart(site, KurinDefOf.KurinLargeEnemyCamp_SitePart, KurinDefOf.KurinLargeEnemyCamp_SitePart.Worker.GenerateDefaultParams(StorytellerUtility.DefaultSiteThreatPointsNow(), siteTile, faction)));
             site.SetFaction(faction2);
             ThingSetMakerParams parms2 = default(ThingSetMakerParams);
 
