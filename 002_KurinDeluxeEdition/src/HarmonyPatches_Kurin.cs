@@ -944,7 +944,7 @@ namespace KurinDeluxeEdition
 			/// </summary>
 			private static void TryAffectGoodwill(Faction faction, int amount)
 			{
-				KurinQuests_GameComponent.State.kurinQuestRequestDisabledUntil = Find.TickManager.TicksAbs + 60000;
+				KurinQuests_GameComponent.State.kurinQuestRequestDisabledUntil = Find.TickManager.TicksAbs + GenDate.TicksPerDay;
 				faction.TryAffectGoodwillWith(Faction.OfPlayer, -amount, true, false, null, null);
 			}
 			
@@ -986,7 +986,7 @@ namespace KurinDeluxeEdition
 					int costConditionGold = (int)(85f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 					// The duration is days times 60000 ticks times the multiplier. With 15 days and
 					// a multiplier of 0.5 that is 15 × 60000 × 0.5 = 450000 ticks.
-					int duration = (int)((float)days * 60000f * ModSettings_Kurin.Instance.kurinCallsConditionsOffsetFloat);
+					int duration = (int)((float)days * GenDate.TicksPerDay * ModSettings_Kurin.Instance.kurinCallsConditionsOffsetFloat);
 					GameCondition condition = GameConditionMaker.MakeCondition(conditionDef, duration);
 					map.GameConditionManager.RegisterCondition(condition);
 					// These prices match the ones shown in the menu because both use the same base
@@ -1000,7 +1000,7 @@ namespace KurinDeluxeEdition
 						LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costConditionGold);
 					}
 					// Conditions start the quest-request cooldown, not the support cooldown.
-					KurinQuests_GameComponent.State.kurinQuestRequestDisabledUntil = Find.TickManager.TicksAbs + 60000;
+					KurinQuests_GameComponent.State.kurinQuestRequestDisabledUntil = Find.TickManager.TicksAbs + GenDate.TicksPerDay;
 				}
 				else
 				{

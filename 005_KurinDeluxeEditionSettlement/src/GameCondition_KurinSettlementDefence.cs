@@ -76,7 +76,7 @@ public class GameCondition_KurinSettlementDefence : GameCondition
 			}
 			coolers.Clear();
 		}
-		if (Find.TickManager.TicksGame % 60000 != 0 || !KurinsPresent)
+		if (Find.TickManager.TicksGame % GenDate.TicksPerDay != 0 || !KurinsPresent)
 		{
 			return;
 		}

@@ -101,7 +101,7 @@ namespace KurinDeluxeEdition.KurinQuests
                     }
                 }
 
-                if (Find.TickManager.TicksGame % 60000 == 0)
+                if (Find.TickManager.TicksGame % GenDate.TicksPerDay == 0)
                 {
                     if (TryFindKurinEnemyNegotiableFaction(out Faction enemyFaction))
                     {
