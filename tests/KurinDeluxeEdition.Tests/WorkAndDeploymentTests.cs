@@ -9,7 +9,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 19, items 5 to 10: work givers, the fabricator's hauls and the Dominant's deployment during a launch.</summary>
     [Collection("Game")]
-    public class Issue19WorkTests
+    public class WorkAndDeploymentTests
     {
         [Fact]
         public void FabricatorHaulsOnlyWhatIsMissingAndUsesExactlyTheRecipe()
@@ -38,21 +38,21 @@ namespace KurinDeluxeEdition.Tests
         {
             TestGame.NewGame();
             var map = TestGame.NewMap();
-            var dominant = Issue14Tests.ReadyDominant(map);
-            Assert.Contains("KurinVehicleUndeploy", Issue14Tests.Labels(dominant));
+            var dominant = DominantMissileTests.ReadyDominant(map);
+            Assert.Contains("KurinVehicleUndeploy", DominantMissileTests.Labels(dominant));
 
-            Issue14Tests.Click(dominant, "KurinDominantLocalLaunch");
+            DominantMissileTests.Click(dominant, "KurinDominantLocalLaunch");
             Find.Targeter.Choose(new IntVec3(20, 0, 40));
             var stages = new System.Collections.Generic.HashSet<LaunchStage>();
             for (var i = 0; i < 1000 && dominant.launchStage != LaunchStage.Idle; i++)
             {
                 stages.Add(dominant.launchStage);
-                Assert.DoesNotContain("KurinVehicleUndeploy", Issue14Tests.Labels(dominant));
+                Assert.DoesNotContain("KurinVehicleUndeploy", DominantMissileTests.Labels(dominant));
                 TestGame.Tick(1);
             }
 
             Assert.Equal(new[] { LaunchStage.Deploying, LaunchStage.Countdown, LaunchStage.Finished }, stages);
-            Assert.Contains("KurinVehicleUndeploy", Issue14Tests.Labels(dominant));
+            Assert.Contains("KurinVehicleUndeploy", DominantMissileTests.Labels(dominant));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 19: the defs that kept jobs from the parts' code — Kimiri hediff givers, apparel layers, graphic data, blast sounds.</summary>
     [Collection("Game")]
-    public class Issue19DefsTests
+    public class DefBehaviourTests
     {
         [Fact]
         public void KimiriShakeOffFoodPoisoningAndGutWorms()
@@ -30,11 +30,11 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewGame();
             var kimiri = TestGame.SpawnPawn("Kimiri_Colonist", TestGame.NewMap(), new IntVec3(10, 0, 10));
             TestGame.Tick(600);
-            Assert.Equal(new[] { "left eye", "right eye" }, Issue4Tests.PartsWith(kimiri, "Kurin_Blink"));
+            Assert.Equal(new[] { "left eye", "right eye" }, CompAndWorkerTests.PartsWith(kimiri, "Kurin_Blink"));
 
-            kimiri.jobs.StartJob(new Job(new JobDef { defName = "Sleep", driverClass = typeof(Issue4Tests.SleepDriver) }));
+            kimiri.jobs.StartJob(new Job(new JobDef { defName = "Sleep", driverClass = typeof(CompAndWorkerTests.SleepDriver) }));
             TestGame.Tick(1200);
-            Assert.Equal(new[] { "left eye", "right eye" }, Issue4Tests.PartsWith(kimiri, "Kurin_SleepingEyes"));
+            Assert.Equal(new[] { "left eye", "right eye" }, CompAndWorkerTests.PartsWith(kimiri, "Kurin_SleepingEyes"));
         }
 
         [Fact]

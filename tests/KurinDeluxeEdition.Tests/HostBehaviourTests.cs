@@ -13,13 +13,13 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 20: what the host does for the parts that the stand-in lacked.</summary>
     [Collection("Game")]
-    public class Issue20Tests
+    public class HostBehaviourTests
     {
         [Fact]
         public void WithNoMaleKurinsEveryNewKurinIsFemale()
         {
             TestGame.NewGame();
-            Issue6Tests.WithStartUpEdits(true, null, () =>
+            AppearanceTests.WithStartUpEdits(true, null, () =>
             {
                 var kind = DefDatabase<PawnKindDef>.GetNamed("Kurin_Colonist");
                 Assert.All(Enumerable.Range(0, 20), _ => Assert.Equal(Gender.Female, PawnGenerator.GeneratePawn(kind, Faction.OfPlayer).gender));
@@ -63,7 +63,7 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewGame();
             var map = TestGame.NewMap();
             var shooter = TestGame.SpawnPawn("Colonist", map, new IntVec3(30, 0, 5));
-            var flare = Issue8Tests.LaunchCE("Kurin_Projectile_Flare_CE", map, shooter.Position, new IntVec3(30, 0, 15), shooter);
+            var flare = ArmoryTests.LaunchCE("Kurin_Projectile_Flare_CE", map, shooter.Position, new IntVec3(30, 0, 15), shooter);
             TestGame.Tick(2);
             flare.Draw();
             var drawn = Graphics.drawn.Last();

@@ -15,7 +15,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 3: the start-up patches — Harmony bootstrap, mass capacity, Kimiri eating, Kurinism precepts, psylink levels.</summary>
     [Collection("Game")]
-    public class Issue3Tests
+    public class StartUpPatchTests
     {
         private static readonly IntVec3 Table = new IntVec3(12, 0, 11);
 
@@ -161,7 +161,7 @@ namespace KurinDeluxeEdition.Tests
             var atStart = meme.requireOne.ToList();
             var (polygamy, minimal) = (settings.isKurinPolygamyActive, settings.minimalisticKurinism);
             if (!launcherReady)
-                Harmony.ReversePatch(typeof(KurinHandler_Ideology).TypeInitializer, new HarmonyMethod(typeof(Issue3Tests).GetMethod(nameof(LaunchIdeologyHandler), AccessTools.all)));
+                Harmony.ReversePatch(typeof(KurinHandler_Ideology).TypeInitializer, new HarmonyMethod(typeof(StartUpPatchTests).GetMethod(nameof(LaunchIdeologyHandler), AccessTools.all)));
             launcherReady = true;
             List<string> Launch(bool poly, bool min, bool ideology = true)
             {

@@ -14,7 +14,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Part 002's comps, workers, hediff givers, thought workers and trading record.</summary>
     [Collection("Game")]
-    public class Issue4Tests
+    public class CompAndWorkerTests
     {
         private static Pawn Kurin(Map map, int x, Faction faction = null) => TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(x, 0, 10), faction);
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");

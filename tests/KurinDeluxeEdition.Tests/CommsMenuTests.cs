@@ -15,7 +15,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 11: the Republic's comms menu and its sub-menus, gendered apparel, the settlement map, furious Kurinists.</summary>
     [Collection("Game")]
-    public class Issue11Tests
+    public class CommsMenuTests
     {
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
         private static KurinQuests_GameComponent State => KurinQuests_GameComponent.State;

@@ -16,7 +16,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Part 006: the exosuits and titans.</summary>
     [Collection("Game")]
-    public class Issue15Tests
+    public class ExosuitTests
     {
         private static readonly IntVec3 Cell = new IntVec3(30, 0, 30);
 

@@ -14,7 +14,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 9: the Republic's world component, enemy camps, reception camp and endgame ship quest.</summary>
     [Collection("Game")]
-    public class Issue9Tests
+    public class WorldAndQuestTests
     {
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
         private static QuestScriptDef Script(string defName) => DefDatabase<QuestScriptDef>.GetNamed(defName);

@@ -9,7 +9,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 18, items 1, 2 and 6: trading shuttles through a save, the trading-request quest from the comms menu, landing cells.</summary>
     [Collection("Game")]
-    public class Issue18TradingTests
+    public class ShuttleSaveAndLandingTests
     {
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
         private static Thing[] Shuttles(Map map) => map.listerThings.ThingsOfDef(ThingDef.Named("Kurin_TradingShuttle")).ToArray();

@@ -10,7 +10,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 9, map generation: the large enemy camp's map and the endgame ship site's setup.</summary>
     [Collection("Game")]
-    public class Issue9MapTests
+    public class CampAndShipSiteMapTests
     {
         private static List<Thing> All(Map map, string defName) => map.listerThings.ThingsOfDef(ThingDef.Named(defName));
 

@@ -11,7 +11,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 10: the Republic's trading shuttles, the trading request quest, trading with a shuttle, the landing zone.</summary>
     [Collection("Game")]
-    public class Issue10Tests
+    public class TradingShuttleTests
     {
         private static readonly string[] Kinds = { "Standard", "Exotic", "Food", "Medical", "Reseller" };
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");

@@ -18,7 +18,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 6: start-up def edits, ear types, animated and static body parts, apparel looks.</summary>
     [Collection("Game")]
-    public class Issue6Tests
+    public class AppearanceTests
     {
         private const string TailMiddle = "Kurin/Tail/Middle/Wag_0", TailSide = "Kurin/Tail/Side/Wag", EarA = "Kurin/Ear/A/Twitch",
             EarB = "Kurin/Ear/B/Twitch", KimiriFluff = "Kimiri/Head/Fluff", LilinFluff = "Lilin/Wool/Fluff", LilinStatic = "Lilin/Wool/Static";
@@ -31,7 +31,7 @@ namespace KurinDeluxeEdition.Tests
 
         private static void RunKurinHandler()
         {
-            if (!handlerCopied) Harmony.ReversePatch(typeof(KurinHandler).TypeInitializer, new HarmonyMethod(typeof(Issue6Tests), nameof(KurinHandlerBody)));
+            if (!handlerCopied) Harmony.ReversePatch(typeof(KurinHandler).TypeInitializer, new HarmonyMethod(typeof(AppearanceTests), nameof(KurinHandlerBody)));
             handlerCopied = true;
             KurinHandlerBody();
         }

@@ -14,7 +14,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>The armory (part 002) and its Combat Extended variants (part 003).</summary>
     [Collection("Game")]
-    public class Issue8Tests
+    public class ArmoryTests
     {
         private class TestEnergyNeed : Need { public TestEnergyNeed(Pawn pawn) : base(pawn) { } }
 

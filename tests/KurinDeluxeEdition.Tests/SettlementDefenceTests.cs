@@ -10,7 +10,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Part 005: the settlement's defence upkeep, the beam strike, evacuation shuttles and reinforcement drops.</summary>
     [Collection("Game")]
-    public class Issue13Tests
+    public class SettlementDefenceTests
     {
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
 

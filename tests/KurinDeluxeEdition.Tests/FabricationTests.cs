@@ -16,7 +16,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 7: fabricators, food apparatus, charging station, meat converter, body devourer and hopper.</summary>
     [Collection("Game")]
-    public class Issue7Tests
+    public class FabricationTests
     {
         private static readonly IntVec3 At = new IntVec3(10, 0, 10);
 

@@ -13,7 +13,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Parts 005 and 001: the Republic settlement's map, its rooms, defences, roads and utilities.</summary>
     [Collection("Game")]
-    public class Issue12Tests
+    public class SettlementMapTests
     {
         private static Faction Republic => TestGame.FactionOf("Kurin_Faction_Republic");
 

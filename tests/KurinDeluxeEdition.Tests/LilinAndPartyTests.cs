@@ -14,7 +14,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Lilin shearing and leather, the party, posters, precept workers and the ship head (issue 5).</summary>
     [Collection("Game")]
-    public class Issue5Tests
+    public class LilinAndPartyTests
     {
         private static readonly string[] LilinKinds = { "Lilin", "Lilin_PaleBrown", "Lilin_DesertSand", "Lilin_PinkBrown", "Lilin_DarkGrey", "Lilin_LightGrey" };
 

@@ -13,7 +13,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Part 006: the Dominant missile launcher, its missile, the world strike and the warhead.</summary>
     [Collection("Game")]
-    public class Issue14Tests
+    public class DominantMissileTests
     {
         private static readonly IntVec3 DominantCell = new IntVec3(30, 0, 30);
 

@@ -9,7 +9,7 @@ namespace KurinDeluxeEdition.Tests
 {
     /// <summary>Issue 18: how the endgame's subquests end.</summary>
     [Collection("Game")]
-    public class Issue18EndGameTests
+    public class EndgameSubquestTests
     {
         /// <summary>A new quest of the script, accepted by the player, and the site it made.</summary>
         private static (Quest quest, Site site) Offer(string script)
