@@ -16,7 +16,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 6: start-up def edits, ear types, animated and static body parts, apparel looks.</summary>
+    /// <summary>Start-up def edits, ear types, animated and static body parts, apparel looks.</summary>
     [Collection("Game")]
     public class AppearanceTests
     {

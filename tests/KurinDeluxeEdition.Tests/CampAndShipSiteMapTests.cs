@@ -8,7 +8,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 9, map generation: the large enemy camp's map and the endgame ship site's setup.</summary>
+    /// <summary>Map generation: the large enemy camp's map and the endgame ship site's setup.</summary>
     [Collection("Game")]
     public class CampAndShipSiteMapTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 11: the Republic's comms menu and its sub-menus, gendered apparel, the settlement map, furious Kurinists.</summary>
+    /// <summary>The Republic's comms menu and its sub-menus, gendered apparel, the settlement map, furious Kurinists.</summary>
     [Collection("Game")]
     public class CommsMenuTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 19: the defs that kept jobs from the parts' code — Kimiri hediff givers, apparel layers, graphic data, blast sounds.</summary>
+    /// <summary>The defs that kept jobs from the parts' code — Kimiri hediff givers, apparel layers, graphic data, blast sounds.</summary>
     [Collection("Game")]
     public class DefBehaviourTests
     {

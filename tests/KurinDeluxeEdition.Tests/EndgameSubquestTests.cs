@@ -7,7 +7,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 18: how the endgame's subquests end.</summary>
+    /// <summary>How the endgame's subquests end.</summary>
     [Collection("Game")]
     public class EndgameSubquestTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 7: fabricators, food apparatus, charging station, meat converter, body devourer and hopper.</summary>
+    /// <summary>Fabricators, food apparatus, charging station, meat converter, body devourer and hopper.</summary>
     [Collection("Game")]
     public class FabricationTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 20: what the host does for the parts that the stand-in lacked.</summary>
+    /// <summary>What the host does for the parts that the stand-in lacked.</summary>
     [Collection("Game")]
     public class HostBehaviourTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Lilin shearing and leather, the party, posters, precept workers and the ship head (issue 5).</summary>
+    /// <summary>Lilin shearing and leather, the party, posters, precept workers and the ship head.</summary>
     [Collection("Game")]
     public class LilinAndPartyTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 18, items 1, 2 and 6: trading shuttles through a save, the trading-request quest from the comms menu, landing cells.</summary>
+    /// <summary>Trading shuttles through a save, the trading-request quest from the comms menu, landing cells.</summary>
     [Collection("Game")]
     public class ShuttleSaveAndLandingTests
     {

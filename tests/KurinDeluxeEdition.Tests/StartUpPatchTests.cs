@@ -13,7 +13,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 3: the start-up patches — Harmony bootstrap, mass capacity, Kimiri eating, Kurinism precepts, psylink levels.</summary>
+    /// <summary>The start-up patches — Harmony bootstrap, mass capacity, Kimiri eating, Kurinism precepts, psylink levels.</summary>
     [Collection("Game")]
     public class StartUpPatchTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 10: the Republic's trading shuttles, the trading request quest, trading with a shuttle, the landing zone.</summary>
+    /// <summary>The Republic's trading shuttles, the trading request quest, trading with a shuttle, the landing zone.</summary>
     [Collection("Game")]
     public class TradingShuttleTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 19, items 5 to 10: work givers, the fabricator's hauls and the Dominant's deployment during a launch.</summary>
+    /// <summary>Work givers, the fabricator's hauls and the Dominant's deployment during a launch.</summary>
     [Collection("Game")]
     public class WorkAndDeploymentTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace KurinDeluxeEdition.Tests
 {
-    /// <summary>Issue 9: the Republic's world component, enemy camps, reception camp and endgame ship quest.</summary>
+    /// <summary>The Republic's world component, enemy camps, reception camp and endgame ship quest.</summary>
     [Collection("Game")]
     public class WorldAndQuestTests
     {
