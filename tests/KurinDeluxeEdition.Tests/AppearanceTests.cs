@@ -181,7 +181,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Contains(false, rolls);
         }
 
-        private class JobDriver_Issue6Sleep : JobDriver
+        private class JobDriver_TestSleep : JobDriver
         {
             public override bool TryMakePreToilReservations(bool errorOnFailed) => true;
             protected override IEnumerable<Toil> MakeNewToils()
@@ -190,14 +190,14 @@ namespace KurinDeluxeEdition.Tests
             }
         }
 
-        private class Hediff_Issue6Pain : HediffWithComps
+        private class Hediff_TestPain : HediffWithComps
         {
             public override float PainOffset => 0.6f;
         }
 
-        private static void Sleep(Pawn pawn) => pawn.jobs.StartJob(JobMaker.MakeJob(new JobDef { defName = "Issue6_Sleep", driverClass = typeof(JobDriver_Issue6Sleep) }));
-        private static void Rage(Pawn pawn) => pawn.mindState.mentalStateHandler.TryStartMentalState(new MentalStateDef { defName = "Issue6_Berserk" });
-        private static void Hurt(Pawn pawn) => pawn.health.AddHediff(new HediffDef { defName = "Issue6_Pain", hediffClass = typeof(Hediff_Issue6Pain) });
+        private static void Sleep(Pawn pawn) => pawn.jobs.StartJob(JobMaker.MakeJob(new JobDef { defName = "Test_Sleep", driverClass = typeof(JobDriver_TestSleep) }));
+        private static void Rage(Pawn pawn) => pawn.mindState.mentalStateHandler.TryStartMentalState(new MentalStateDef { defName = "Test_Berserk" });
+        private static void Hurt(Pawn pawn) => pawn.health.AddHediff(new HediffDef { defName = "Test_Pain", hediffClass = typeof(Hediff_TestPain) });
 
         /// <summary>Lets the playing line end, then draws: the node picks its next line.</summary>
         private static PawnRenderNodeDrawn NextLine(Pawn pawn, string key)

@@ -22,11 +22,11 @@ namespace KurinDeluxeEdition.Tests
         {
             var race = new ThingDef
             {
-                defName = "Issue8Race", thingClass = typeof(Pawn), category = ThingCategory.Pawn, tickerType = TickerType.Normal,
+                defName = "TestRace", thingClass = typeof(Pawn), category = ThingCategory.Pawn, tickerType = TickerType.Normal,
                 race = new RaceProperties { IsMechanoid = mechanoid, fleshType = DefDatabase<FleshTypeDef>.GetNamed(flesh), corpseDef = ThingDefOf.Corpse, deathActionWorkerClass = deathWorker },
             };
             race.comps.AddRange(comps);
-            return new PawnKindDef { defName = "Issue8Kind", race = race };
+            return new PawnKindDef { defName = "TestKind", race = race };
         }
 
         private static Pawn Spawn(PawnKindDef kind, Map map, IntVec3 cell) => (Pawn)GenSpawn.Spawn(PawnGenerator.GeneratePawn(kind, Faction.OfPlayer), cell, map);
@@ -58,7 +58,7 @@ namespace KurinDeluxeEdition.Tests
 
         private static Building PoweredBuildingWithFullBattery(Map map, IntVec3 cell)
         {
-            var building = (Building)GenSpawn.Spawn(Make("Issue8Plant", ThingCategory.Building, typeof(Building), new CompProperties_Power { compClass = typeof(CompPowerPlant) }, new CompProperties_Battery()), cell, map);
+            var building = (Building)GenSpawn.Spawn(Make("TestPlant", ThingCategory.Building, typeof(Building), new CompProperties_Power { compClass = typeof(CompPowerPlant) }, new CompProperties_Battery()), cell, map);
             building.GetComp<CompPowerBattery>().SetStoredEnergyPct(1f);
             return building;
         }
@@ -116,7 +116,7 @@ namespace KurinDeluxeEdition.Tests
             var shooter = Creature(map, new IntVec3(10, 0, 5));
             var bystander = Creature(map, new IntVec3(11, 0, 20));
             var target = new IntVec3(10, 0, 25);
-            var shell = Launch("Kurin_Bullet_FragmentShell", map, shooter.Position, target, shooter, Make("Issue8Launcher", ThingCategory.Item, typeof(ThingWithComps)));
+            var shell = Launch("Kurin_Bullet_FragmentShell", map, shooter.Position, target, shooter, Make("TestLauncher", ThingCategory.Item, typeof(ThingWithComps)));
 
             TestGame.Tick(14);
             Assert.False(shell.Destroyed);
@@ -142,7 +142,7 @@ namespace KurinDeluxeEdition.Tests
             var map = TestGame.NewMap();
             var shooter = Creature(map, new IntVec3(30, 0, 5));
             var bystander = Creature(map, new IntVec3(31, 0, 8));
-            Launch("Kurin_Bullet_FragmentShell", map, shooter.Position, new IntVec3(30, 0, 8), shooter, Make("Issue8Launcher", ThingCategory.Item, typeof(ThingWithComps)));
+            Launch("Kurin_Bullet_FragmentShell", map, shooter.Position, new IntVec3(30, 0, 8), shooter, Make("TestLauncher", ThingCategory.Item, typeof(ThingWithComps)));
 
             TestGame.Tick(3);
 
@@ -159,7 +159,7 @@ namespace KurinDeluxeEdition.Tests
             var map = TestGame.NewMap();
             var gassed = Creature(map, new IntVec3(10, 0, 10));
             var burning = Creature(map, new IntVec3(20, 0, 10));
-            map.terrainGrid.SetTerrain(new IntVec3(22, 0, 10), new TerrainDef { defName = "Issue8Carpet", burnable = true });
+            map.terrainGrid.SetTerrain(new IntVec3(22, 0, 10), new TerrainDef { defName = "TestCarpet", burnable = true });
             FireUtility.TryStartFireIn(new IntVec3(30, 0, 10), map, 0.5f, null);
             var fire = new IntVec3(30, 0, 10).GetFirstThing<Fire>(map);
             var silver = TestGame.Spawn("Silver", map, new IntVec3(40, 0, 10));
@@ -198,7 +198,7 @@ namespace KurinDeluxeEdition.Tests
             var plain = Spawn(Kind(), map, new IntVec3(10, 0, 10));
             var mech = Spawn(Kind("Mechanoid", true), map, new IntVec3(12, 0, 10));
             var masked = Spawn(Kind(), map, new IntVec3(14, 0, 10));
-            var mask = (Apparel)Make("Issue8GasMask", ThingCategory.Item, typeof(Apparel));
+            var mask = (Apparel)Make("TestGasMask", ThingCategory.Item, typeof(Apparel));
             mask.def.apparel.immuneToToxGasExposure = true;
             masked.apparel.Wear(mask);
             foreach (var pawn in new[] { plain, mech, masked }) GenSpawn.Spawn(ThingDef.Named("Kurin_Gas_Toxic"), pawn.Position, map);
@@ -280,7 +280,7 @@ namespace KurinDeluxeEdition.Tests
             TestGame.NewGame();
             var map = TestGame.NewMap();
             var shielded = Spawn(Kind(), map, new IntVec3(10, 0, 20));
-            var shield = (Apparel)Make("Issue8ShieldBelt", ThingCategory.Item, typeof(Apparel), new CompProperties(typeof(CompShield)));
+            var shield = (Apparel)Make("TestShieldBelt", ThingCategory.Item, typeof(Apparel), new CompProperties(typeof(CompShield)));
             shielded.apparel.Wear(shield);
             var charged = Spawn(Kind(), map, new IntVec3(20, 0, 20));
             charged.needs.AddNeed(new NeedDef { defName = "ChJEnergy", needClass = typeof(TestEnergyNeed) });
@@ -290,7 +290,7 @@ namespace KurinDeluxeEdition.Tests
             foreach (var target in new[] { shielded, charged, mech })
                 Launch("Kurin_Bullet_TeslaArc", map, target.Position - new IntVec3(0, 0, 10), target, target);
             var ceShielded = Spawn(Kind(), map, new IntVec3(40, 0, 20));
-            var ceShield = (Apparel)Make("Issue8ShieldBelt", ThingCategory.Item, typeof(Apparel), new CompProperties(typeof(CompShield)));
+            var ceShield = (Apparel)Make("TestShieldBelt", ThingCategory.Item, typeof(Apparel), new CompProperties(typeof(CompShield)));
             ceShielded.apparel.Wear(ceShield);
             var ceBullet = LaunchCE("Kurin_Bullet_TeslaArc_CE", map, new IntVec3(40, 0, 10), ceShielded.Position, ceShielded);
 

@@ -300,7 +300,7 @@ namespace KurinDeluxeEdition.Tests
         public void ExecutedTradeRecordsItsTickWhichIsSavedAndLoadedWithTheHistory()
         {
             TestGame.NewGame();
-            var file = Path.Combine(Path.GetTempPath(), "kurin-issue4-" + Guid.NewGuid().ToString("N") + ".xml");
+            var file = Path.Combine(Path.GetTempPath(), "kurin-trade-" + Guid.NewGuid().ToString("N") + ".xml");
             TestGame.Tick(100);
             var deal = new TradeDeal();
             deal.tradeables.Add(new Tradeable { countToTransfer = 3 });
