@@ -57,7 +57,7 @@ namespace KurinDeluxeEditionCE.Exosuit
             List<Thing> ignoredThings = new List<Thing>();
             if (compExplosiveCE != null || (def.projectile.explosionRadius > 0f && def.projectile.damageDef != null))
             {
-                float num = 3f + (def.projectile.applyDamageToExplosionCellsNeighbors ? 1.5f : 0f);
+                float suppressionRadius = 3f + (def.projectile.applyDamageToExplosionCellsNeighbors ? 1.5f : 0f);
 
                 // Ignore direct hits
                 if (hitThing is Pawn pawn && pawn.Dead)
@@ -103,14 +103,14 @@ namespace KurinDeluxeEditionCE.Exosuit
                     // it is at or near zero and the check passes.
                     if (destination.y < 3f)
                     {
-                        num += def.projectile.explosionRadius;
+                        suppressionRadius += def.projectile.explosionRadius;
 
                         // Suppress nearby enemy pawns
                         if (projectilePropertiesCE.suppressionFactor > 0)
                         {
                             // Pawns near the chosen explosion point are suppressed, not pawns near
                             // the projectile's cell.
-                            suppressedPawns.AddRange(destination.ToIntVec3().PawnsInRange(map, num));
+                            suppressedPawns.AddRange(destination.ToIntVec3().PawnsInRange(map, suppressionRadius));
                         }
                     }
                 }
@@ -121,7 +121,7 @@ namespace KurinDeluxeEditionCE.Exosuit
 
                     if (destination.y < 3f)
                     {
-                        num += (compExplosiveCE.props as CompProperties_ExplosiveCE).explosiveRadius;
+                        suppressionRadius += (compExplosiveCE.props as CompProperties_ExplosiveCE).explosiveRadius;
 
                         // Suppress nearby enemy pawns
                         if (projectilePropertiesCE.suppressionFactor > 0)
@@ -140,7 +140,7 @@ namespace KurinDeluxeEditionCE.Exosuit
                 {
                     // Danger is still reported at the projectile's own cell even when the
                     // explosion used the midpoint.
-                    DangerTracker.Notify_DangerRadiusAt(Position, num - 3f, damageDealt * projectilePropertiesCE.dangerFactor, true);
+                    DangerTracker.Notify_DangerRadiusAt(Position, suppressionRadius - 3f, damageDealt * projectilePropertiesCE.dangerFactor, true);
                 }
             }
 
@@ -149,7 +149,7 @@ namespace KurinDeluxeEditionCE.Exosuit
         }
 
 
-        public void SpawnBullet(Vector3 vector)
+        public void SpawnBullet(Vector3 glowerPosition)
         {
 
             if (kurinGlowerProjectileModExtension.spawnThingDef != null)
@@ -158,7 +158,7 @@ namespace KurinDeluxeEditionCE.Exosuit
                 if (glower != null)
                 {
                     glower.SetupGlower(
-                        launcher, vector, kurinGlowerProjectileModExtension.glowerOffset);
+                        launcher, glowerPosition, kurinGlowerProjectileModExtension.glowerOffset);
                     // The cloud thing spawns at the projectile's cell; the chosen point is passed
                     // only through SetupGlower.
                     GenSpawn.Spawn(glower, PositionHeld, Map);

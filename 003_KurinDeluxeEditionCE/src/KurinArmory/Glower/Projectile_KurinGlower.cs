@@ -31,15 +31,15 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 		{
 			get
 			{
-				float num = def.projectile.arcHeightFactor;
-				float num2 = (destination - origin2).MagnitudeHorizontalSquared();
+				float arcHeightFactor = def.projectile.arcHeightFactor;
+				float horizontalDistanceSquared = (destination - origin2).MagnitudeHorizontalSquared();
 				// The arc height is capped at a fifth of the horizontal distance; a 10 cell shot
 				// can never rise above 2 even when arcHeightFactor is 5.
-				if (num * num > num2 * 0.2f * 0.2f)
+				if (arcHeightFactor * arcHeightFactor > horizontalDistanceSquared * 0.2f * 0.2f)
 				{
-					num = Mathf.Sqrt(num2) * 0.2f;
+					arcHeightFactor = Mathf.Sqrt(horizontalDistanceSquared) * 0.2f;
 				}
-				return num;
+				return arcHeightFactor;
 			}
 		}
 		public override Vector3 ExactPosition
@@ -97,8 +97,8 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 			List<Thing> ignoredThings = new List<Thing>();
 			if (compExplosiveCE != null || (def.projectile.explosionRadius > 0f && def.projectile.damageDef != null))
 			{
-				// num is the danger radius plus 3; the 3 is removed again when danger is reported.
-				float num = 3f + (def.projectile.applyDamageToExplosionCellsNeighbors ? 1.5f : 0f);
+				// This is the danger radius plus 3; the 3 is removed again when danger is reported.
+				float suppressionRadius = 3f + (def.projectile.applyDamageToExplosionCellsNeighbors ? 1.5f : 0f);
 
 				// Ignore direct hits
 				if (hitThing is Pawn pawn && pawn.Dead)
@@ -143,12 +143,12 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 					// Only explosions below height 3 widen the danger radius and suppress pawns.
 					if (destination.y < 3f)
 					{
-						num += def.projectile.explosionRadius;
+						suppressionRadius += def.projectile.explosionRadius;
 
 						// Suppress nearby enemy pawns
 						if (projectilePropertiesCE.suppressionFactor > 0)
 						{
-							suppressedPawns.AddRange(Position.PawnsInRange(map, num));
+							suppressedPawns.AddRange(Position.PawnsInRange(map, suppressionRadius));
 						}
 					}
 				}
@@ -161,13 +161,13 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 
 					if (destination.y < 3f)
 					{
-						num += (compExplosiveCE.props as CompProperties_ExplosiveCE).explosiveRadius;
+						suppressionRadius += (compExplosiveCE.props as CompProperties_ExplosiveCE).explosiveRadius;
 
 						// Suppress nearby enemy pawns
 						if (projectilePropertiesCE.suppressionFactor > 0)
 						{
 							// The comp's suppression radius is 3 plus its own radius, not the
-							// accumulated num.
+							// accumulated suppressionRadius.
 							suppressedPawns.AddRange(Position.PawnsInRange(map, 3f + (compExplosiveCE.props as CompProperties_ExplosiveCE).explosiveRadius));
 						}
 					}
@@ -180,9 +180,9 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 
 				if (projectilePropertiesCE.dangerFactor > 0f)
 				{
-					// With a 2 cell radius and a ground burst, num is 5, so danger is reported
+					// With a 2 cell radius and a ground burst, the sum is 5, so danger is reported
 					// over 2 cells.
-					DangerTracker.Notify_DangerRadiusAt(Position, num - 3f, damageDealt * projectilePropertiesCE.dangerFactor, true);
+					DangerTracker.Notify_DangerRadiusAt(Position, suppressionRadius - 3f, damageDealt * projectilePropertiesCE.dangerFactor, true);
 				}
 			}
 
@@ -193,10 +193,10 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 		public override void DrawAt(Vector3 drawLoc, bool flip = false)
 		{
 			// the da drawpos stuff
-			float num = GlowerArcHeight;
+			float arcHeight = GlowerArcHeight;
 			Vector3 pos = drawLoc;
 			// Height is drawn as a z shift, because the map is viewed from above.
-			pos.z += num;
+			pos.z += arcHeight;
 			pos.z += GlowerHeightAdjustment;
 			Quaternion exactRotation = ExactRotation;
 
@@ -211,7 +211,7 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 			}
 		}
 
-		public void SpawnGlower(Vector3 vector)
+		public void SpawnGlower(Vector3 glowerPosition)
 		{
 			// Skipped when no spawnThingDef is set or the def does not make a KurinGlower.
 			if (kurinGlowerProjectileModExtension.spawnThingDef != null)
@@ -220,7 +220,7 @@ namespace KurinDeluxeEditionCE.KurinArmory.Glower
 				if (glower != null)
 				{
 					glower.SetupGlower(
-						launcher, vector, kurinGlowerProjectileModExtension.glowerOffset);
+						launcher, glowerPosition, kurinGlowerProjectileModExtension.glowerOffset);
 					// Spawned at the held cell while the setup position may differ.
 					GenSpawn.Spawn(glower, PositionHeld, Map);
 				}

@@ -26,20 +26,20 @@ namespace KurinDeluxeEditionCE.KurinArmory.SpawnerProjectile
             {
 				// FindPawn picks a pawn out of the generated set; the code below assumes one is
 				// found.
-				Pawn _pawn = ThingUtility.FindPawn(kurinSpawnerProjectileModExtension.thingSetMakerDefToSpawn.root.Generate());
+				Pawn spawnedPawn = ThingUtility.FindPawn(kurinSpawnerProjectileModExtension.thingSetMakerDefToSpawn.root.Generate());
 				if (kurinSpawnerProjectileModExtension.setPlayerFaction)
                 {
 					Faction faction = Find.FactionManager.OfPlayer;
-					_pawn.SetFaction(faction);
+					spawnedPawn.SetFaction(faction);
 				}
 				if(kurinSpawnerProjectileModExtension.hediffDefToAdd != null)
                 {
-					Hediff hediff = HediffMaker.MakeHediff(kurinSpawnerProjectileModExtension.hediffDefToAdd, _pawn);
+					Hediff hediff = HediffMaker.MakeHediff(kurinSpawnerProjectileModExtension.hediffDefToAdd, spawnedPawn);
 					// Severity 1 adds the hediff at full strength.
 					hediff.Severity = 1;
-					_pawn.health.AddHediff(hediff);
+					spawnedPawn.health.AddHediff(hediff);
 				}
-				GenPlace.TryPlaceThing(_pawn, this.Position, Map, ThingPlaceMode.Near);
+				GenPlace.TryPlaceThing(spawnedPawn, this.Position, Map, ThingPlaceMode.Near);
 
 			}
 		}

@@ -97,13 +97,13 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 
 					// Each energy need is looked up by defName so no other mod's type is needed;
 					// when that need is absent the lookup returns null and the drain is skipped.
-					string label = "ChJEnergy";
+					string chjEnergyDefName = "ChJEnergy";
 					// optional need check
-					if (hitThing is Pawn pawn4 && pawn4.needs != null && TryGetNeed(pawn4, label) != null)
+					if (hitThing is Pawn chjPawn && chjPawn.needs != null && TryGetNeed(chjPawn, chjEnergyDefName) != null)
 					{
 						// CurLevelPercentage is a 0 to 1 fraction, so 0.2 removes a fifth of the
 						// bar, for example 0.5 becomes 0.3.
-						TryGetNeed(pawn4, label).CurLevelPercentage -= 0.2f;
+						TryGetNeed(chjPawn, chjEnergyDefName).CurLevelPercentage -= 0.2f;
 					}
 					#endregion
 
@@ -111,10 +111,10 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 					#region CE Asimov need
 
 					// optional need check - Asimov-CoreAndAbilitySystem-CE
-					string label2 = "Asimov_EnergyNeed";
-					if (hitThing is Pawn pawn5 && pawn5.needs != null && TryGetNeed(pawn5, label2) != null)
+					string asimovEnergyDefName = "Asimov_EnergyNeed";
+					if (hitThing is Pawn asimovPawn && asimovPawn.needs != null && TryGetNeed(asimovPawn, asimovEnergyDefName) != null)
 					{
-						TryGetNeed(pawn5, label2).CurLevelPercentage -= 0.2f;
+						TryGetNeed(asimovPawn, asimovEnergyDefName).CurLevelPercentage -= 0.2f;
 					}
 
 					#endregion
@@ -122,45 +122,45 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 
 					#region VREA
 					// optional need check - VREA
-					string label4 = "VREA_ReactorPower";
-					if (hitThing is Pawn pawn3 && pawn3.needs != null && TryGetNeed(pawn3, label4) != null)
+					string vreaReactorDefName = "VREA_ReactorPower";
+					if (hitThing is Pawn vreaPawn && vreaPawn.needs != null && TryGetNeed(vreaPawn, vreaReactorDefName) != null)
 					{
 						// This reactor need loses only 0.02, a tenth of the drain applied to the
 						// other energy needs.
-						TryGetNeed(pawn3, label4).CurLevelPercentage -= 0.02f;
+						TryGetNeed(vreaPawn, vreaReactorDefName).CurLevelPercentage -= 0.02f;
 					}
 					#endregion
 
 					
 					#region Mechanoid Damage
-					if (hitThing is Pawn pawn2)
+					if (hitThing is Pawn hitPawn)
 					{
 						// Any of three checks marks a mechanoid, covering races that define it
 						// through flesh type or corpse category instead of the race flag.
-						if (pawn2.RaceProps.IsMechanoid || pawn2.RaceProps.FleshType.defName == "Mechanoid" || pawn2.RaceProps.corpseDef.IsWithinCategory(ThingCategoryDefOf.CorpsesMechanoid))
+						if (hitPawn.RaceProps.IsMechanoid || hitPawn.RaceProps.FleshType.defName == "Mechanoid" || hitPawn.RaceProps.corpseDef.IsWithinCategory(ThingCategoryDefOf.CorpsesMechanoid))
 						{
 							this.TriggerEffect(KurinDefOf.Damage_HitMechanoid, this.ExactPosition);
-							if (pawn2.needs != null)
+							if (hitPawn.needs != null)
 							{
-								Need_MechEnergy mechEnergy = pawn2.needs.TryGetNeed<Need_MechEnergy>();
+								Need_MechEnergy mechEnergy = hitPawn.needs.TryGetNeed<Need_MechEnergy>();
 								if (mechEnergy != null)
 								{
 									mechEnergy.CurLevelPercentage -= 0.2f;
 								}
 
 								// optional need check - VFE Mechanoids
-								string label3 = "VFE_Mechanoids_Power";
-								if (TryGetNeed(pawn2, label3) != null)
+								string vfePowerDefName = "VFE_Mechanoids_Power";
+								if (TryGetNeed(hitPawn, vfePowerDefName) != null)
 								{
-									TryGetNeed(pawn2, label3).CurLevelPercentage -= 0.2f;
+									TryGetNeed(hitPawn, vfePowerDefName).CurLevelPercentage -= 0.2f;
 								}
 							}
 						}
-						else if (pawn2.RaceProps.FleshType.defName == "Insectoid")
+						else if (hitPawn.RaceProps.FleshType.defName == "Insectoid")
 						{
 							this.TriggerEffect(KurinDefOf.Damage_HitInsect, this.ExactPosition);
 						}
-						else if (pawn2.RaceProps.FleshType.defName == "Normal")
+						else if (hitPawn.RaceProps.FleshType.defName == "Normal")
 						{
 							this.TriggerEffect(KurinDefOf.Damage_HitFlesh, this.ExactPosition);
 						}
@@ -195,10 +195,10 @@ namespace KurinDeluxeEditionCE.KurinArmory.TeslaRifle
 				{
 					// The arc is placed at the projectile's origin cell, using origin.y as the map
 					// z coordinate.
-					Vector3 vector = new Vector3(origin.x, 0f, origin.y);
+					Vector3 arcPosition = new Vector3(origin.x, 0f, origin.y);
 
 					arc.SetupArc(launcher, a, b, kurinTeslaRifleBulletModExtension.barrelLength);
-					GenSpawn.Spawn(arc, vector.ToIntVec3(), Map);
+					GenSpawn.Spawn(arc, arcPosition.ToIntVec3(), Map);
 				}
 			}
 		}
