@@ -62,10 +62,10 @@ namespace KurinDeluxeEditionVehicles.Dominant
             Finished
         }
 
-        public void LaunchDICKtator(GlobalTargetInfo T, Vector3 pos, float yield, int DT, Rot4 rot4) 
+        public void LaunchDICKtator(GlobalTargetInfo launchTarget, Vector3 pos, float yield, int destTile, Rot4 launchRotation) 
         {
-            target = T;
-            destinationTile = DT;
+            target = launchTarget;
+            destinationTile = destTile;
             // The drawn height is fixed at the MetaOverlays altitude so the missile renders above
             // map things.
             pos.y = AltitudeLayer.MetaOverlays.AltitudeFor();
@@ -76,14 +76,14 @@ namespace KurinDeluxeEditionVehicles.Dominant
             // sideways drift of ±0.17 and a slow turn.
             missileAcceleration = new Vector3(0f, 0f, 0.3f);
 
-            if (rot4 == Rot4.East)
+            if (launchRotation == Rot4.East)
             {
                 missileStartingRot = -0.00037f;
                 missileFlightRot = -0.05f;
                 missileAcceleration = new Vector3(0.17f, 0, 0.3f);
                 extraRot = Rot4.East;
             }
-            else if (rot4 == Rot4.West)
+            else if (launchRotation == Rot4.West)
             {
                 missileStartingRot = 0.00037f;
                 missileFlightRot = 0.05f;

@@ -210,15 +210,15 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
             // the items that are partly loaded.
             for (int i = 0; i < missilesAmount; i++)
             {
-                Thing thing3 = ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile"));
-                thing3.stackCount = missilesCap;
-                GenPlace.TryPlaceThing(thing3, Position, map, ThingPlaceMode.Near);
+                Thing readyMissileItems = ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile"));
+                readyMissileItems.stackCount = missilesCap;
+                GenPlace.TryPlaceThing(readyMissileItems, Position, map, ThingPlaceMode.Near);
             }
             if (missile > 0)
             {
-                Thing thing4 = ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile"));
-                thing4.stackCount = missile;
-                GenPlace.TryPlaceThing(thing4, Position, map, ThingPlaceMode.Near);
+                Thing partialMissileItems = ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile"));
+                partialMissileItems.stackCount = missile;
+                GenPlace.TryPlaceThing(partialMissileItems, Position, map, ThingPlaceMode.Near);
             }
         }
     }
@@ -251,8 +251,8 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
     public override void TickRare()
     {
         base.TickRare();
-        ThingDef thingDef = MissileDef(out _);
-        if (missilesAmount < missilesCap && thingDef == null)
+        ThingDef missileDefToLoad = MissileDef(out _);
+        if (missilesAmount < missilesCap && missileDefToLoad == null)
         {
             missilesAmount++;
             missile = 0;
@@ -285,9 +285,9 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
                 // Push and Pop wrap the random calls for the effects so they stay apart from the
                 // caller's random state.
                 Rand.PushState();
-                foreach (IntVec3 intVec3 in GenRadial.RadialCellsAround(HardpointOffset, 2.3f, false))
+                foreach (IntVec3 smokeCell in GenRadial.RadialCellsAround(HardpointOffset, 2.3f, false))
                 {
-                    ThrowSmoke(intVec3.ToVector3Shifted() + ScatterVec, Map, 1f);
+                    ThrowSmoke(smokeCell.ToVector3Shifted() + ScatterVec, Map, 1f);
                 }
                 Rand.PopState();
                 // The countdown lasts 4 seconds, which is 240 ticks, with an alarm and smoke every
@@ -301,9 +301,9 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
             if (launchTick % 60 == 0)
             {
                 Rand.PushState();
-                foreach (IntVec3 intVec3 in GenRadial.RadialCellsAround(HardpointOffset, 2.3f, false))
+                foreach (IntVec3 smokeCell in GenRadial.RadialCellsAround(HardpointOffset, 2.3f, false))
                 {
-                    ThrowSmoke(intVec3.ToVector3Shifted() + ScatterVec, Map, 1f);
+                    ThrowSmoke(smokeCell.ToVector3Shifted() + ScatterVec, Map, 1f);
                 }
                 Rand.PopState();
                 SoundDef.Named("Kurin_Sound_Dominant_Alarm").PlayOneShot(new TargetInfo(Position, Map, false));
@@ -319,24 +319,24 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
                 switch (FullRotation.AsInt)
                 {
                     case 1:
-                        MoteThrown moteThrown2 = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash_East"), null);
-                        moteThrown2.linearScale = new Vector3(12,1, 8);
-                        moteThrown2.exactPosition = DrawPos + MissileOffset + FlashOffset;
-                        GenSpawn.Spawn(moteThrown2, HardpointOffset, Map, WipeMode.Vanish);
+                        MoteThrown eastFlash = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash_East"), null);
+                        eastFlash.linearScale = new Vector3(12,1, 8);
+                        eastFlash.exactPosition = DrawPos + MissileOffset + FlashOffset;
+                        GenSpawn.Spawn(eastFlash, HardpointOffset, Map, WipeMode.Vanish);
                         break; 
                     
                     case 3:
-                        MoteThrown moteThrown3 = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash_West"), null);
-                        moteThrown3.linearScale = new Vector3(12, 1, 8);
-                        moteThrown3.exactPosition = DrawPos + MissileOffset + FlashOffset;
-                        GenSpawn.Spawn(moteThrown3, HardpointOffset, Map, WipeMode.Vanish);
+                        MoteThrown westFlash = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash_West"), null);
+                        westFlash.linearScale = new Vector3(12, 1, 8);
+                        westFlash.exactPosition = DrawPos + MissileOffset + FlashOffset;
+                        GenSpawn.Spawn(westFlash, HardpointOffset, Map, WipeMode.Vanish);
                         break;
                     
                     default:
-                        MoteThrown moteThrown = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash"), null);
-                        moteThrown.linearScale = new Vector3(12, 1, 8);
-                        moteThrown.exactPosition = DrawPos + MissileOffset + FlashOffset;
-                        GenSpawn.Spawn(moteThrown, HardpointOffset, Map, WipeMode.Vanish);
+                        MoteThrown flash = (MoteThrown)ThingMaker.MakeThing(ThingDef.Named("Kurin_Mote_Dictator_Flash"), null);
+                        flash.linearScale = new Vector3(12, 1, 8);
+                        flash.exactPosition = DrawPos + MissileOffset + FlashOffset;
+                        GenSpawn.Spawn(flash, HardpointOffset, Map, WipeMode.Vanish);
                         break;
                 }
                 Rand.PopState();
@@ -382,35 +382,35 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
         {
             if (IsLoaded && !Deployed)
             {
-                Vector3 MissileDraw0 = new Vector3(0, 1, 0);
+                Vector3 missileDrawOffset = new Vector3(0, 1, 0);
                 switch (FullRotation.AsInt)
                 {
                     case 1:
-                        MissileDraw0 = new Vector3(-0.2f, 1, 1.35f);
+                        missileDrawOffset = new Vector3(-0.2f, 1, 1.35f);
                         break;
                     
                     case 3:
-                        MissileDraw0 = new Vector3(0.2f, 1, 1.35f);
+                        missileDrawOffset = new Vector3(0.2f, 1, 1.35f);
                         break;
                 }
-                graphicDominantMissile.Draw(DrawPos + MissileDraw0, Rotation, this);
+                graphicDominantMissile.Draw(DrawPos + missileDrawOffset, Rotation, this);
             }
             else if (IsLoaded && Deployed)
             {
                 // The layer height of the deployed missile comes from the utility, which depends
                 // on this vehicle.
-                Vector3 MissileDraw1 = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 0);
+                Vector3 deployedMissileDrawOffset = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 0);
                 switch (FullRotation.AsInt)
                 {
                     case 1:
-                        MissileDraw1 = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 2.1f);
+                        deployedMissileDrawOffset = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 2.1f);
                         break;
                     
                     case 3:
-                        MissileDraw1 = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 2.1f);
+                        deployedMissileDrawOffset = new Vector3(0, KurinDominant_Utility.GetLayerForDeployedMissile(this), 2.1f);
                         break;
                 }
-                graphicDominantMissileDeployed.Draw(DrawPos + MissileDraw1, Rotation, this);
+                graphicDominantMissileDeployed.Draw(DrawPos + deployedMissileDrawOffset, Rotation, this);
             }
             // The retexture is set on every draw to match the deployed state.
             if (Deployed)
@@ -544,8 +544,8 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
             }
             // The tile is taken before targeting begins, so the range check measures from where
             // the vehicle was when the command was given.
-            int num = Find.WorldGrid.TraversalDistanceBetween(tile, target.Tile, true, int.MaxValue);
-            if (MaxLaunchDistance < 200 && num > MaxLaunchDistance)
+            int distance = Find.WorldGrid.TraversalDistanceBetween(tile, target.Tile, true, int.MaxValue);
+            if (MaxLaunchDistance < 200 && distance > MaxLaunchDistance)
             {
                 return "KurinDominantTargetTooFar".Translate();
             }
@@ -559,8 +559,8 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
             Messages.Message("KurinDominantTargetInvalid".Translate(), MessageTypeDefOf.RejectInput, true);
             return false;
         }
-        int num = Find.WorldGrid.TraversalDistanceBetween(base.Map.Tile, target.Tile, true, int.MaxValue);
-        if (MaxLaunchDistance < 200 && num > MaxLaunchDistance)
+        int distance = Find.WorldGrid.TraversalDistanceBetween(base.Map.Tile, target.Tile, true, int.MaxValue);
+        if (MaxLaunchDistance < 200 && distance > MaxLaunchDistance)
         {
             Messages.Message("KurinDominantTargetTooFar".Translate(), MessageTypeDefOf.RejectInput, true);
             return false;
@@ -587,11 +587,11 @@ public class VehiclePawn_KurinDominant : VehiclePawn {
         LaunchMissile(target.Tile, null, -1);
         return true;
     }
-    public void LaunchMissile(int tile, LocalTargetInfo target, int map)
+    public void LaunchMissile(int tile, LocalTargetInfo target, int mapId)
     {
         // The target map is found again by its uniqueID. A cell target goes to that map, and
         // otherwise the target is the tile.
-        Target = target.IsValid ? target.ToGlobalTargetInfo(Find.Maps.FirstOrDefault(x => x.uniqueID == map)) : new GlobalTargetInfo(tile);
+        Target = target.IsValid ? target.ToGlobalTargetInfo(Find.Maps.FirstOrDefault(x => x.uniqueID == mapId)) : new GlobalTargetInfo(tile);
         launchStage = LaunchStage.Deploying;
         // Deploying lasts 2 seconds, which is 120 ticks, before the countdown.
         launchTick = GenTicks.SecondsToTicks(2f);

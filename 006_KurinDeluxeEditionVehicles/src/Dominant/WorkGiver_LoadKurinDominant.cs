@@ -36,16 +36,16 @@ public class WorkGiver_LoadKurinDominant : WorkGiver_Scanner
             JobFailReason.Is("KurinDominantFull".Translate());
             return false;
         }
-        ThingDef thingDef = vehiclePawn.MissileDef(out _);
-        if (thingDef == null)
+        ThingDef missileDef = vehiclePawn.MissileDef(out _);
+        if (missileDef == null)
         {
             JobFailReason.Is("KurinDominantFull".Translate());
             return false;
         }
-        if (FindMissile(pawn, thingDef) == null)
+        if (FindMissile(pawn, missileDef) == null)
         {
             // Failure text uses the lower-case label of the missing missile item.
-            JobFailReason.Is("KurinDominantMissingMissile".Translate(thingDef.label).ToLower());
+            JobFailReason.Is("KurinDominantMissingMissile".Translate(missileDef.label).ToLower());
             return false;
         }
         return true;
@@ -57,12 +57,12 @@ public class WorkGiver_LoadKurinDominant : WorkGiver_Scanner
             return null;
         }
         // The job count is the number of items still needed, from MissileDef.
-        Thing thing = FindMissile(pawn, vehiclePawn.MissileDef(out var amount));
-        if (thing == null)
+        Thing missileItem = FindMissile(pawn, vehiclePawn.MissileDef(out var amount));
+        if (missileItem == null)
         {
             return null;
         }
-        return new Job(KurinVehicleDefOf.LoadKurinDominant, t, thing)
+        return new Job(KurinVehicleDefOf.LoadKurinDominant, t, missileItem)
         {
             count = amount
         };

@@ -46,17 +46,17 @@ public class WorldObject_KurinDictator : WorldObject_KurinMissileBase
 		{
 			destinationCell = CellFinderLoose.TryFindCentralCell(mapParent.Map, 25, 1000);
 		}
-		KurinDictator_Strike obj = (KurinDictator_Strike)ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile_Strike"));
-		SkyfallerMaker.SpawnSkyfaller(ThingDef.Named("Kurin_Dictator_Missile_Incoming"), obj, destinationCell, mapParent.Map);
+		KurinDictator_Strike strike = (KurinDictator_Strike)ThingMaker.MakeThing(ThingDef.Named("Kurin_Dictator_Missile_Strike"));
+		SkyfallerMaker.SpawnSkyfaller(ThingDef.Named("Kurin_Dictator_Missile_Incoming"), strike, destinationCell, mapParent.Map);
 	}
 
 	public IEnumerable<string> DebugPossibleSignals(Quest quest)
 	{
 		// Pulls every signal name of the form "Quest<id>.…" that appears as element text in the
 		// quest's saved XML. The same name can appear more than once.
-		foreach (Match item in Regex.Matches(Scribe.saver.DebugOutputFor(quest), ">(Quest" + quest.id + "\\.[a-zA-Z0-9/\\-\\.]*)<"))
+		foreach (Match match in Regex.Matches(Scribe.saver.DebugOutputFor(quest), ">(Quest" + quest.id + "\\.[a-zA-Z0-9/\\-\\.]*)<"))
 		{
-			yield return item.Groups[1].Value;
+			yield return match.Groups[1].Value;
 		}
 	}
 
@@ -137,20 +137,20 @@ public class WorldObject_KurinDictator : WorldObject_KurinMissileBase
 				continue;
 			}
 			// Each quest gets at most one signal, and "AllEnemiesDefeated" wins over "Destroyed".
-			string text = (from x in DebugPossibleSignals(quest).Distinct()
+			string defeatedSignal = (from x in DebugPossibleSignals(quest).Distinct()
 				where x.Contains("AllEnemiesDefeated")
 				select x).FirstOrDefault();
-			if (text != null)
+			if (defeatedSignal != null)
 			{
-				Find.SignalManager.SendSignal(new Signal(text));
+				Find.SignalManager.SendSignal(new Signal(defeatedSignal));
 				continue;
 			}
-			string text2 = (from x in DebugPossibleSignals(quest).Distinct()
+			string destroyedSignal = (from x in DebugPossibleSignals(quest).Distinct()
 				where x.Contains("Destroyed")
 				select x).FirstOrDefault();
-			if (!string.IsNullOrEmpty(text2))
+			if (!string.IsNullOrEmpty(destroyedSignal))
 			{
-				Find.SignalManager.SendSignal(new Signal(text2));
+				Find.SignalManager.SendSignal(new Signal(destroyedSignal));
 			}
 		}
 		if (mapParent == null)
