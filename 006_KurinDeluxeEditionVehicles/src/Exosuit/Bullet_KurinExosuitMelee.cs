@@ -13,13 +13,13 @@ public class Bullet_KurinExosuitMelee : Bullet
     {
         // The glow spawns at the hit cell, or midway between origin and destination when
         // middleSpawn is set.
-        Vector3 vector = base.PositionHeld.ToVector3Shifted();
+        Vector3 glowerPosition = base.PositionHeld.ToVector3Shifted();
         if (kurinGlowerProjectileModExtension.middleSpawn)
         {
-            vector = (destination + origin) / 2;
+            glowerPosition = (destination + origin) / 2;
         }
 
-        SpawnBullet(vector);
+        SpawnBullet(glowerPosition);
 
         if (def.projectile.explosionRadius > 0f)
         {
@@ -37,15 +37,15 @@ public class Bullet_KurinExosuitMelee : Bullet
         {
             try
             {
-                if (!blockedByShield && hitThing is Pawn { RaceProps: { } raceProps2 } && (raceProps2.IsMechanoid || raceProps2.FleshType.defName == "Mechanoid" || raceProps2.corpseDef.IsWithinCategory(ThingCategoryDefOf.CorpsesMechanoid)))
+                if (!blockedByShield && hitThing is Pawn { RaceProps: { } mechanoidRace } && (mechanoidRace.IsMechanoid || mechanoidRace.FleshType.defName == "Mechanoid" || mechanoidRace.corpseDef.IsWithinCategory(ThingCategoryDefOf.CorpsesMechanoid)))
                 {
                     TriggerEffect(KurinVehicleDefOf.Damage_HitMechanoid, this.ExactPosition);
                 }
-                else if (!blockedByShield && hitThing is Pawn { RaceProps: { } raceProps3 } && raceProps3.FleshType.defName == "Insectoid")
+                else if (!blockedByShield && hitThing is Pawn { RaceProps: { } insectRace } && insectRace.FleshType.defName == "Insectoid")
                 {
                     TriggerEffect(KurinVehicleDefOf.Damage_HitInsect, this.ExactPosition);
                 }
-                else if (!blockedByShield && hitThing is Pawn { RaceProps: { } raceProps4 } && raceProps4.FleshType.defName == "Normal")
+                else if (!blockedByShield && hitThing is Pawn { RaceProps: { } fleshRace } && fleshRace.FleshType.defName == "Normal")
                 {
                     TriggerEffect(KurinVehicleDefOf.Damage_HitFlesh, this.ExactPosition);
                 }
@@ -64,13 +64,13 @@ public class Bullet_KurinExosuitMelee : Bullet
         base.Impact(hitThing, blockedByShield);
     }
 
-    public void SpawnBullet(Vector3 vector)
+    public void SpawnBullet(Vector3 glowerPosition)
     {
         if (kurinGlowerProjectileModExtension.spawnThingDef != null)
         {
             if (ThingMaker.MakeThing(kurinGlowerProjectileModExtension.spawnThingDef) is KurinGlower glower)
             {
-                glower.SetupGlower(launcher, vector, kurinGlowerProjectileModExtension.glowerOffset);
+                glower.SetupGlower(launcher, glowerPosition, kurinGlowerProjectileModExtension.glowerOffset);
                 // The glower is spawned at the projectile's cell; the chosen vector only sets its
                 // offset through SetupGlower.
                 GenSpawn.Spawn(glower, base.PositionHeld, Map);

@@ -66,8 +66,8 @@ public static class KurinExosuit_Utility
                 _ => 2.25f
             };
             float terrainIntervalModifier = ((terrain.traversedThought != null) ? 2f : 1f);
-            float funcSustainFrequencyBase = kurinExosuitSFXModExtension.footstepIntervalBase;
-            return (int)((1f / moveSpeedFactor) * funcSustainFrequencyBase * terrainIntervalModifier * jobIntervalModifier);
+            float footstepIntervalBase = kurinExosuitSFXModExtension.footstepIntervalBase;
+            return (int)((1f / moveSpeedFactor) * footstepIntervalBase * terrainIntervalModifier * jobIntervalModifier);
         }
 
         return 250;
@@ -382,10 +382,10 @@ public static class KurinExosuit_Utility
     /// Adds the per-direction idle offset from the turret def's extension; rotations other than 0
     /// to 3 leave the position unchanged.
     /// </summary>
-    public static Vector3 GetStaticDrawPos(VehicleTurret_KurinExosuit turret, Vector3 vector3)
+    public static Vector3 GetStaticDrawPos(VehicleTurret_KurinExosuit turret, Vector3 drawPos)
     {
         var posOffsetPoll = turret.turretDef.GetModExtension<DefModExtension_KurinExosuitTurret>();
-        Vector3 result = vector3;
+        Vector3 result = drawPos;
         switch (turret.vehicle.FullRotation.AsInt)
         {
             case 0:

@@ -336,30 +336,30 @@ namespace KurinDeluxeEditionVehicles.Exosuit
         {
             // Each part is raised on the y axis, which sets its draw layer, by an amount from the
             // utility for the current suit.
-            Vector3 b = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorReactor(this), 0f);
-            graphicPowerArmorReactor.Draw(DrawPos + b, Rotation, this);
+            Vector3 layerOffset = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorReactor(this), 0f);
+            graphicPowerArmorReactor.Draw(DrawPos + layerOffset, Rotation, this);
         }
         public void DrawPowerArmorShoulderRight()
         {
-            Vector3 b = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorShoulderR(this), 0f);
-            graphicPowerArmorShoulderR.Draw(DrawPos + b, Rotation, this);
+            Vector3 layerOffset = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorShoulderR(this), 0f);
+            graphicPowerArmorShoulderR.Draw(DrawPos + layerOffset, Rotation, this);
         }
         public void DrawPowerArmorShoulderLeft()
         {
-            Vector3 b = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorShoulderL(this), 0f);
-            graphicPowerArmorShoulderL.Draw(DrawPos + b, Rotation, this);
+            Vector3 layerOffset = new Vector3(0f, KurinExosuit_Utility.GetLayerForPowerArmorShoulderL(this), 0f);
+            graphicPowerArmorShoulderL.Draw(DrawPos + layerOffset, Rotation, this);
         }
         public void DrawShield()
         {
             if (HasShield && ShieldState == ShieldState.Active && ShouldDisplayShield)
             {
-                float shieldalpha = Mathf.Lerp(kurinExosuitShieldModExtension.minDrawSize, kurinExosuitShieldModExtension.maxDrawSize, energy);
+                float bubbleSize = Mathf.Lerp(kurinExosuitShieldModExtension.minDrawSize, kurinExosuitShieldModExtension.maxDrawSize, energy);
                 // Lerp clamps its last argument to 0..1, so the bubble reaches maxDrawSize once
                 // energy is 1 or more. With minDrawSize 1.5, maxDrawSize 2.5 and energy 0.5 the
                 // bubble is 2.0 wide.
                 Vector3 drawPos = this.Drawer.DrawPos;
                 drawPos.y = AltitudeLayer.MetaOverlays.AltitudeFor();
-                Vector3 s = new Vector3(shieldalpha, 1f, shieldalpha);
+                Vector3 bubbleScale = new Vector3(bubbleSize, 1f, bubbleSize);
                 Material material = KurinExosuit_ShieldUtility.BubbleMat;
                 // The divisor is held at 0.1 or more, so an energyMax of zero or below cannot
                 // divide by zero. Below a quarter of capacity the low-energy materials are used.
@@ -375,13 +375,13 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                 Matrix4x4 matrix;
                 matrix = default(Matrix4x4);
 
-                matrix.SetTRS(drawPos, Quaternion.AngleAxis(angle, Vector3.up), s);
+                matrix.SetTRS(drawPos, Quaternion.AngleAxis(angle, Vector3.up), bubbleScale);
                 Graphics.DrawMesh(MeshPool.plane10, matrix, material, 0);
                 // A hit pulse is drawn for 24 ticks after the last absorbed hit, at the angle the
                 // damage came from, and it fades out. At 6 ticks after the hit the alpha is 1 -
                 // 6/24 = 0.75. At 24 ticks or more no pulse is drawn.
-                int num = Find.TickManager.TicksGame - lastAbsorbDamageTick;
-                if (num < 24)
+                int ticksSinceAbsorb = Find.TickManager.TicksGame - lastAbsorbDamageTick;
+                if (ticksSinceAbsorb < 24)
                 {
                     if (energyPct < 0.25f)
                     {
@@ -393,9 +393,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                     }
                     Matrix4x4 matrix2;
                     matrix2 = default(Matrix4x4);
-                    matrix2.SetTRS(drawPos, Quaternion.AngleAxis(lastAbsorbAngle, Vector3.up), s);
-                    float excess = 1f - num / 24f;
-                    Graphics.DrawMesh(MeshPool.plane10, matrix2, FadedMaterialPool.FadedVersionOf(material, excess), 0);
+                    matrix2.SetTRS(drawPos, Quaternion.AngleAxis(lastAbsorbAngle, Vector3.up), bubbleScale);
+                    float pulseAlpha = 1f - ticksSinceAbsorb / 24f;
+                    Graphics.DrawMesh(MeshPool.plane10, matrix2, FadedMaterialPool.FadedVersionOf(material, pulseAlpha), 0);
                 }
             }
         }
@@ -431,7 +431,7 @@ namespace KurinDeluxeEditionVehicles.Exosuit
             {
                 if (HasShield && Drafted)
                 {
-                    Command_Toggle _command_Toggle = new Command_Toggle
+                    Command_Toggle shieldToggle = new Command_Toggle
                     {
                         icon = this.ShieldActive ? ContentFinder<Texture2D>.Get("Kurin/UI/VehicleShieldOff/Texture", true) : ContentFinder<Texture2D>.Get("Kurin/UI/VehicleShieldOn/Texture", true),
                         defaultLabel = this.ShieldActive ? "KurinEnergyShieldDisable".Translate() : "KurinEnergyShieldEnable".Translate(),
@@ -446,9 +446,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                     // The toggle is shown during a cooldown but cannot be used until it ends.
                     if (this.ticksToReset > 0)
                     {
-                        _command_Toggle.Disable("KurinEnergyShieldCooldown".Translate());
+                        shieldToggle.Disable("KurinEnergyShieldCooldown".Translate());
                     }
-                    yield return _command_Toggle;
+                    yield return shieldToggle;
                 }
                 foreach (Gizmo gizmo in GetGizmosShield())
                 {
@@ -456,24 +456,24 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                 }
                 if (DebugSettings.ShowDevGizmos)
                 {
-                    Command_Action command_Action2 = new Command_Action();
-                    command_Action2.defaultLabel = "DEV: Break";
-                    command_Action2.action = delegate ()
+                    Command_Action breakCommand = new Command_Action();
+                    breakCommand.defaultLabel = "DEV: Break";
+                    breakCommand.action = delegate ()
                     {
                         this.Break();
                     };
-                    yield return command_Action2;
+                    yield return breakCommand;
                     // The clear-reset action is offered only while a cooldown is running. Setting
                     // it to 0 lets the state leave Resetting right away.
                     if (ticksToReset > 0)
                     {
-                        Command_Action command_Action3 = new Command_Action();
-                        command_Action3.defaultLabel = "DEV: Clear reset";
-                        command_Action3.action = delegate ()
+                        Command_Action clearResetCommand = new Command_Action();
+                        clearResetCommand.defaultLabel = "DEV: Clear reset";
+                        clearResetCommand.action = delegate ()
                         {
                             this.ticksToReset = 0;
                         };
-                        yield return command_Action3;
+                        yield return clearResetCommand;
                     }
                 }
             }
@@ -716,15 +716,15 @@ namespace KurinDeluxeEditionVehicles.Exosuit
             impactAngleVect = Vector3Utility.HorizontalVectorFromAngle(dinfo.Angle);
             // The effect sits half a cell from the centre, along the damage angle turned 180
             // degrees.
-            Vector3 vector = base.TrueCenter() + (Vector3Utility.RotatedBy(impactAngleVect, 180f) * 0.5f);
+            Vector3 effectPos = base.TrueCenter() + (Vector3Utility.RotatedBy(impactAngleVect, 180f) * 0.5f);
             // The flash scales with damage, 2 + amount/10, capped at 10. A 30-damage hit gives a
             // size-5 flash and five dust puffs, and hits of 80 or more give the cap of 10.
-            float num = Mathf.Min(10f, 2f + dinfo.Amount / 10f);
-            FleckMaker.Static(vector, this.Map, FleckDefOf.ExplosionFlash, num);
-            int num2 = (int)num;
-            for (int i = 0; i < num2; i++)
+            float flashSize = Mathf.Min(10f, 2f + dinfo.Amount / 10f);
+            FleckMaker.Static(effectPos, this.Map, FleckDefOf.ExplosionFlash, flashSize);
+            int dustPuffCount = (int)flashSize;
+            for (int i = 0; i < dustPuffCount; i++)
             {
-                FleckMaker.ThrowDustPuff(vector, this.Map, Rand.Range(0.8f, 1.2f));
+                FleckMaker.ThrowDustPuff(effectPos, this.Map, Rand.Range(0.8f, 1.2f));
             }
             // These two values drive the fading pulse in DrawShield. KeepDisplaying keeps the
             // bubble visible off-draft for KeepDisplayingTicks.
@@ -749,11 +749,11 @@ namespace KurinDeluxeEditionVehicles.Exosuit
         {
             // The break effect is sized from the energy before it is zeroed below. After an
             // overkill hit, energy is negative and the size clamps to minDrawSize.
-            float num = Mathf.Lerp(kurinExosuitShieldModExtension.minDrawSize, kurinExosuitShieldModExtension.maxDrawSize, energy);
+            float breakEffectSize = Mathf.Lerp(kurinExosuitShieldModExtension.minDrawSize, kurinExosuitShieldModExtension.maxDrawSize, energy);
 
             if (kurinExosuitShieldModExtension.breakEffecterDef != null)
             {
-                kurinExosuitShieldModExtension.breakEffecterDef.SpawnAttached(this, MapHeld, num);
+                kurinExosuitShieldModExtension.breakEffecterDef.SpawnAttached(this, MapHeld, breakEffectSize);
             }
             FleckMaker.Static(base.TrueCenter(), this.Map, FleckDefOf.ExplosionFlash, 12f);
             for (int i = 0; i < 6; i++)
