@@ -23,7 +23,7 @@ namespace KurinDeluxeEditionVehicles.Dominant
         /// <summary>
         /// 7 seconds at 60 ticks per second is 420 ticks of on-map flight before the hand-off.
         /// </summary>
-        private int timoutTicks = GenTicks.SecondsToTicks(7);
+        private int timeoutTicks = GenTicks.SecondsToTicks(7);
         
         public float missileYield;
 
@@ -162,7 +162,7 @@ namespace KurinDeluxeEditionVehicles.Dominant
                     }
                 }
                 
-                if (!GenGrid.InBounds(missilePosition.ToIntVec3(), Map) || missileTick > timoutTicks)
+                if (!GenGrid.InBounds(missilePosition.ToIntVec3(), Map) || missileTick > timeoutTicks)
                 {
                     var worldMissile = (WorldObject_KurinMissileBase)WorldObjectMaker.MakeWorldObject(worldObjDef);
                     worldMissile.Tile = Map.Tile;

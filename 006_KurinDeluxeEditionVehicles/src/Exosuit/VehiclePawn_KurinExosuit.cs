@@ -645,14 +645,14 @@ namespace KurinDeluxeEditionVehicles.Exosuit
         public override void SpawnSetup(Map map, bool respawningAfterLoad)
         {
             base.SpawnSetup(map, respawningAfterLoad);
-            this.ReloadVocelines();
+            this.ReloadVoicelines();
             this.RefillMelee();
         }
 
         protected override void PostLoad()
         {
             base.PostLoad();
-            this.ReloadVocelines();
+            this.ReloadVoicelines();
             this.RefillMelee();
         }
 
@@ -683,7 +683,7 @@ namespace KurinDeluxeEditionVehicles.Exosuit
             }
         }
 
-        public void ReloadVocelines()
+        public void ReloadVoicelines()
         {
             // Each voice counter stops at 50 and plays lines only at exact values (1, 2, 15, 20).
             // Starting them at 49 means the first step moves them to 50, so loading or respawning
