@@ -852,9 +852,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                                     CompVehicleTurrets.RemoveTurret(kurinExosuitMainModExtension.secondaryWeaponKey);
                                 }
                             }
-                            catch (Exception exceptionMessage)
+                            catch (Exception ex)
                             {
-                                Log.Error("Unable to remove " + kurinExosuitMainModExtension.secondaryWeaponKey + " from " + this + ". Turret not found." + exceptionMessage);
+                                Log.Error("Unable to remove " + kurinExosuitMainModExtension.secondaryWeaponKey + " from " + this + ". Turret not found." + ex);
                             }
                             try
                             {
@@ -873,9 +873,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                                     }
                                 }
                             }
-                            catch (Exception exceptionMessage)
+                            catch (Exception ex)
                             {
-                                Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + exceptionMessage);
+                                Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + ex);
                             }
                             // Duplicate keys are checked after every add or remove.
                             CompVehicleTurrets.CheckDuplicateKeys();
@@ -889,9 +889,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                                     CompVehicleTurrets.RemoveTurret(kurinExosuitMainModExtension.primaryWeaponKey);
                                 }
                             }
-                            catch (Exception exceptionMessage)
+                            catch (Exception ex)
                             {
-                                Log.Error("Unable to remove " + kurinExosuitMainModExtension.primaryWeaponKey + " from " + this + ". Turret not found." + exceptionMessage);
+                                Log.Error("Unable to remove " + kurinExosuitMainModExtension.primaryWeaponKey + " from " + this + ". Turret not found." + ex);
                             }
                             try
                             {
@@ -908,9 +908,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                                     }
                                 }
                             }
-                            catch (Exception exceptionMessage)
+                            catch (Exception ex)
                             {
-                                Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + exceptionMessage);
+                                Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + ex);
                             }
                             CompVehicleTurrets.CheckDuplicateKeys();
                         }
@@ -932,9 +932,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                                 }
                             }
                         }
-                        catch (Exception exceptionMessage)
+                        catch (Exception ex)
                         {
-                            Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + exceptionMessage);
+                            Log.Error("[VehicleFramework]" + " Unable to unlock " + GetType() + " to " + LabelShort + ". \nException: " + ex);
                         }
                         CompVehicleTurrets.CheckDuplicateKeys();
                     }
@@ -988,9 +988,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                     KurinExosuit_Utility.ExecuteExosuitFootstepSound(this);
                 }
             }
-            catch (System.Exception exceptionMessage)
+            catch (System.Exception ex)
             {
-                Log.Error("Something went wrong during TickExosuitFootstep. Exception message: " + exceptionMessage.Message);
+                Log.Error("Something went wrong during TickExosuitFootstep. Exception message: " + ex.Message);
             }
 
         }
@@ -1105,9 +1105,9 @@ namespace KurinDeluxeEditionVehicles.Exosuit
                     }
                 }
             }
-            catch (System.Exception exceptionMessage)
+            catch (System.Exception ex)
             {
-                Log.Error("Something went wrong during TickTitanVoiceover. Exception message: " + exceptionMessage.Message);
+                Log.Error("Something went wrong during TickTitanVoiceover. Exception message: " + ex.Message);
             }
 
         }
