@@ -44,8 +44,7 @@ internal partial class CompKurinSettlementShuttle : ThingComp
 		{
 			// Freshly spawned shuttles leave after 600 to 1200 ticks; a reload keeps the saved
 			// value.
-			var num = (float)Rand.Range(600, 1200);
-			ticksToDepart = (int)num;
+			ticksToDepart = Rand.Range(600, 1200);
 		}
 	}
 
@@ -54,14 +53,14 @@ internal partial class CompKurinSettlementShuttle : ThingComp
 		var anyPlayerHomeMap = Current.Game.AnyPlayerHomeMap;
 		// One crawler per 7500 colony wealth, truncated: 30000 gives 4, and under 7500 gives none,
 		// so nothing drops.
-		var num = (int)(WealthUtility.PlayerWealth / 7500f);
+		var crawlerCount = (int)(WealthUtility.PlayerWealth / 7500f);
 		var faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
 		if (anyPlayerHomeMap == null)
 		{
 			return;
 		}
 		var center = anyPlayerHomeMap.Center;
-		if (num < 1)
+		if (crawlerCount < 1)
 		{
 			return;
 		}
@@ -70,13 +69,12 @@ internal partial class CompKurinSettlementShuttle : ThingComp
 			return;
 		}
 		var dictionary = new Dictionary<Pawn, int>();
-		dictionary.Add(KurinDefOf.Kurin_TickCrawlerMaker.root.Generate().FindPawn(), num);
+		dictionary.Add(KurinDefOf.Kurin_TickCrawlerMaker.root.Generate().FindPawn(), crawlerCount);
 		var activeDropPodInfo = new ActiveDropPodInfo();
 		foreach (KeyValuePair<Pawn, int> item in dictionary)
 		{
-			var value = item.Value;
-			var num2 = value;
-			for (var i = 0; i < num2; i++)
+			var count = item.Value;
+			for (var i = 0; i < count; i++)
 			{
 				var pawn = KurinDefOf.Kurin_TickCrawlerMaker.root.Generate().FindPawn();
 				activeDropPodInfo.innerContainer.TryAdd(pawn);

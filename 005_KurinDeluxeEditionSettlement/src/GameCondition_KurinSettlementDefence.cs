@@ -45,13 +45,13 @@ public class GameCondition_KurinSettlementDefence : GameCondition
 		{
 			// While the player is not hostile, the beam targets a random hostile outsider.
 			// Otherwise it targets a random free colonist.
-			if (base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic && !factionPlayer.HostileTo(factionRepublic) && base.SingleMap.mapPawns.AllPawns.FindAll(HostileToPlayerInMap).TryRandomElement(out var result))
+			if (base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic && !factionPlayer.HostileTo(factionRepublic) && base.SingleMap.mapPawns.AllPawns.FindAll(HostileToPlayerInMap).TryRandomElement(out var hostileTarget))
 			{
-				result.PositionHeld.LaunchDemocracy(base.SingleMap);
+				hostileTarget.PositionHeld.LaunchDemocracy(base.SingleMap);
 			}
-			else if (base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic && factionPlayer.HostileTo(factionRepublic) && base.SingleMap.mapPawns.FreeColonists.TryRandomElement(out var result2))
+			else if (base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic && factionPlayer.HostileTo(factionRepublic) && base.SingleMap.mapPawns.FreeColonists.TryRandomElement(out var colonistTarget))
 			{
-				result2.PositionHeld.LaunchDemocracy(base.SingleMap);
+				colonistTarget.PositionHeld.LaunchDemocracy(base.SingleMap);
 			}
 		}
 		if (Find.TickManager.TicksGame % 2000 == 0 && KurinsPresent && base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic)
@@ -80,23 +80,22 @@ public class GameCondition_KurinSettlementDefence : GameCondition
 		{
 			return;
 		}
-		var list = base.SingleMap.mapPawns.AllPawnsSpawned.Where(IsKurinSoldier).ToList();
+		var soldiers = base.SingleMap.mapPawns.AllPawnsSpawned.Where(IsKurinSoldier).ToList();
 		var cachedNutrition = ThingDefOf.MealFine.ingestible.CachedNutrition;
 		// Meals cover 1.05 times the soldier count in nutrition. For example, 20 soldiers at 0.9
 		// nutrition per meal gives round(23.33) = 23 meals.
-		var num = Mathf.RoundToInt(list.Count * 1.05f / cachedNutrition);
+		var mealCount = Mathf.RoundToInt(soldiers.Count * 1.05f / cachedNutrition);
 		var center = base.SingleMap.Center;
-		if (DropCellFinder.TryFindDropSpotNear(center, base.SingleMap, out var result3, allowFogged: false, canRoofPunch: false, allowIndoors: true))
+		if (DropCellFinder.TryFindDropSpotNear(center, base.SingleMap, out var dropSpot, allowFogged: false, canRoofPunch: false, allowIndoors: true))
 		{
 			var dictionary = new Dictionary<ThingDef, int>();
-			dictionary.Add(ThingDef.Named("MealFine"), num);
+			dictionary.Add(ThingDef.Named("MealFine"), mealCount);
 			var activeDropPodInfo = new ActiveDropPodInfo();
 			foreach (KeyValuePair<ThingDef, int> item2 in dictionary)
 			{
 				var key = item2.Key;
-				var value = item2.Value;
-				var num2 = value;
-				for (var k = 0; k < num2; k++)
+				var count = item2.Value;
+				for (var k = 0; k < count; k++)
 				{
 					var thing = ThingMaker.MakeThing(key);
 					// Meals land forbidden so colonists do not claim them.
@@ -104,14 +103,14 @@ public class GameCondition_KurinSettlementDefence : GameCondition
 					activeDropPodInfo.innerContainer.TryAdd(thing);
 				}
 			}
-			DropPodUtility.MakeDropPodAt(result3, base.SingleMap, activeDropPodInfo);
+			DropPodUtility.MakeDropPodAt(dropSpot, base.SingleMap, activeDropPodInfo);
 		}
-		var num3 = base.SingleMap.mapPawns.AllPawns.FindAll(IsKurinSoldier).Count;
+		var soldierCount = base.SingleMap.mapPawns.AllPawns.FindAll(IsKurinSoldier).Count;
 		// Below 48 soldiers, drops as many new ones as are present now, so 20 becomes 40 and 0
 		// stays 0.
-		if (num3 < 48)
+		if (soldierCount < 48)
 		{
-			KurinSettlement_Utility.DropReinfonce(center, base.SingleMap, num3, KurinDefOf.Kurin_KurinSoldierMaker, customLord: true, factionRepublic);
+			KurinSettlement_Utility.DropReinfonce(center, base.SingleMap, soldierCount, KurinDefOf.Kurin_KurinSoldierMaker, customLord: true, factionRepublic);
 		}
 		if (base.SingleMap != null && base.SingleMap.ParentFaction == factionRepublic)
 		{

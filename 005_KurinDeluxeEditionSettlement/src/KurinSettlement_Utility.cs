@@ -16,7 +16,7 @@ public static class KurinSettlement_Utility
 		(MoteMaker.MakeStaticMote(cell.ToVector3Shifted(), map, ThingDef.Named("Kurin_Mote_Target_Beam"), 2f, true) as Mote_KurinSettlementBeam)?.LaunchDemocracy(4f);
 	}
 
-	public static void DropReinfonce(IntVec3 cell, Map map, int num, ThingSetMakerDef thingSetMakerDef, bool customLord, Faction faction = null)
+	public static void DropReinfonce(IntVec3 cell, Map map, int pawnCount, ThingSetMakerDef thingSetMakerDef, bool customLord, Faction faction = null)
 	{
 		// No drop spot near the cell means no pod and no pawns this call.
 		if (!DropCellFinder.TryFindDropSpotNear(cell, map, out var result, allowFogged: false, canRoofPunch: false, allowIndoors: true))
@@ -25,14 +25,13 @@ public static class KurinSettlement_Utility
 		}
 		var thing = thingSetMakerDef.root.Generate().FindPawn();
 		var dictionary = new Dictionary<Pawn, int>();
-		dictionary.Add(thing, num);
+		dictionary.Add(thing, pawnCount);
 		var activeDropPodInfo = new ActiveDropPodInfo();
 		foreach (KeyValuePair<Pawn, int> item in dictionary)
 		{
-			var value = item.Value;
-			var num2 = value;
-			// Spawns exactly num pawns into one pod, so num 0 still drops an empty pod.
-			for (var i = 0; i < num2; i++)
+			var count = item.Value;
+			// Spawns exactly pawnCount pawns into one pod, so pawnCount 0 still drops an empty pod.
+			for (var i = 0; i < count; i++)
 			{
 				var pawn = thingSetMakerDef.root.Generate().FindPawn();
 				activeDropPodInfo.innerContainer.TryAdd(pawn);
