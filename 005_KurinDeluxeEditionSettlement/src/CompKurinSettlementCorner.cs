@@ -56,7 +56,7 @@ public class CompKurinSettlementCorner : ThingComp
 		if (!map.GameConditionManager.ConditionIsActive(conditionDef))
 		{
 			// One in-game day is 60000 ticks, so days 1 gives 60000.
-			var duration = (int)(days * 60000f);
+			var duration = (int)((float)days * GenDate.TicksPerDay);
 			var gameCondition = GameConditionMaker.MakeCondition(conditionDef, duration);
 			map.GameConditionManager.RegisterCondition(gameCondition);
 		}
