@@ -66,10 +66,10 @@ namespace KurinDeluxeEditionSettlement
             {
                 return false;
             }
-            int num = SettlementSizeRange.min;
-            // With num = 91 the square starts 45 cells left of and below c, so it spans c-45 to
+            int size = SettlementSizeRange.min;
+            // With size = 91 the square starts 45 cells left of and below c, so it spans c-45 to
             // c+45 on both axes.
-            CellRect other = new CellRect(c.x - num / 2, c.z - num / 2, num, num);
+            CellRect other = new CellRect(c.x - size / 2, c.z - size / 2, size, size);
             if (!other.FullyContainedWithin(new CellRect(0, 0, map.Size.x, map.Size.z)))
             {
                 return false;
@@ -201,8 +201,8 @@ namespace KurinDeluxeEditionSettlement
                 // There is a 75% chance of firefoam poppers, one per 400 cells, rounded randomly.
                 // For the full 91*109 = 9919 cells that gives 24.8, so 24 or 25 poppers. Otherwise
                 // there are none.
-                int num6 = ((Rand.Chance(0.75f)) ? GenMath.RoundRandom(resolveParams.rect.Area / 400f) : 0);
-                for (int i = 0; i < num6; i++)
+                int firefoamCount = ((Rand.Chance(0.75f)) ? GenMath.RoundRandom(resolveParams.rect.Area / 400f) : 0);
+                for (int i = 0; i < firefoamCount; i++)
                 {
                     ResolveParams parms2 = resolveParams;
                     parms2.faction = faction;
@@ -673,10 +673,10 @@ namespace KurinDeluxeEditionSettlement
                     for (int k = 0; k < 8; k++)
                     {
                         Vector3 v = Rand.InsideUnitCircleVec3 * 3f;
-                        IntVec3 intVec = IntVec3.FromVector3(item2.ToVector3Shifted() + v);
-                        if (intVec.InBounds(map))
+                        IntVec3 near = IntVec3.FromVector3(item2.ToVector3Shifted() + v);
+                        if (near.InBounds(map))
                         {
-                            CompTerrainPumpDry.AffectCell(map, intVec);
+                            CompTerrainPumpDry.AffectCell(map, near);
                         }
                     }
                 }

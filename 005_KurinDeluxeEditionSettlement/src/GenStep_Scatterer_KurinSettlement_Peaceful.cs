@@ -93,7 +93,7 @@ namespace KurinDeluxeEditionSettlement
             CellRect kitchensto = new CellRect(c.x - 34, c.z - 5, 21, 1);
             CellRect kitchensto2 = new CellRect(c.x - 34, c.z + 5, 21, 1);
             CellRect kitchensto3 = new CellRect(c.x + 14, c.z - 5, 21, 1);
-            CellRect carage = new CellRect(c.x - 20, c.z - 24, 7, 13);
+            CellRect kitchenRoom = new CellRect(c.x - 20, c.z - 24, 7, 13);
             CellRect workshopmain = new CellRect(c.x - 34, c.z + -24, 14, 13);
             CellRect workshopsec = new CellRect(c.x - 34, c.z - 39, 21, 13);
             CellRect powerplaint = new CellRect(c.x - 34, c.z + 40, 21, 4);
@@ -179,8 +179,8 @@ namespace KurinDeluxeEditionSettlement
             // Only factions of Industrial tech or higher get firefoam poppers, and only with a 75%
             // chance. The count is about one per 400 cells. An unclipped 91 by 109 rect has 9919
             // cells, which gives 24.8, randomly rounded to 24 or 25.
-            int num = (livefaction.def.techLevel >= TechLevel.Industrial) ? (Rand.Chance(0.75f) ? GenMath.RoundRandom(resolveParams.rect.Area / 400f) : 0) : 0;
-            for (int i = 0; i < num; i++)
+            int firefoamCount = (livefaction.def.techLevel >= TechLevel.Industrial) ? (Rand.Chance(0.75f) ? GenMath.RoundRandom(resolveParams.rect.Area / 400f) : 0) : 0;
+            for (int i = 0; i < firefoamCount; i++)
             {
                 // ResolveParams is a struct, so each assignment from resolveParams is an
                 // independent copy. Changing a copy never alters resolveParams or other copies.
@@ -448,7 +448,7 @@ namespace KurinDeluxeEditionSettlement
             resolveParams18.rect = kitchen;
             BaseGen.symbolStack.Push("symbolResolverKurinSettlementRoomBlock", resolveParams18);
             ResolveParams resolveParams19 = resolveParams;
-            resolveParams19.rect = carage;
+            resolveParams19.rect = kitchenRoom;
 
             BaseGen.symbolStack.Push("symbolResolverKurinSettlementKitchen", resolveParams19);
             ResolveParams resolveParams20 = resolveParams;
@@ -790,8 +790,8 @@ namespace KurinDeluxeEditionSettlement
                     CompTerrainPumpDry.AffectCell(map, item3);
                     for (int i5 = 0; i5 < 8; i5++)
                     {
-                        Vector3 vector = (Rand.InsideUnitCircleVec3 * 3f);
-                        IntVec3 near = IntVec3.FromVector3(item3.ToVector3Shifted() + vector);
+                        Vector3 offset = (Rand.InsideUnitCircleVec3 * 3f);
+                        IntVec3 near = IntVec3.FromVector3(item3.ToVector3Shifted() + offset);
                         // Random offsets near the map border can land outside the map, so they are
                         // checked before use.
                         if (near.InBounds(map))
