@@ -15,7 +15,7 @@ namespace KurinDeluxeEditionSettlement
             Map map = BaseGen.globalSettings.map;
             int lineSpot = 0;
             int gapSpot = 0;
-            int wallSpot = -1;
+            int edgeIndex = -1;
 
             // When the perimeter is shorter than two full line-plus-gap cycles (here (1+6)*2 = 14
             // cells), lineSpot covers every edge cell, so any cell that passes the placement test
@@ -34,9 +34,9 @@ namespace KurinDeluxeEditionSettlement
             }
             foreach (IntVec3 edgeCell in rp.rect.EdgeCells)
             {
-                // wallSpot starts at -1 so that it holds the zero-based index of the current edge
+                // edgeIndex starts at -1 so that it holds the zero-based index of the current edge
                 // cell once it has been incremented.
-                wallSpot++;
+                edgeIndex++;
                 // Cells inside a gap are skipped without any placement test, so a gap always uses
                 // up consecutive edge cells whether or not they could hold a trap.
                 if (gapSpot > 0)
@@ -47,7 +47,7 @@ namespace KurinDeluxeEditionSettlement
                         // If a gap would end on the second-to-last edge cell, it is stretched by
                         // one more cell, so the walk ends in a gap and does not start a new line
                         // there.
-                        if (wallSpot == rp.rect.EdgeCellsCount - 2)
+                        if (edgeIndex == rp.rect.EdgeCellsCount - 2)
                         {
                             gapSpot = 1;
                         }

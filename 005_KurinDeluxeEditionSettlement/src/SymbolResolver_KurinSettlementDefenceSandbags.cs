@@ -17,42 +17,42 @@ public class SymbolResolver_KurinSettlementDefenceSandbags : SymbolResolver
     public override void Resolve(ResolveParams rp)
     {
         var map = BaseGen.globalSettings.map;
-        var num = 0;
-        var num2 = 0;
-        var num3 = -1;
-        // The threshold is (12 + 2) * 2 = 28 edge cells. Below that, num covers the whole border,
-        // so every usable edge cell gets a sandbag and no gap ever opens.
+        var lineLeft = 0;
+        var gapLeft = 0;
+        var edgeIndex = -1;
+        // The threshold is (12 + 2) * 2 = 28 edge cells. Below that, lineLeft covers the whole
+        // border, so every usable edge cell gets a sandbag and no gap ever opens.
         if (rp.rect.EdgeCellsCount < (LineLengthRange.max + GapLengthRange.max) * 2)
         {
-            num = rp.rect.EdgeCellsCount;
+            lineLeft = rp.rect.EdgeCellsCount;
         }
         else if (Rand.Bool)
         {
-            num = LineLengthRange.RandomInRange;
+            lineLeft = LineLengthRange.RandomInRange;
         }
         else
         {
-            num2 = GapLengthRange.RandomInRange;
+            gapLeft = GapLengthRange.RandomInRange;
         }
 
         foreach (var edgeCell in rp.rect.EdgeCells)
         {
-            num3++;
+            edgeIndex++;
             // Gap cells count down on every edge cell, whether or not a sandbag could go there.
-            if (num2 > 0)
+            if (gapLeft > 0)
             {
-                num2--;
-                if (num2 == 0)
+                gapLeft--;
+                if (gapLeft == 0)
                 {
                     // A gap ending on the second-to-last edge cell is stretched by one, so the
                     // last cell stays empty.
-                    if (num3 == rp.rect.EdgeCellsCount - 2)
+                    if (edgeIndex == rp.rect.EdgeCellsCount - 2)
                     {
-                        num2 = 1;
+                        gapLeft = 1;
                     }
                     else
                     {
-                        num = LineLengthRange.RandomInRange;
+                        lineLeft = LineLengthRange.RandomInRange;
                     }
                 }
             }
@@ -67,12 +67,12 @@ public class SymbolResolver_KurinSettlementDefenceSandbags : SymbolResolver
 
                 // Only placed sandbags shorten the run. When the run reaches zero, a new gap of 1
                 // to 2 cells starts.
-                if (num > 0)
+                if (lineLeft > 0)
                 {
-                    num--;
-                    if (num == 0)
+                    lineLeft--;
+                    if (lineLeft == 0)
                     {
-                        num2 = GapLengthRange.RandomInRange;
+                        gapLeft = GapLengthRange.RandomInRange;
                     }
                 }
 
@@ -87,15 +87,15 @@ public class SymbolResolver_KurinSettlementDefenceSandbags : SymbolResolver
                 {
                     if (Rand.Chance(0.9f))
                     {
-                        var thing2 = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
-                        thing2.SetFaction(rp.faction);
-                        GenSpawn.Spawn(thing2, edgeCell, map);
+                        var thing = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
+                        thing.SetFaction(rp.faction);
+                        GenSpawn.Spawn(thing, edgeCell, map);
                     }
                     else
                     {
-                        var thing3 = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
-                        thing3.SetFaction(rp.faction);
-                        GenSpawn.Spawn(thing3, edgeCell, map);
+                        var thing = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
+                        thing.SetFaction(rp.faction);
+                        GenSpawn.Spawn(thing, edgeCell, map);
                     }
                 }
             }

@@ -4,8 +4,8 @@ using Verse;
 namespace KurinDeluxeEditionSettlement;
 
 /// <summary>
-/// Lays standing lamps along the rect border. num is the lamps left in the current run, num2 the
-/// cells left in the current gap, and num3 the index of the current edge cell.
+/// Lays standing lamps along the rect border. lineLeft is the lamps left in the current run,
+/// gapLeft the cells left in the current gap, and edgeIndex the index of the current edge cell.
 /// </summary>
 public class SymbolResolver_KurinSettlementOutdoorLamps : SymbolResolver
 {
@@ -16,43 +16,43 @@ public class SymbolResolver_KurinSettlementOutdoorLamps : SymbolResolver
     public override void Resolve(ResolveParams rp)
     {
         var map = BaseGen.globalSettings.map;
-        var num = 0;
-        var num2 = 0;
-        var num3 = -1;
+        var lineLeft = 0;
+        var gapLeft = 0;
+        var edgeIndex = -1;
         // With run 1 and gap 16 the threshold is (1 + 16) * 2 = 34 edge cells. A smaller border
         // gets a lamp on every usable cell and no gaps.
         if (rp.rect.EdgeCellsCount < (LineLengthRange.max + GapLengthRange.max) * 2)
         {
-            num = rp.rect.EdgeCellsCount;
+            lineLeft = rp.rect.EdgeCellsCount;
         }
         else if (Rand.Bool)
         {
-            num = LineLengthRange.RandomInRange;
+            lineLeft = LineLengthRange.RandomInRange;
         }
         else
         {
-            num2 = GapLengthRange.RandomInRange;
+            gapLeft = GapLengthRange.RandomInRange;
         }
 
         foreach (var edgeCell in rp.rect.EdgeCells)
         {
-            num3++;
+            edgeIndex++;
             // Gap cells count down on every edge cell, usable or not, so gaps keep a fixed length
             // along the border.
-            if (num2 > 0)
+            if (gapLeft > 0)
             {
-                num2--;
-                if (num2 == 0)
+                gapLeft--;
+                if (gapLeft == 0)
                 {
                     // A gap that would end on the second-to-last cell is stretched by one, so the
                     // final edge cell is skipped as well.
-                    if (num3 == rp.rect.EdgeCellsCount - 2)
+                    if (edgeIndex == rp.rect.EdgeCellsCount - 2)
                     {
-                        num2 = 1;
+                        gapLeft = 1;
                     }
                     else
                     {
-                        num = LineLengthRange.RandomInRange;
+                        lineLeft = LineLengthRange.RandomInRange;
                     }
                 }
 
@@ -73,12 +73,12 @@ public class SymbolResolver_KurinSettlementOutdoorLamps : SymbolResolver
 
             // The run counter only drops when a lamp is actually placed, so unusable cells do not
             // shorten a run. With these ranges the pattern is one lamp, then 16 skipped cells.
-            if (num > 0)
+            if (lineLeft > 0)
             {
-                num--;
-                if (num == 0)
+                lineLeft--;
+                if (lineLeft == 0)
                 {
-                    num2 = GapLengthRange.RandomInRange;
+                    gapLeft = GapLengthRange.RandomInRange;
                 }
             }
 
