@@ -352,8 +352,7 @@ namespace KurinDeluxeEditionSettlement {
 			{
 				// A null faction counts as industrial, so faction-less sites get heaters. Only
 				// factions below Industrial fall back to fire.
-				bool flag = rp.faction == null || rp.faction.def.techLevel >= TechLevel.Industrial;
-				if (flag)
+				if (rp.faction == null || rp.faction.def.techLevel >= TechLevel.Industrial)
 				{
 					GenSpawn.Spawn(ThingMaker.MakeThing(ThingDef.Named("Heater")), point + offsetNS, map);
 					GenSpawn.Spawn(ThingMaker.MakeThing(ThingDef.Named("Heater")), point + offsetNS2, map);

@@ -206,8 +206,7 @@ namespace KurinDeluxeEditionSettlement
             BaseGen.symbolStack.Push("floor", rp2, null);
             // This same condition is checked again before the extra medical equipment. Both checks
             // must stay identical so the sterile walls and the medical extras appear together.
-            bool flag = ModsConfig.IsActive("VanillaExpanded.VFEMedical") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded - Medical Module");
-            if (flag)
+            if (ModsConfig.IsActive("VanillaExpanded.VFEMedical") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded - Medical Module"))
             {
                 // Only the wall def is replaced here. wallStuff keeps whatever rp carried in.
                 rp2.wallThingDef = ThingDef.Named("VFEM_Wall_Sterile");
@@ -227,8 +226,7 @@ namespace KurinDeluxeEditionSettlement
             IntVec3 intVec2 = new IntVec3(4, 0, -5);
             // Above 22 degrees, coolers are used. Below 3, heat is added. From 3 to 22 inclusive,
             // nothing is spawned in these two slots.
-            bool flag2 = map.mapTemperature.OutdoorTemp > 22f;
-            if (flag2)
+            if (map.mapTemperature.OutdoorTemp > 22f)
             {
                 // Climate devices get no faction and no explicit rotation, unlike the furniture
                 // below.
@@ -237,13 +235,11 @@ namespace KurinDeluxeEditionSettlement
             }
             else
             {
-                bool flag3 = map.mapTemperature.OutdoorTemp < 3f;
-                if (flag3)
+                if (map.mapTemperature.OutdoorTemp < 3f)
                 {
                     // A missing faction is treated like an industrial one, so it gets electric
                     // heaters.
-                    bool flag4 = rp.faction == null || rp.faction.def.techLevel >= TechLevel.Industrial;
-                    if (flag4)
+                    if (rp.faction == null || rp.faction.def.techLevel >= TechLevel.Industrial)
                     {
                         GenSpawn.Spawn(ThingMaker.MakeThing(ThingDef.Named("Heater"), null), centerCell + intVec, map, WipeMode.Vanish);
                         GenSpawn.Spawn(ThingMaker.MakeThing(ThingDef.Named("Heater"), null), centerCell + intVec2, map, WipeMode.Vanish);
@@ -267,8 +263,7 @@ namespace KurinDeluxeEditionSettlement
                 Thing thing = spawnDescriptor.thing;
                 // Only beds are flagged for prisoners. Lamps, shelves, monitors and doors are
                 // spawned as normal faction buildings.
-                bool flag5 = thing is Building_Bed;
-                if (flag5)
+                if (thing is Building_Bed)
                 {
                     ((Building_Bed)thing).ForPrisoners = true;
                 }
@@ -279,8 +274,7 @@ namespace KurinDeluxeEditionSettlement
             // The extras below are added only with the medical module. Their offsets reuse the
             // free cells outside the bed columns: x = ±3 beside the beds, and x = -4 near the west
             // doors.
-            bool flag6 = ModsConfig.IsActive("VanillaExpanded.VFEMedical") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded - Medical Module");
-            if (flag6)
+            if (ModsConfig.IsActive("VanillaExpanded.VFEMedical") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded - Medical Module"))
             {
                 var array2 = new SymbolResolver_KurinSettlementHospitalJail.SpawnDescriptor[]
                 {
