@@ -100,13 +100,13 @@ public class SymbolResolver_KurinSettlementPowerPlantMisc : SymbolResolver
         BaseGen.symbolStack.Push("refuel", resolveParams);
 
         var center = rp.rect.CenterCell;
-        foreach (SpawnDescriptor val in array)
+        foreach (SpawnDescriptor descriptor in array)
         {
-            var thing = val.thing;
+            var thing = descriptor.thing;
             // The faction is set before spawning, so the building is owned from the moment it
             // appears. A null rp.faction is passed through as it is.
             thing.SetFaction(rp.faction);
-            GenSpawn.Spawn(thing, center + val.offset, BaseGen.globalSettings.map, val.rot);
+            GenSpawn.Spawn(thing, center + descriptor.offset, BaseGen.globalSettings.map, descriptor.rot);
         }
 
         // Checks both the package id and the display name, so either way of detecting the mod
@@ -185,16 +185,15 @@ public class SymbolResolver_KurinSettlementPowerPlantMisc : SymbolResolver
                     rot = Rot4.North
                 }
             ];
-            var center2 = rp.rect.CenterCell;
             // Pushed before the spawn loop but resolved only after this method returns, so the
             // towers and treatment plants already exist when the fill step runs on the rect.
             BaseGen.symbolStack.Push("symbolResolverKurinSettlementFillWater", resolveParams);
             for (int i = 0; i < array2.Length; i++)
             {
                 var spawnDescriptor = array2[i];
-                var thing2 = spawnDescriptor.thing;
-                thing2.SetFaction(rp.faction);
-                GenSpawn.Spawn(thing2, center2 + spawnDescriptor.offset, BaseGen.globalSettings.map,
+                var thing = spawnDescriptor.thing;
+                thing.SetFaction(rp.faction);
+                GenSpawn.Spawn(thing, center + spawnDescriptor.offset, BaseGen.globalSettings.map,
                     spawnDescriptor.rot);
             }
         }

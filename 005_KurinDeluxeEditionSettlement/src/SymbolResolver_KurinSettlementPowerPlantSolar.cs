@@ -61,13 +61,13 @@ public class SymbolResolver_KurinSettlementPowerPlantSolar : SymbolResolver
         resolveParams.floorDef = TerrainDef.Named("PavedTile");
         BaseGen.symbolStack.Push("floor", resolveParams);
         var center = rp.rect.CenterCell;
-        foreach (SpawnDescriptor val in array)
+        foreach (SpawnDescriptor descriptor in array)
         {
-            var thing = val.thing;
+            var thing = descriptor.thing;
             // The faction is set before spawning, so each panel is owned from the moment it
             // appears.
             thing.SetFaction(rp.faction);
-            GenSpawn.Spawn(thing, center + val.offset, BaseGen.globalSettings.map, val.rot);
+            GenSpawn.Spawn(thing, center + descriptor.offset, BaseGen.globalSettings.map, descriptor.rot);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace KurinDeluxeEditionSettlement
             // Offsets run from -9 to 9 in steps of 3, so the rect needs at least 19 cells of width
             // around its centre. Every thing is created before any spawning, so a bad def name
             // fails before anything is placed.
-            var list = new SpawnDescriptor[]
+            var descriptors = new SpawnDescriptor[]
             {
                 new SpawnDescriptor{offset=new IntVec3(-9, 0, -1), thing=ThingMaker.MakeThing(ThingDef.Named("GroundPenetratingScanner")), rot=Rot4.North},
                 new SpawnDescriptor{offset=new IntVec3(-6, 0, -1), thing=ThingMaker.MakeThing(ThingDef.Named("LongRangeMineralScanner")), rot=Rot4.North},
@@ -46,7 +46,7 @@ namespace KurinDeluxeEditionSettlement
             // paving is laid after these things have already spawned.
             BaseGen.symbolStack.Push("floor", resolveParams, null);
             IntVec3 centerCell = rp.rect.CenterCell;
-            foreach (var descriptor in list)
+            foreach (var descriptor in descriptors)
             {
                 var thing = descriptor.thing;
                 // Flicks every flickable thing except heaters and standing lamps, so spawned

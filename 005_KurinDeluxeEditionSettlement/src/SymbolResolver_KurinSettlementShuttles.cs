@@ -20,14 +20,14 @@ namespace KurinDeluxeEditionSettlement
         {
             // Offsets of (±6, -6) and (0, 0) must match the peaceful resolver so both variants fit
             // the same rect.
-            var list = new SpawnDescriptor[]
+            var descriptors = new SpawnDescriptor[]
                        {
                 new SpawnDescriptor{ offset = new IntVec3(-6, 0, -6), thing = ThingMaker.MakeThing(ThingDef.Named("Kurin_Shuttle_HarbingerEvac")), rot = Rot4.North },
                 new SpawnDescriptor{ offset = new IntVec3(6, 0, -6), thing = ThingMaker.MakeThing(ThingDef.Named("Kurin_Shuttle_HarbingerEvac")), rot = Rot4.North },
                 new SpawnDescriptor{ offset = new IntVec3(0, 0, 0), thing = ThingMaker.MakeThing(ThingDef.Named("Kurin_Shuttle_MotherlandEvac")), rot = Rot4.North },
                        };
             IntVec3 centerCell = rp.rect.CenterCell;
-            foreach (var item in list)
+            foreach (var item in descriptors)
             {
                 Thing thing = item.thing;
                 // Faction is assigned before spawning so the shuttles enter the map owned by the
