@@ -104,10 +104,9 @@ public class SymbolResolver_KurinSettlementGarage : SymbolResolver
                 GenSpawn.Spawn((map.mapTemperature.OutdoorTemp < -20f) ? ThingMaker.MakeThing(ThingDef.Named("Campfire")) : ThingMaker.MakeThing(ThingDef.Named("TorchLamp")), center + intVec4, map);
             }
         }
-        SpawnDescriptor[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            SpawnDescriptor spawn = array2[i];
+            SpawnDescriptor spawn = array[i];
             // rp.faction may be null here; the heater branch above explicitly allows that case.
             spawn.thing.SetFaction(rp.faction);
             GenSpawn.Spawn(spawn.thing, center + spawn.offset, BaseGen.globalSettings.map, spawn.rot);
@@ -179,10 +178,9 @@ public class SymbolResolver_KurinSettlementGarage : SymbolResolver
         // This push reuses parms with the concrete floor and marble wall settings. Like the pushes
         // above, it resolves only after this method finishes spawning.
         BaseGen.symbolStack.Push("refuel", parms);
-        SpawnDescriptor[] array4 = array3;
-        for (int j = 0; j < array4.Length; j++)
+        for (int j = 0; j < array3.Length; j++)
         {
-            SpawnDescriptor spawn2 = array4[j];
+            SpawnDescriptor spawn2 = array3[j];
             spawn2.thing.SetFaction(rp.faction);
             GenSpawn.Spawn(spawn2.thing, center + spawn2.offset, BaseGen.globalSettings.map, spawn2.rot);
         }

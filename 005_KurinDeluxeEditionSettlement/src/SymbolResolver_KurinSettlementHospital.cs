@@ -269,10 +269,9 @@ public class SymbolResolver_KurinSettlementHospital : SymbolResolver
 				GenSpawn.Spawn((!(map.mapTemperature.OutdoorTemp < -20f)) ? ThingMaker.MakeThing(ThingDef.Named("TorchLamp")) : ThingMaker.MakeThing(ThingDef.Named("Campfire")), centerCell + intVec2, map);
 			}
 		}
-		SpawnDescriptor[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < array.Length; i++)
 		{
-			SpawnDescriptor spawnDescriptor = array2[i];
+			SpawnDescriptor spawnDescriptor = array[i];
 			Thing thing = spawnDescriptor.thing;
 			// rp.faction may be null, in which case the things are spawned without a faction.
 			thing.SetFaction(rp.faction);
@@ -322,10 +321,9 @@ public class SymbolResolver_KurinSettlementHospital : SymbolResolver
 					rot = Rot4.West
 				}
 			};
-			SpawnDescriptor[] array4 = array3;
-			for (int j = 0; j < array4.Length; j++)
+			for (int j = 0; j < array3.Length; j++)
 			{
-				SpawnDescriptor spawnDescriptor2 = array4[j];
+				SpawnDescriptor spawnDescriptor2 = array3[j];
 				Thing thing2 = spawnDescriptor2.thing;
 				thing2.SetFaction(rp.faction);
 				GenSpawn.Spawn(thing2, centerCell + spawnDescriptor2.offset, BaseGen.globalSettings.map, spawnDescriptor2.rot);

@@ -231,12 +231,11 @@ public class SymbolResolver_KurinSettlementJailHallway : SymbolResolver
         rp2.wallStuff = ThingDef.Named("BlocksMarble");
         BaseGen.symbolStack.Push("symbolResolverKurinSettlementEdgeWalls", rp2);
         IntVec3 centerCell = rp.rect.CenterCell;
-        SpawnDescriptor[] array2 = array;
         // Each Thing was made once in the array, so each descriptor spawns its own instance
         // exactly once. Reusing an entry would try to spawn an already spawned Thing.
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            SpawnDescriptor descriptor = array2[i];
+            SpawnDescriptor descriptor = array[i];
             Thing thing = descriptor.thing;
             // Traps and walls take the settlement's faction. rp.faction may be null, which leaves
             // them unowned.

@@ -175,10 +175,9 @@ public class SymbolResolver_KurinSettlementKitchen : SymbolResolver
         }
         // Furniture spawns after the climate items. The climate items use cells (-1,-1) and
         // (0,-1), which no descriptor uses.
-        SpawnDescriptor[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
-            SpawnDescriptor descriptor = array2[i];
+            SpawnDescriptor descriptor = array[i];
             Thing thing = descriptor.thing;
             thing.SetFaction(rp.faction);
             GenSpawn.Spawn(thing, centerCell + descriptor.offset, BaseGen.globalSettings.map, descriptor.rot);

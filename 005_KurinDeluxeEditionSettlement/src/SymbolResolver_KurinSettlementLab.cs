@@ -326,10 +326,9 @@ namespace KurinDeluxeEditionSettlement
                 }
             }
 
-            SpawnDescriptor[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                SpawnDescriptor spawnDescriptor = array2[i];
+                SpawnDescriptor spawnDescriptor = array[i];
                 Thing thing = spawnDescriptor.thing;
                 // Flickable things other than heaters and standing lamps are toggled once, so
                 // analyzers and benches start in the opposite of their default power state. Lamps

@@ -161,10 +161,9 @@ namespace KurinDeluxeEditionSettlement
             // returns, so the generators spawned below already exist when refuel runs.
             BaseGen.symbolStack.Push("refuel", resolveParams);
             IntVec3 centerCell = rp.rect.CenterCell;
-            SpawnDescriptor[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                SpawnDescriptor spawnDescriptor = array2[i];
+                SpawnDescriptor spawnDescriptor = array[i];
                 Thing thing = spawnDescriptor.thing;
                 // The generators take rp.faction, which may be null and leave them unowned.
                 thing.SetFaction(rp.faction);

@@ -309,12 +309,11 @@ public class SymbolResolver_KurinSettlementRecreation : SymbolResolver
         }
         // Things in this list are given rp.faction before spawning. The climate fixtures above are
         // spawned without a faction.
-        SpawnDescriptor[] array2 = array;
-        for (int i = 0; i < array2.Length; i++)
+        for (int i = 0; i < array.Length; i++)
         {
             // The descriptor is a struct copy, but thing is a reference, so faction and spawn act
             // on the instance made in the array.
-            SpawnDescriptor spawnDescriptor = array2[i];
+            SpawnDescriptor spawnDescriptor = array[i];
             Thing thing = spawnDescriptor.thing;
             // The faction is set before spawning, so the thing enters the map already owned.
             thing.SetFaction(rp.faction);
@@ -400,10 +399,9 @@ public class SymbolResolver_KurinSettlementRecreation : SymbolResolver
                 }
             };
             // This follows the same faction-then-spawn order as the base loop.
-            SpawnDescriptor[] array4 = array3;
-            for (int i = 0; i < array4.Length; i++)
+            for (int i = 0; i < array3.Length; i++)
             {
-                SpawnDescriptor spawnDescriptor2 = array4[i];
+                SpawnDescriptor spawnDescriptor2 = array3[i];
                 Thing thing2 = spawnDescriptor2.thing;
                 thing2.SetFaction(rp.faction);
                 GenSpawn.Spawn(thing2, centerCell + spawnDescriptor2.offset, BaseGen.globalSettings.map, spawnDescriptor2.rot, WipeMode.Vanish);
@@ -519,10 +517,9 @@ public class SymbolResolver_KurinSettlementRecreation : SymbolResolver
             }
         };
         // This follows the same faction-then-spawn order as the base loop.
-        SpawnDescriptor[] array6 = array5;
-        for (int i = 0; i < array6.Length; i++)
+        for (int i = 0; i < array5.Length; i++)
         {
-            SpawnDescriptor spawnDescriptor3 = array6[i];
+            SpawnDescriptor spawnDescriptor3 = array5[i];
             Thing thing3 = spawnDescriptor3.thing;
             thing3.SetFaction(rp.faction);
             GenSpawn.Spawn(thing3, centerCell + spawnDescriptor3.offset, BaseGen.globalSettings.map, spawnDescriptor3.rot, WipeMode.Vanish);

@@ -538,10 +538,9 @@ namespace KurinDeluxeEditionSettlement
             // spawns there.
             GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + intVec, map, WipeMode.Vanish);
             GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + intVec2, map, WipeMode.Vanish);
-            SpawnDescriptor[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                SpawnDescriptor spawnDescriptor = array2[i];
+                SpawnDescriptor spawnDescriptor = array[i];
                 Thing thing = spawnDescriptor.thing;
                 // Faction is set before spawning so the thing enters the map already owned by the
                 // settlement.

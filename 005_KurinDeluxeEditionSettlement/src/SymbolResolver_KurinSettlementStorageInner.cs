@@ -71,10 +71,9 @@ namespace KurinDeluxeEditionSettlement
             resolveParams.wallStuff = ThingDef.Named("BlocksMarble");
             BaseGen.symbolStack.Push("symbolResolverKurinSettlementEdgeWalls", resolveParams);
             IntVec3 centerCell = rp.rect.CenterCell;
-            SpawnDescriptor[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                SpawnDescriptor spawnDescriptor = array2[i];
+                SpawnDescriptor spawnDescriptor = array[i];
                 Thing thing = spawnDescriptor.thing;
                 // Owned by the settlement faction before it is spawned.
                 thing.SetFaction(rp.faction);

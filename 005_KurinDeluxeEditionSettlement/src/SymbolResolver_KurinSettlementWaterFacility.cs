@@ -356,10 +356,9 @@ namespace KurinDeluxeEditionSettlement
 				// For an even-sized rect, CenterCell rounds to one cell, so every offset shifts
 				// together with it.
 				IntVec3 centerCell = rp.rect.CenterCell;
-				SpawnDescriptor[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < array.Length; i++)
 				{
-					SpawnDescriptor spawnDescriptor = array2[i];
+					SpawnDescriptor spawnDescriptor = array[i];
 					Thing thing = spawnDescriptor.thing;
 					// The faction is set before spawning, so each building belongs to the
 					// settlement owner from the moment it spawns.

@@ -527,9 +527,7 @@ public class SymbolResolver_KurinSettlementWorkshopMain : SymbolResolver
 
         // Spawns the furniture in array order. Order matters only where footprints overlap,
         // because each later spawn vanishes whatever is already under it.
-        SpawnDescriptor[] array2 = array;
-
-        foreach (var spawnDescriptor in array2)
+        foreach (var spawnDescriptor in array)
         {
             var thing = spawnDescriptor.thing;
 

@@ -432,10 +432,9 @@ namespace KurinDeluxeEditionSettlement
 					GenSpawn.Spawn((map.mapTemperature.OutdoorTemp < -20f) ? ThingMaker.MakeThing(ThingDef.Named("Campfire")) : ThingMaker.MakeThing(ThingDef.Named("TorchLamp")), centerCell + intVec4, map);
 				}
 			}
-			SpawnDescriptor[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < array.Length; i++)
 			{
-				SpawnDescriptor spawnDescriptor = array2[i];
+				SpawnDescriptor spawnDescriptor = array[i];
 				Thing thing = spawnDescriptor.thing;
 				// Taken as a whole, this condition holds only for the ElectricCrematorium, and
 				// only if it has a flick switch. The other name checks cannot change the result
@@ -500,10 +499,9 @@ namespace KurinDeluxeEditionSettlement
 						rot = Rot4.North
 					}
 				};
-				SpawnDescriptor[] array4 = array3;
-				for (int j = 0; j < array4.Length; j++)
+				for (int j = 0; j < array3.Length; j++)
 				{
-					SpawnDescriptor spawnDescriptor2 = array4[j];
+					SpawnDescriptor spawnDescriptor2 = array3[j];
 					Thing thing2 = spawnDescriptor2.thing;
 					// Unlike the main loop, nothing here is flicked. Each fixture only gets the
 					// faction and its rotation.
