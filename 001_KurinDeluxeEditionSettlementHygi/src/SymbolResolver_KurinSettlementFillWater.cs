@@ -11,7 +11,7 @@ namespace KurinDeluxeEditionSettlementHygiene
 		public override void Resolve(ResolveParams rp)
 		{
 			Map map = BaseGen.globalSettings.map;
-			refuelables.Clear();
+			waterTanks.Clear();
 			using (CellRect.Enumerator iterator = rp.rect.GetEnumerator())
 			{
 				while (iterator.MoveNext())
@@ -22,24 +22,24 @@ namespace KurinDeluxeEditionSettlementHygiene
 						CompWaterStorage comp = thingList[i].TryGetComp<CompWaterStorage>();
 						// A multi-cell tank appears in every cell it covers, so the Contains check
 						// keeps each tank to one entry and one fill.
-						if (comp != null && !refuelables.Contains(comp))
+						if (comp != null && !waterTanks.Contains(comp))
 						{
-							refuelables.Add(comp);
+							waterTanks.Add(comp);
 						}
 					}
 				}
 			}
-			for (int j = 0; j < refuelables.Count; j++)
+			for (int j = 0; j < waterTanks.Count; j++)
 			{
-				refuelables[j].FillTank();
+				waterTanks[j].FillTank();
 			}
-			refuelables.Clear();
+			waterTanks.Clear();
 		}
 
 		/// <summary>
 		/// Shared static buffer, cleared before and after each Resolve so no tanks carry over
 		/// between settlements.
 		/// </summary>
-		private static List<CompWaterStorage> refuelables = new List<CompWaterStorage>();
+		private static List<CompWaterStorage> waterTanks = new List<CompWaterStorage>();
 	}
 }

@@ -714,13 +714,13 @@ namespace KurinDeluxeEditionSettlement
             // name. The "Radio_Spacer" def must come from that add-on.
             if (ModsConfig.IsActive("VanillaExpanded.VFECore") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded"))
             {
-                IntVec3 intVec = new IntVec3(-7, 0, 0);
+                IntVec3 radioOffset = new IntVec3(-7, 0, 0);
                 // The radio is not given a faction, unlike the descriptor things.
-                Thing thing2 = ThingMaker.MakeThing(ThingDef.Named("Radio_Spacer"), null);
-                Rot4 random = Rot4.South;
+                Thing radio = ThingMaker.MakeThing(ThingDef.Named("Radio_Spacer"), null);
+                Rot4 rot = Rot4.South;
                 // Unlike the spawn loops, this call uses the local map variable. It holds the same
                 // BaseGen.globalSettings.map, so both refer to one map.
-                GenSpawn.Spawn(thing2, centerCell + intVec, map, random, WipeMode.Vanish, false, false);
+                GenSpawn.Spawn(radio, centerCell + radioOffset, map, rot, WipeMode.Vanish, false, false);
             }
         }
 

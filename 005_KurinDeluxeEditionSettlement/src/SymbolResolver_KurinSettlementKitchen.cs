@@ -187,9 +187,9 @@ public class SymbolResolver_KurinSettlementKitchen : SymbolResolver
         if (ModsConfig.IsActive("VanillaExpanded.VFEProduction") || ModLister.HasActiveModWithName("Vanilla Furniture Expanded - Production"))
         {
             IntVec3 loc = new IntVec3(-1, 0, 1);
-            Thing thing2 = ThingMaker.MakeThing(ThingDef.Named("VFE_KitchenSinkCabinet"));
+            Thing sink = ThingMaker.MakeThing(ThingDef.Named("VFE_KitchenSinkCabinet"));
             Rot4 rot = Rot4.South;
-            GenSpawn.Spawn(thing2, centerCell + loc, map, rot);
+            GenSpawn.Spawn(sink, centerCell + loc, map, rot);
         }
     }
 }

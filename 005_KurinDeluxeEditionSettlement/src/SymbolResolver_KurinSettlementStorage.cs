@@ -532,12 +532,12 @@ namespace KurinDeluxeEditionSettlement
             IntVec3 centerCell = rp.rect.CenterCell;
             // Two extra conduits 14 cells east and west of center, spawned outside the list;
             // unlike the listed things they get no faction.
-            IntVec3 intVec = new IntVec3(14, 0, 0);
-            IntVec3 intVec2 = new IntVec3(-14, 0, 0);
+            IntVec3 eastConduitOffset = new IntVec3(14, 0, 0);
+            IntVec3 westConduitOffset = new IntVec3(-14, 0, 0);
             // WipeMode.Vanish removes whatever already occupies the cell so the conduit always
             // spawns there.
-            GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + intVec, map, WipeMode.Vanish);
-            GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + intVec2, map, WipeMode.Vanish);
+            GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + eastConduitOffset, map, WipeMode.Vanish);
+            GenSpawn.Spawn(ThingMaker.MakeThing(ThingDefOf.PowerConduit), centerCell + westConduitOffset, map, WipeMode.Vanish);
             for (int i = 0; i < array.Length; i++)
             {
                 SpawnDescriptor spawnDescriptor = array[i];
