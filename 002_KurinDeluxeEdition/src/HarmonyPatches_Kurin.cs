@@ -36,23 +36,23 @@ namespace KurinDeluxeEdition
 					// costs 202968.
 					int costIcarus = (int)(405936f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 					int costIcarusGold = (int)(40590f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
-					string text = ThingDefOf.Silver.LabelCap.ToLower();
+					string silver = ThingDefOf.Silver.LabelCap.ToLower();
 					string gold = ThingDefOf.Gold.LabelCap.ToLower();
-					TaggedString taggedString = "KurinRequestCallMisc".Translate();
-					TaggedString taggedString2 = "KurinRequestCallTradingShuttle".Translate();
-					TaggedString taggedString3 = "KurinRequestCallProbationer".Translate();
-					TaggedString taggedString4 = "KurinRequestCallQuest".Translate();
+					TaggedString miscLabel = "KurinRequestCallMisc".Translate();
+					TaggedString tradingLabel = "KurinRequestCallTradingShuttle".Translate();
+					TaggedString probationerLabel = "KurinRequestCallProbationer".Translate();
+					TaggedString questLabel = "KurinRequestCallQuest".Translate();
 					// The label shows the gold price or the silver price depending on the setting.
 					// The same setting later decides which check and which payment are used, so
 					// the two must stay in step.
-					TaggedString taggedString5 = ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? "KurinRequestBuyIcarus".Translate(costIcarusGold, gold) : "KurinRequestBuyIcarus".Translate(costIcarus, text);
-					TaggedString taggedString6 = "KurinRequestCallOrbitalSupport".Translate();
-					DiaOption miscOption = new DiaOption(taggedString);
-					DiaOption tradingOption = new DiaOption(taggedString2);
-					DiaOption probationerOption = new DiaOption(taggedString3);
-					DiaOption questOption = new DiaOption(taggedString4);
-					DiaOption diaOption = new DiaOption(taggedString5);
-					DiaOption diaOption2 = new DiaOption(taggedString6);
+					TaggedString icarusLabel = ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? "KurinRequestBuyIcarus".Translate(costIcarusGold, gold) : "KurinRequestBuyIcarus".Translate(costIcarus, silver);
+					TaggedString orbitalSupportLabel = "KurinRequestCallOrbitalSupport".Translate();
+					DiaOption miscOption = new DiaOption(miscLabel);
+					DiaOption tradingOption = new DiaOption(tradingLabel);
+					DiaOption probationerOption = new DiaOption(probationerLabel);
+					DiaOption questOption = new DiaOption(questLabel);
+					DiaOption diaOption = new DiaOption(icarusLabel);
+					DiaOption diaOption2 = new DiaOption(orbitalSupportLabel);
 					int costTradingShuttles = (int)(350f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 					int costWeather = (int)(350f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
 					int costCondition = (int)(850f * ModSettings_Kurin.Instance.kurinCallsPriceOffsetFloat);
@@ -76,8 +76,8 @@ namespace KurinDeluxeEdition
 					if (faction.PlayerRelationKind == FactionRelationKind.Hostile)
 					{
 						DiaOption diaOption3 = new DiaOption("KurinRequestCallPeaceTalks".Translate());
-						TaggedString taggedString7 = "KurinRequestCallPeaceTalksNote".Translate(faction.Name);
-						diaOption3.link = new DiaNode(taggedString7.CapitalizeFirst())
+						TaggedString nodeText = "KurinRequestCallPeaceTalksNote".Translate(faction.Name);
+						diaOption3.link = new DiaNode(nodeText.CapitalizeFirst())
 						{
 							options = 
 							{
@@ -157,8 +157,8 @@ namespace KurinDeluxeEdition
 						// From here on, everything is built only for an allied faction and a
 						// negotiator with usable Social skill.
 						DiaOption diaOption4 = tradingOption;
-						TaggedString taggedString7 = "KurinRequestCallSubjectShuttle".Translate(faction.leader);
-						DiaNode diaNode = diaOption4.link = new DiaNode(taggedString7.CapitalizeFirst());
+						TaggedString nodeText = "KurinRequestCallSubjectShuttle".Translate(faction.leader);
+						DiaNode diaNode = diaOption4.link = new DiaNode(nodeText.CapitalizeFirst());
 						// Goodwill-priced shuttles pass their cost as the goodwill argument. That
 						// amount is negated before it is applied, so 5 here lowers goodwill by 5.
 						// Success also starts the shuttle cooldown.
@@ -210,7 +210,7 @@ namespace KurinDeluxeEdition
 						diaNode.options.Add(diaOption9);
 						// The silver-priced shuttles pass 0 goodwill. Success still sets the
 						// shuttle cooldown through the trading goodwill helper.
-						DiaOption diaOption10 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_StandardTradingShuttle.LabelCap.ToLower(), costTradingShuttles, text));
+						DiaOption diaOption10 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_StandardTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
 						diaOption10.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption10.action = delegate ()
 						{
@@ -222,7 +222,7 @@ namespace KurinDeluxeEdition
 							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
 						};
 						diaNode.options.Add(diaOption10);
-						DiaOption diaOption11 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ExoticTradingShuttle.LabelCap.ToLower(), costTradingShuttles, text));
+						DiaOption diaOption11 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ExoticTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
 						diaOption11.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption11.action = delegate ()
 						{
@@ -232,7 +232,7 @@ namespace KurinDeluxeEdition
 							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
 						};
 						diaNode.options.Add(diaOption11);
-						DiaOption diaOption12 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FoodTradingShuttle.LabelCap.ToLower(), costTradingShuttles, text));
+						DiaOption diaOption12 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FoodTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
 						diaOption12.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption12.action = delegate ()
 						{
@@ -242,7 +242,7 @@ namespace KurinDeluxeEdition
 							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
 						};
 						diaNode.options.Add(diaOption12);
-						DiaOption diaOption13 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MedicalTradingShuttle.LabelCap.ToLower(), costTradingShuttles, text));
+						DiaOption diaOption13 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MedicalTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
 						diaOption13.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption13.action = delegate ()
 						{
@@ -252,7 +252,7 @@ namespace KurinDeluxeEdition
 							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
 						};
 						diaNode.options.Add(diaOption13);
-						DiaOption diaOption14 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ResellerTradingShuttle.LabelCap.ToLower(), costTradingShuttles, text));
+						DiaOption diaOption14 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ResellerTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
 						diaOption14.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption14.action = delegate ()
 						{
@@ -308,9 +308,9 @@ namespace KurinDeluxeEdition
 						__result.options.Insert(__result.options.Count - 1, diaOption);
 						__result.options.Insert(__result.options.Count - 1, diaOption2);
 						DiaOption diaOption16 = diaOption2;
-						taggedString7 = "KurinRequestCallSubject".Translate(faction.leader);
-						DiaNode diaNode2 = diaOption16.link = new DiaNode(taggedString7.CapitalizeFirst());
-						DiaOption diaOption17 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.Bombardment.LabelCap.ToLower(), costBeam, text)) : new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.Bombardment.LabelCap.ToLower(), costBeamGold, gold));
+						nodeText = "KurinRequestCallSubject".Translate(faction.leader);
+						DiaNode diaNode2 = diaOption16.link = new DiaNode(nodeText.CapitalizeFirst());
+						DiaOption diaOption17 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.Bombardment.LabelCap.ToLower(), costBeam, silver)) : new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.Bombardment.LabelCap.ToLower(), costBeamGold, gold));
 						// resolveTree closes the faction dialog so that the confirmation box and
 						// the map targeter that follow are not drawn beneath it.
 						diaOption17.resolveTree = true;
@@ -335,7 +335,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode2.options.Add(diaOption17);
-						DiaOption diaOption18 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.PowerBeam.LabelCap.ToLower(), costBeam, text)) : new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.PowerBeam.LabelCap.ToLower(), costBeamGold, gold));
+						DiaOption diaOption18 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.PowerBeam.LabelCap.ToLower(), costBeam, silver)) : new DiaOption("KurinRequestCallCost".Translate(ThingDefOf.PowerBeam.LabelCap.ToLower(), costBeamGold, gold));
 						diaOption18.resolveTree = true;
 						diaOption18.action = delegate ()
 						{
@@ -390,17 +390,17 @@ namespace KurinDeluxeEdition
 							tradingOption.Disable("WaitTime".Translate(kurinShuttleRequestDisabledUntil.ToStringTicksToPeriod(true, false, true, true, false)));
 						}
 						DiaOption diaOption20 = miscOption;
-						taggedString7 = "KurinRequestCallSubject".Translate(faction.leader);
-						DiaNode diaNode3 = diaOption20.link = new DiaNode(taggedString7.CapitalizeFirst());
+						nodeText = "KurinRequestCallSubject".Translate(faction.leader);
+						DiaNode diaNode3 = diaOption20.link = new DiaNode(nodeText.CapitalizeFirst());
 						DiaOption diaOption21 = probationerOption;
-						taggedString7 = "KurinRequestCallSubject".Translate(faction.leader);
-						DiaNode diaNode4 = diaOption21.link = new DiaNode(taggedString7.CapitalizeFirst());
+						nodeText = "KurinRequestCallSubject".Translate(faction.leader);
+						DiaNode diaNode4 = diaOption21.link = new DiaNode(nodeText.CapitalizeFirst());
 						DiaOption diaOption22 = questOption;
-						taggedString7 = "KurinRequestCallSubject".Translate(faction.leader);
-						DiaNode diaNode5 = diaOption22.link = new DiaNode(taggedString7.CapitalizeFirst());
+						nodeText = "KurinRequestCallSubject".Translate(faction.leader);
+						DiaNode diaNode5 = diaOption22.link = new DiaNode(nodeText.CapitalizeFirst());
 						// The weather label is built from the def's label plus the lowercased
 						// literal "Weather". The text is not a translation key.
-						DiaOption diaOption23 = new DiaOption("KurinRequestCallCost".Translate(WeatherDef.Named("SnowHard").LabelCap.ToLower() + " " + "Weather".ToLower(), costWeather, text));
+						DiaOption diaOption23 = new DiaOption("KurinRequestCallCost".Translate(WeatherDef.Named("SnowHard").LabelCap.ToLower() + " " + "Weather".ToLower(), costWeather, silver));
 						diaOption23.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption23.action = delegate ()
 						{
@@ -433,7 +433,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode3.options.Add(diaOption23);
-						DiaOption diaOption24 = new DiaOption("KurinRequestCallCost".Translate(WeatherDef.Named("Rain").LabelCap.ToLower() + " " + "Weather".ToLower(), costWeather, text));
+						DiaOption diaOption24 = new DiaOption("KurinRequestCallCost".Translate(WeatherDef.Named("Rain").LabelCap.ToLower() + " " + "Weather".ToLower(), costWeather, silver));
 						diaOption24.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption24.action = delegate ()
 						{
@@ -462,7 +462,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode3.options.Add(diaOption24);
-						DiaOption diaOption25 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.ToxicFallout.LabelCap.ToLower(), costCondition, text)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.ToxicFallout.LabelCap.ToLower(), costConditionGold, gold));
+						DiaOption diaOption25 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.ToxicFallout.LabelCap.ToLower(), costCondition, silver)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.ToxicFallout.LabelCap.ToLower(), costConditionGold, gold));
 						diaOption25.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption25.action = delegate ()
 						{
@@ -499,7 +499,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode3.options.Add(diaOption25);
-						DiaOption diaOption26 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.HeatWave.LabelCap.ToLower(), costCondition, text)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.HeatWave.LabelCap.ToLower(), costConditionGold, gold));
+						DiaOption diaOption26 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.HeatWave.LabelCap.ToLower(), costCondition, silver)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.HeatWave.LabelCap.ToLower(), costConditionGold, gold));
 						diaOption26.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption26.action = delegate ()
 						{
@@ -531,7 +531,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode3.options.Add(diaOption26);
-						DiaOption diaOption27 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.VolcanicWinter.LabelCap.ToLower(), costCondition, text)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.VolcanicWinter.LabelCap.ToLower(), costConditionGold, gold));
+						DiaOption diaOption27 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.VolcanicWinter.LabelCap.ToLower(), costCondition, silver)) : new DiaOption("KurinRequestCallCost".Translate(GameConditionDefOf.VolcanicWinter.LabelCap.ToLower(), costConditionGold, gold));
 						diaOption27.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption27.action = delegate ()
 						{
@@ -612,7 +612,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode4.options.Add(diaOption29);
-						DiaOption diaOption30 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ProbationerJoin.LabelCap.ToLower(), costProbationer, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ProbationerJoin.LabelCap.ToLower(), costProbationerGold, gold));
+						DiaOption diaOption30 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ProbationerJoin.LabelCap.ToLower(), costProbationer, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ProbationerJoin.LabelCap.ToLower(), costProbationerGold, gold));
 						diaOption30.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption30.action = delegate ()
 						{
@@ -655,7 +655,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode4.options.Add(diaOption30);
-						DiaOption diaOption31 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_WorkerProbationerJoin.LabelCap.ToLower(), costWorker, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_WorkerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
+						DiaOption diaOption31 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_WorkerProbationerJoin.LabelCap.ToLower(), costWorker, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_WorkerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
 						diaOption31.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption31.action = delegate ()
 						{
@@ -687,7 +687,7 @@ namespace KurinDeluxeEdition
 						};
 						diaNode4.options.Add(diaOption31);
 						// Miner and farmer recruits share the worker price.
-						DiaOption diaOption32 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MinerProbationerJoin.LabelCap.ToLower(), costWorker, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MinerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
+						DiaOption diaOption32 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MinerProbationerJoin.LabelCap.ToLower(), costWorker, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MinerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
 						diaOption32.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption32.action = delegate ()
 						{
@@ -718,7 +718,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode4.options.Add(diaOption32);
-						DiaOption diaOption33 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FarmerProbationerJoin.LabelCap.ToLower(), costWorker, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FarmerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
+						DiaOption diaOption33 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FarmerProbationerJoin.LabelCap.ToLower(), costWorker, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FarmerProbationerJoin.LabelCap.ToLower(), costWorkerGold, gold));
 						diaOption33.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption33.action = delegate ()
 						{
@@ -749,7 +749,7 @@ namespace KurinDeluxeEdition
 							Find.WindowStack.Add(window);
 						};
 						diaNode4.options.Add(diaOption33);
-						DiaOption diaOption34 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_SoldierProbationerJoin.LabelCap.ToLower(), costProbationerSoldier, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_SoldierProbationerJoin.LabelCap.ToLower(), costProbationerSoldierGold, gold));
+						DiaOption diaOption34 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_SoldierProbationerJoin.LabelCap.ToLower(), costProbationerSoldier, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_SoldierProbationerJoin.LabelCap.ToLower(), costProbationerSoldierGold, gold));
 						diaOption34.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption34.action = delegate ()
 						{
@@ -782,7 +782,7 @@ namespace KurinDeluxeEdition
 						diaNode4.options.Add(diaOption34);
 						// The Kimiri recruit uses the base probationer price rather than a
 						// separate one.
-						DiaOption diaOption35 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kimiri_ProbationerJoin.LabelCap.ToLower(), costProbationer, text)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kimiri_ProbationerJoin.LabelCap.ToLower(), costProbationerGold, gold));
+						DiaOption diaOption35 = !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold ? new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kimiri_ProbationerJoin.LabelCap.ToLower(), costProbationer, silver)) : new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kimiri_ProbationerJoin.LabelCap.ToLower(), costProbationerGold, gold));
 						diaOption35.linkLateBind = (() => FactionDialogMaker.FactionDialogFor(negotiator, faction));
 						diaOption35.action = delegate ()
 						{
