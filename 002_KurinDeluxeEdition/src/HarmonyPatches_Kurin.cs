@@ -1242,12 +1242,12 @@ namespace KurinDeluxeEdition
 					return;
 				}
 				List<Thing> thingList = loc.GetThingList(pawn.Map);
-				for (int num = 0; num < thingList.Count; num++)
+				for (int i = 0; i < thingList.Count; i++)
 				{
-					DefModExtension_GenderCheck checkCheck = thingList[num].def.GetModExtension<DefModExtension_GenderCheck>();
-					if (checkCheck != null)
+					DefModExtension_GenderCheck genderCheck = thingList[i].def.GetModExtension<DefModExtension_GenderCheck>();
+					if (genderCheck != null)
 					{
-						ThingWithComps thing = (ThingWithComps)thingList[num];
+						ThingWithComps thing = (ThingWithComps)thingList[i];
 						TaggedString toCheck = "ForceWear".Translate(thing.LabelShort, thing);
 						// The vanilla entry is found by matching its translated label text. If the
 						// labels differ, nothing is removed.
@@ -1255,7 +1255,7 @@ namespace KurinDeluxeEdition
 						if (toRemove != null)
 						{
 							// Pawns of any other gender keep the force-wear option unchanged.
-							if (pawn.gender == Gender.Male && !checkCheck.situableForMale)
+							if (pawn.gender == Gender.Male && !genderCheck.situableForMale)
 							{
 								opts.Remove(toRemove);
 								// A null action makes the replacement entry shown but not
@@ -1263,7 +1263,7 @@ namespace KurinDeluxeEdition
 								opts.Add(new FloatMenuOption("CannotWear".Translate(thing.Label, thing) + ": " + "KurinRefusesWear".Translate(pawn.NameShortColored), null, MenuOptionPriority.High, null, null, 0f, null, null));
 								break;
 							}
-							else if (pawn.gender == Gender.Female && !checkCheck.situableForFemale)
+							else if (pawn.gender == Gender.Female && !genderCheck.situableForFemale)
 							{
 								opts.Remove(toRemove);
 								opts.Add(new FloatMenuOption("CannotWear".Translate(thing.Label, thing) + ": " + "KurinRefusesWear".Translate(pawn.NameShortColored), null, MenuOptionPriority.High, null, null, 0f, null, null));
