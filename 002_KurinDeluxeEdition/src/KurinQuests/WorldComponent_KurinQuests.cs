@@ -122,7 +122,7 @@ namespace KurinDeluxeEdition.KurinQuests
                             // the later steps on such a tick do not run.
                             if (!TileFinder.IsValidTileForNewSettlement(tile)) return;
 
-                            List<Settlement> list = new List<Settlement>();
+                            List<Settlement> nearbySettlements = new List<Settlement>();
                             for (int i = 0; i < settlements.Count; i++)
                             {
                                 Settlement settlement = settlements[i];
@@ -132,20 +132,20 @@ namespace KurinDeluxeEdition.KurinQuests
                                 // another day's draw.
                                 if (!settlement.Faction.IsPlayer && settlement.Faction.def.settlementGenerationWeight != 0f && Find.WorldGrid.TraversalDistanceBetween(tile, settlement.Tile, true, 2147483647) <= 12)
                                 {
-                                    list.Add(settlement);
+                                    nearbySettlements.Add(settlement);
                                 }
                             }
-                            if (list.Count != 0)
+                            if (nearbySettlements.Count != 0)
                             {
-                                Settlement settlement = list.RandomElement<Settlement>();
-                                Settlement settlement2 = (Settlement)WorldObjectMaker.MakeWorldObject(WorldObjectDefOf.Settlement);
+                                Settlement neighbour = nearbySettlements.RandomElement<Settlement>();
+                                Settlement newSettlement = (Settlement)WorldObjectMaker.MakeWorldObject(WorldObjectDefOf.Settlement);
                                 // The neighbour comes from the republic-only list, so the new
                                 // settlement always belongs to the republic.
-                                settlement2.SetFaction(settlement.Faction);
-                                settlement2.Tile = tile;
-                                settlement2.Name = SettlementNameGenerator.GenerateSettlementName(settlement2, null);
-                                Find.WorldObjects.Add(settlement2);
-                                Find.LetterStack.ReceiveLetter("LetterLabelKurinExpansion".Translate(), "LetterDescKurinExpansion".Translate(factionRepublic.def.pawnsPlural, factionRepublic.Name), LetterDefOf.NeutralEvent, settlement2, null);
+                                newSettlement.SetFaction(neighbour.Faction);
+                                newSettlement.Tile = tile;
+                                newSettlement.Name = SettlementNameGenerator.GenerateSettlementName(newSettlement, null);
+                                Find.WorldObjects.Add(newSettlement);
+                                Find.LetterStack.ReceiveLetter("LetterLabelKurinExpansion".Translate(), "LetterDescKurinExpansion".Translate(factionRepublic.def.pawnsPlural, factionRepublic.Name), LetterDefOf.NeutralEvent, newSettlement, null);
                                 ExpandableWorldObjectsUtility.ExpandableWorldObjectsUpdate();
                             }
                         }
@@ -278,11 +278,11 @@ namespace KurinDeluxeEdition.KurinQuests
         private void ShuffleQueue(Quest quest)
         {
             questQueue.Clear();
-            List<QuestScriptDef> list = GetAllSubquests(quest.root).ToList<QuestScriptDef>();
+            List<QuestScriptDef> subquests = GetAllSubquests(quest.root).ToList<QuestScriptDef>();
             // With a single def no other order exists, so shuffling is skipped.
-            if (list.Count == 1)
+            if (subquests.Count == 1)
             {
-                questQueue.AddRange(list);
+                questQueue.AddRange(subquests);
                 return;
             }
             QuestScriptDef latestDef = (from q in quest.GetSubquests()
@@ -290,12 +290,12 @@ namespace KurinDeluxeEdition.KurinQuests
                                         select q).FirstOrDefault<Quest>()?.root;
             // Reshuffles up to 100 times so the latest subquest's def does not come first again.
             // After 100 failed tries, the last order is kept.
-            int num = 100;
-            while (num > 0)
+            int triesLeft = 100;
+            while (triesLeft > 0)
             {
-                num--;
+                triesLeft--;
                 questQueue.Clear();
-                questQueue.AddRange(list.InRandomOrder(null));
+                questQueue.AddRange(subquests.InRandomOrder(null));
                 // A null latestDef means no subquest has appeared yet, so any order is accepted.
                 if (!(latestDef != null) || questQueue.First<QuestScriptDef>() != latestDef)
                 {
