@@ -23,16 +23,16 @@ namespace KurinDeluxeEdition.KurinQuests
                 Log.Error("ColonistCount while not playing. This should get the starting player pawn count.");
                 return 3;
             }
-            int num = 0;
-            List<Pawn> allFreeColonists = map.mapPawns.AllHumanlikeSpawned;
-            for (int i = 0; i < allFreeColonists.Count; i++)
+            int count = 0;
+            List<Pawn> spawnedHumanlikes = map.mapPawns.AllHumanlikeSpawned;
+            for (int i = 0; i < spawnedHumanlikes.Count; i++)
             {
-                if (allFreeColonists[i].def.defName == "Kurin")
+                if (spawnedHumanlikes[i].def.defName == "Kurin")
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -45,16 +45,16 @@ namespace KurinDeluxeEdition.KurinQuests
                 Log.Error("ColonistCount while not playing. This should get the starting player pawn count.");
                 return 3;
             }
-            int num = 0;
-            List<Pawn> allFreeColonists = map.mapPawns.AllHumanlikeSpawned;
-            for (int i = 0; i < allFreeColonists.Count; i++)
+            int count = 0;
+            List<Pawn> spawnedHumanlikes = map.mapPawns.AllHumanlikeSpawned;
+            for (int i = 0; i < spawnedHumanlikes.Count; i++)
             {
-                if (allFreeColonists[i].def.defName == "Kurin" && allFreeColonists[i].story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && allFreeColonists[i].Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
+                if (spawnedHumanlikes[i].def.defName == "Kurin" && spawnedHumanlikes[i].story.traits.HasTrait(KurinDefOf.Kurin_Trait_FuriousKurin) && spawnedHumanlikes[i].Ideo?.HasMeme(KurinDefOf.Kurin_Kurinism) == true)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -68,16 +68,16 @@ namespace KurinDeluxeEdition.KurinQuests
                 Log.Error("ColonistCount while not playing. This should get the starting player pawn count.");
                 return 3;
             }
-            int num = 0;
-            List<Pawn> allFreeColonists = map.mapPawns.AllHumanlikeSpawned;
-            for (int i = 0; i < allFreeColonists.Count; i++)
+            int count = 0;
+            List<Pawn> spawnedHumanlikes = map.mapPawns.AllHumanlikeSpawned;
+            for (int i = 0; i < spawnedHumanlikes.Count; i++)
             {
-                if (allFreeColonists[i].Spawned && !allFreeColonists[i].Dead && allFreeColonists[i].Downed && allFreeColonists[i].Faction == factionRepublic)
+                if (spawnedHumanlikes[i].Spawned && !spawnedHumanlikes[i].Dead && spawnedHumanlikes[i].Downed && spawnedHumanlikes[i].Faction == factionRepublic)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -86,16 +86,16 @@ namespace KurinDeluxeEdition.KurinQuests
         /// </summary>
         public static int KIARepublicKurinsCount(Map map)
         {
-            int num = 0;
-            List<Thing> allFreeThings = map.listerThings.AllThings;
-            for (int i = 0; i < allFreeThings.Count; i++)
+            int count = 0;
+            List<Thing> allThings = map.listerThings.AllThings;
+            for (int i = 0; i < allThings.Count; i++)
             {
-                if (allFreeThings[i] is Corpse corpses && corpses.InnerPawn.RaceProps.Humanlike && corpses.InnerPawn.Faction == factionRepublic)
+                if (allThings[i] is Corpse corpse && corpse.InnerPawn.RaceProps.Humanlike && corpse.InnerPawn.Faction == factionRepublic)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -141,8 +141,8 @@ namespace KurinDeluxeEdition.KurinQuests
                 foreach (KeyValuePair<Pawn, int> selectedPawn in pawns)
                 {
                     _ = selectedPawn.Key;
-                    int num2 = selectedPawn.Value;
-                    for (int i = 0; i < num2; i++)
+                    int pawnCount = selectedPawn.Value;
+                    for (int i = 0; i < pawnCount; i++)
                     {
                         Pawn pawn = thingSetMakerDef.root.Generate().FindPawn();
                         activeDropPodInfo.innerContainer.TryAdd(pawn, 1);
