@@ -27,21 +27,21 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
             {
                 rectOfInterest = CellRect.SingleCell(map.Center);
             }
-            List<CellRect> result;
+            List<CellRect> usedRects;
             // Creates and stores the shared list when absent so later generation steps see the
             // rects claimed here.
-            if (!MapGenerator.TryGetVar<List<CellRect>>("UsedRects", out result))
+            if (!MapGenerator.TryGetVar<List<CellRect>>("UsedRects", out usedRects))
             {
-                result = new List<CellRect>();
-                MapGenerator.SetVar<List<CellRect>>("UsedRects", result);
+                usedRects = new List<CellRect>();
+                MapGenerator.SetVar<List<CellRect>>("UsedRects", usedRects);
             }
             // Fixed 7000–7500 points per map; this does not scale with the threat points the site
             // was given.
-            float num = this.defaultPawnGroupPointsRange.RandomInRange;
+            float pawnGroupPoints = this.defaultPawnGroupPointsRange.RandomInRange;
 
             ResolveParams resolveParams = default(ResolveParams);
-            resolveParams.rect = KurinLargeEnemyCamp_GetOutpostRect(rectOfInterest, result);
-            resolveParams.settlementPawnGroupPoints = new float?(num);
+            resolveParams.rect = KurinLargeEnemyCamp_GetOutpostRect(rectOfInterest, usedRects);
+            resolveParams.settlementPawnGroupPoints = new float?(pawnGroupPoints);
             resolveParams.thingSetMakerDef = ThingSetMakerDefOf.MapGen_DefaultStockpile;
             // BaseGen reads its target map from global settings, so this must be set before
             // Generate runs.
@@ -52,7 +52,7 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
 
             BaseGen.Generate();
 
-            result.Add(resolveParams.rect);
+            usedRects.Add(resolveParams.rect);
         }
 
         private static CellRect KurinLargeEnemyCamp_GetOutpostRect(CellRect rectToDefend, ICollection<CellRect> usedRects)

@@ -27,9 +27,9 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
         protected override bool CanFireNowSub(IncidentParms parms)
         {
             Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
-            Faction faction2 = Find.FactionManager.OfPlayer;
+            Faction playerFaction = Find.FactionManager.OfPlayer;
 
-            return ((faction != null && !faction.HostileTo(faction2) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out _, minDist, maxDist, false, TileFinderMode.Random, -1, false);
+            return ((faction != null && !faction.HostileTo(playerFaction) && !faction.defeated) && base.CanFireNowSub(parms)) && TileFinder.TryFindNewSiteTile(out _, minDist, maxDist, false, TileFinderMode.Random, -1, false);
         }
 
         protected override bool TryExecuteWorker(IncidentParms parms)
@@ -42,26 +42,26 @@ namespace KurinDeluxeEdition.KurinQuests.KurinEnemyCamp
             }
             Faction faction = Find.FactionManager.FirstFactionOfDef(KurinDefOf.Kurin_Faction_Republic);
             // The camp is owned by a random enemy faction of at least industrial tech.
-            Faction faction2 = Find.FactionManager.RandomEnemyFaction(false, false, false, TechLevel.Industrial);
+            Faction campFaction = Find.FactionManager.RandomEnemyFaction(false, false, false, TechLevel.Industrial);
             Site site = (WorldObjectMaker.MakeWorldObject(KurinDefOf.KurinEnemyCamp_WorldObject) as Site);
             site.Tile = siteTile;
             
             site.AddPart(new SitePart(site, KurinDefOf.KurinEnemyCamp_SitePart, KurinDefOf.KurinEnemyCamp_SitePart.Worker.GenerateDefaultParams(StorytellerUtility.DefaultSiteThreatPointsNow(), siteTile, faction)));
-            site.SetFaction(faction2);
-            ThingSetMakerParams parms2 = default(ThingSetMakerParams);
+            site.SetFaction(campFaction);
+            ThingSetMakerParams rewardParms = default(ThingSetMakerParams);
 
             // The extension's normal-camp range overrides the 6000–6500 default.
             DefModExtension_KurinFaction extension = faction.def.GetModExtension<DefModExtension_KurinFaction>();
             if (extension != null)
             {
-                parms2.totalMarketValueRange = extension.rewardRangeEnemyCamp;
+                rewardParms.totalMarketValueRange = extension.rewardRangeEnemyCamp;
             }
             else
             {
-                parms2.totalMarketValueRange = RewardTotalMarketValueRange;
+                rewardParms.totalMarketValueRange = RewardTotalMarketValueRange;
             }
 
-            List<Thing> things = KurinDefOf.Kurin_RewardStandard.root.Generate(parms2);
+            List<Thing> things = KurinDefOf.Kurin_RewardStandard.root.Generate(rewardParms);
             site.GetComponent<WorldObjectCompKurinEnemyCamp>().StartQuest(faction, 15, things);
             // Timeout is 8–12 whole days in ticks, e.g. 8 × 60000 = 480000.
             site.GetComponent<TimeoutComp>().StartTimeout(TimeoutDaysRange.RandomInRange * GenDate.TicksPerDay);

@@ -85,9 +85,9 @@ public class SymbolResolver_KurinLargeEnemyCampSandbags : SymbolResolver
                     GenSpawn.Spawn(thing, edgeCell, map);
                     continue;
                 }
-                Thing thing2 = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
-                thing2.SetFaction(rp.faction);
-                GenSpawn.Spawn(thing2, edgeCell, map);
+                Thing sandbag = ThingMaker.MakeThing(ThingDefOf.Sandbags, ThingDefOf.Cloth);
+                sandbag.SetFaction(rp.faction);
+                GenSpawn.Spawn(sandbag, edgeCell, map);
             }
         }
     }
