@@ -20,21 +20,21 @@ namespace KurinDeluxeEdition.KurinRender
 
         public override Vector3 OffsetFor(PawnRenderNode node, PawnDrawParms parms, out Vector3 pivot)
         {
-            Vector3 vector = base.OffsetFor(node, parms, out pivot);
+            Vector3 offset = base.OffsetFor(node, parms, out pivot);
             if (node is PawnRenderNode_Animated animatedNode && animatedNode.CurrentLine.drawData != null)
             {
-                Vector3 value = animatedNode.CurrentLine.drawData.OffsetForRot(parms.facing);
+                Vector3 lineOffset = animatedNode.CurrentLine.drawData.OffsetForRot(parms.facing);
                 if (node.Props.drawData != null && node.Props.drawData.scaleOffsetByBodySize && parms.pawn.story != null)
                 {
                     Vector2 size = parms.pawn.story.bodyType.bodyGraphicScale;
                     // Averages the body graphic scale, so a scale of (1.2, 0.8) leaves the offset
                     // unchanged at 1.0.
                     float bodySize = (size.x + size.y) / 2;
-                    value *= bodySize;
+                    lineOffset *= bodySize;
                 }
-                vector += value;
+                offset += lineOffset;
             }
-            return vector;
+            return offset;
         }
 
         protected override Vector3 PivotFor(PawnRenderNode node, PawnDrawParms parms)

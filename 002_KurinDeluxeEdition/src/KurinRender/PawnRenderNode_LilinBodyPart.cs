@@ -44,24 +44,24 @@ namespace KurinDeluxeEdition.KurinRender
         /// </summary>
         public Color LilinColorFor(Pawn pawn)
         {
-            Color white = Color.white;
+            Color color = Color.white;
 
             DefModExtension_LilinPawnkind extension = pawn.kindDef.GetModExtension<DefModExtension_LilinPawnkind>();
             if (extension != null)
             {
-                white = extension.color;
+                color = extension.color;
             }
 
-            white *= props.colorRGBPostFactor;
+            color *= props.colorRGBPostFactor;
 
             // The rotten tint is applied after the post factor, so it works on the already scaled
             // colour.
             if (props.useRottenColor && pawn.Drawer.renderer.CurRotDrawMode == RotDrawMode.Rotting)
             {
-                white = PawnRenderUtility.GetRottenColor(white);
+                color = PawnRenderUtility.GetRottenColor(color);
             }
 
-            return white;
+            return color;
         }
 
         /// <summary>
@@ -69,22 +69,22 @@ namespace KurinDeluxeEdition.KurinRender
         /// </summary>
         public Color LilinColorTwoFor(Pawn pawn)
         {
-            Color white = Color.white;
+            Color color = Color.white;
 
             DefModExtension_LilinPawnkind extension = pawn.kindDef.GetModExtension<DefModExtension_LilinPawnkind>();
             if (extension != null)
             {
-                white = extension.colorTwo;
+                color = extension.colorTwo;
             }
 
-            white *= props.colorRGBPostFactor;
+            color *= props.colorRGBPostFactor;
 
             if (props.useRottenColor && pawn.Drawer.renderer.CurRotDrawMode == RotDrawMode.Rotting)
             {
-                white = PawnRenderUtility.GetRottenColor(white);
+                color = PawnRenderUtility.GetRottenColor(color);
             }
 
-            return white;
+            return color;
         }
 
         /// <summary>

@@ -14,18 +14,18 @@ namespace KurinDeluxeEdition.KurinRender
             if (parms.pawn.gender == Gender.Male && parms.pawn.ageTracker.CurLifeStage.defName == "HumanlikeTeenager")
             {
                 // Starts from the head base offset for this facing, lowered by 0.191.
-                Vector3 val = parms.pawn.Drawer.renderer.BaseHeadOffsetAt(parms.facing) + new Vector3(0f, 0f, -0.191f);
+                Vector3 headOffset = parms.pawn.Drawer.renderer.BaseHeadOffsetAt(parms.facing) + new Vector3(0f, 0f, -0.191f);
                 // Side facings get an extra 0.05 nudge; both are subtracted below, so east shifts
                 // the head 0.05 left and west shifts it 0.05 right.
                 if (parms.facing == Rot4.East)
                 {
-                    val.x += 0.05f;
+                    headOffset.x += 0.05f;
                 }
                 else if (parms.facing == Rot4.West)
                 {
-                    val.x -= 0.05f;
+                    headOffset.x -= 0.05f;
                 }
-                offset -= val;
+                offset -= headOffset;
             }
         }
     }

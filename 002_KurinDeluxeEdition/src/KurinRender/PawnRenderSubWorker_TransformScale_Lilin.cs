@@ -22,10 +22,10 @@ namespace KurinDeluxeEdition.KurinRender
         public override void TransformOffset(PawnRenderNode node, PawnDrawParms parms, ref Vector3 offset, ref Vector3 pivot)
         {
             base.TransformOffset(node, parms, ref offset, ref pivot);
-            Vector3 val = node.Props.drawData.OffsetForRot(parms.facing);
+            Vector3 drawOffset = node.Props.drawData.OffsetForRot(parms.facing);
             float bodyGraphicScale = parms.pawn.ageTracker.CurLifeStageRace.def.bodySizeFactor;
-            val -= val * bodyGraphicScale;
-            offset -= val;
+            drawOffset -= drawOffset * bodyGraphicScale;
+            offset -= drawOffset;
         }
     }
 }
