@@ -80,7 +80,7 @@ public class CaravanArrivalAction_KurinPracticalHelping : CaravanArrivalAction
         return CaravanArrivalActionUtility.GetFloatMenuOptions(
             delegate { return CanVisit(caravan, settlement); },
             delegate { return new CaravanArrivalAction_KurinPracticalHelping(settlement); },
-            ((string)"VisitSettlement".Translate((NamedArgument)settlement.Label)),
+            "VisitSettlement".Translate(settlement.Label),
             caravan, settlement.Tile, settlement);
     }
 }
