@@ -130,7 +130,7 @@ namespace KurinDeluxeEdition.KurinQuests
                                 // tiles of travel. For example, if all republic settlements are 13
                                 // or more tiles from the drawn tile, nothing is founded until
                                 // another day's draw.
-                                if (!settlement.Faction.IsPlayer && settlement.Faction.def.settlementGenerationWeight != 0f && Find.WorldGrid.TraversalDistanceBetween(tile, settlement.Tile, true, 2147483647) <= 12)
+                                if (!settlement.Faction.IsPlayer && settlement.Faction.def.settlementGenerationWeight != 0f && Find.WorldGrid.TraversalDistanceBetween(tile, settlement.Tile, true, int.MaxValue) <= 12)
                                 {
                                     nearbySettlements.Add(settlement);
                                 }
