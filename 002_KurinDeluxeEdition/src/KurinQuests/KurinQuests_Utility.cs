@@ -140,7 +140,6 @@ namespace KurinDeluxeEdition.KurinQuests
                 ActiveDropPodInfo activeDropPodInfo = new ActiveDropPodInfo();
                 foreach (KeyValuePair<Pawn, int> selectedPawn in pawns)
                 {
-                    _ = selectedPawn.Key;
                     int pawnCount = selectedPawn.Value;
                     for (int i = 0; i < pawnCount; i++)
                     {
