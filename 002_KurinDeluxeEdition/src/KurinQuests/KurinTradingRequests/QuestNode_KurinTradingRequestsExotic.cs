@@ -24,9 +24,9 @@ internal class QuestNode_KurinTradingRequestsExotic : QuestNode
 	protected override void RunInt()
 	{
 		Slate slate = QuestGen.slate;
-		Thing thing = IncidentWorker_KurinTradingRequests.MakeExoticTradingShuttle(QuestGen.slate.Get<Map>("map"));
-		QuestGen.slate.Set(storeAs.GetValue(slate), thing);
+		Thing shuttle = IncidentWorker_KurinTradingRequests.MakeExoticTradingShuttle(QuestGen.slate.Get<Map>("map"));
+		QuestGen.slate.Set(storeAs.GetValue(slate), shuttle);
 		// For example, storeAs "shuttle" also stores its label under "shuttle_label".
-		QuestGen.slate.Set(storeAs.GetValue(slate) + "_label", thing.LabelCap);
+		QuestGen.slate.Set(storeAs.GetValue(slate) + "_label", shuttle.LabelCap);
 	}
 }

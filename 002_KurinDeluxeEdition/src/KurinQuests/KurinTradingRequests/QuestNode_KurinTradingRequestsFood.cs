@@ -23,8 +23,8 @@ internal class QuestNode_KurinTradingRequestsFood : QuestNode
 		Slate slate = QuestGen.slate;
 		// Works like the exotic node but builds a food shuttle; its label goes under storeAs +
 		// "_label".
-		Thing thing = IncidentWorker_KurinTradingRequests.MakeFoodTradingShuttle(QuestGen.slate.Get<Map>("map"));
-		QuestGen.slate.Set(storeAs.GetValue(slate), thing);
-		QuestGen.slate.Set(storeAs.GetValue(slate) + "_label", thing.LabelCap);
+		Thing shuttle = IncidentWorker_KurinTradingRequests.MakeFoodTradingShuttle(QuestGen.slate.Get<Map>("map"));
+		QuestGen.slate.Set(storeAs.GetValue(slate), shuttle);
+		QuestGen.slate.Set(storeAs.GetValue(slate) + "_label", shuttle.LabelCap);
 	}
 }

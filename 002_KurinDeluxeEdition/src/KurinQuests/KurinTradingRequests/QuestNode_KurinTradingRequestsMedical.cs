@@ -18,8 +18,8 @@ internal class QuestNode_KurinTradingRequestsMedical : QuestNode
   protected override void RunInt()
   {
     Slate slate = QuestGen.slate;
-    Thing thing = IncidentWorker_KurinTradingRequests.MakeMedicalTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
-    QuestGen.slate.Set<Thing>(storeAs.GetValue(slate), thing);
-    QuestGen.slate.Set<string>(storeAs.GetValue(slate) + "_label", thing.LabelCap);
+    Thing shuttle = IncidentWorker_KurinTradingRequests.MakeMedicalTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
+    QuestGen.slate.Set<Thing>(storeAs.GetValue(slate), shuttle);
+    QuestGen.slate.Set<string>(storeAs.GetValue(slate) + "_label", shuttle.LabelCap);
   }
 }

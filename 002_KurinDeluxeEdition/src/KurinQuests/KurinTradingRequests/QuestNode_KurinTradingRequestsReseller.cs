@@ -18,8 +18,8 @@ internal class QuestNode_KurinTradingRequestsReseller : QuestNode
   protected override void RunInt()
   {
     Slate slate = QuestGen.slate;
-    Thing thing = IncidentWorker_KurinTradingRequests.MakeResellerTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
-    QuestGen.slate.Set<Thing>(this.storeAs.GetValue(slate), thing);
-    QuestGen.slate.Set<string>(this.storeAs.GetValue(slate) + "_label", thing.LabelCap);
+    Thing shuttle = IncidentWorker_KurinTradingRequests.MakeResellerTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
+    QuestGen.slate.Set<Thing>(this.storeAs.GetValue(slate), shuttle);
+    QuestGen.slate.Set<string>(this.storeAs.GetValue(slate) + "_label", shuttle.LabelCap);
   }
 }

@@ -18,8 +18,8 @@ internal class QuestNode_KurinTradingRequestsStandard : QuestNode
   {
     Slate slate = QuestGen.slate;
     // The shuttle is built now, so later nodes can show its label before the signal fires.
-    Thing thing = IncidentWorker_KurinTradingRequests.MakeStandardTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
-    QuestGen.slate.Set<Thing>(storeAs.GetValue(slate), thing);
-    QuestGen.slate.Set<string>(storeAs.GetValue(slate) + "_label", thing.LabelCap);
+    Thing shuttle = IncidentWorker_KurinTradingRequests.MakeStandardTradingShuttle(QuestGen.slate.Get<Map>(name: "map"));
+    QuestGen.slate.Set<Thing>(storeAs.GetValue(slate), shuttle);
+    QuestGen.slate.Set<string>(storeAs.GetValue(slate) + "_label", shuttle.LabelCap);
   }
 }
