@@ -106,14 +106,14 @@ public class CompComfortSomeone : CompAbilityEffect
         int socialLevel = doer.skills.GetSkill(SkillDefOf.Social).Level;
         float talking = doer.health.capacities.GetLevel(PawnCapacityDefOf.Talking);
         float consLv = doer.health.capacities.GetLevel(PawnCapacityDefOf.Consciousness);
-        float hai = doer.GetStatValue(StatDefOf.SocialImpact);
-        float hah = doer.GetStatValue(StatDefOf.NegotiationAbility);
+        float socialImpact = doer.GetStatValue(StatDefOf.SocialImpact);
+        float negotiationAbility = doer.GetStatValue(StatDefOf.NegotiationAbility);
         float opinion = target.relations.OpinionOf(doer) * 0.2f;
         float mood = doer.needs.mood.CurLevelPercentage;
         // Example: social 10, talking 1, opinion 50 (gives 10), mood 0.5, impact 1, negotiation 1,
         // consciousness 1: (10+10+0.5)*(2*1) = 41, just enough to pass.
-        float value = ((socialLevel * talking) + opinion + mood) * ((hai + hah) * consLv);
-        Log.Message("[KTTFDE]: " + string.Format("{0}'s try on {1} => (({2} * {3}) + {4}({5}'s Opinion*0.2) + {6}) * (({7} + {8}) * {9}) = {10}", doer.NameShortColored, target.NameShortColored, socialLevel, talking, opinion, target.NameShortColored , mood, hai, hah, consLv, value));
+        float value = ((socialLevel * talking) + opinion + mood) * ((socialImpact + negotiationAbility) * consLv);
+        Log.Message("[KTTFDE]: " + string.Format("{0}'s try on {1} => (({2} * {3}) + {4}({5}'s Opinion*0.2) + {6}) * (({7} + {8}) * {9}) = {10}", doer.NameShortColored, target.NameShortColored, socialLevel, talking, opinion, target.NameShortColored , mood, socialImpact, negotiationAbility, consLv, value));
         return value;
     }
 }
