@@ -46,7 +46,7 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 
 	public float powerConsumptionFactorIdle = 0.1f;
 
-	private Sustainer SUStainer;
+	private Sustainer sustainer;
 
 	/// <summary>
 	/// Fraction of the work done, e.g. printingTime 2500 with 1000 ticks left gives 0.6.
@@ -394,33 +394,33 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 
 	public void ExtraWorkAction()
 	{
-		if (!compPowerTrader.PowerOn && SUStainer != null && !SUStainer.Ended)
+		if (!compPowerTrader.PowerOn && sustainer != null && !sustainer.Ended)
 		{
-			SUStainer.End();
+			sustainer.End();
 		}
 
 		if (printingStage == PrintingStage.Working)
 		{
 			// Retry a finished or missing sustainer only every 100 ticks and only while powered.
 			if (compPowerTrader.PowerOn && Current.Game.tickManager.TicksGame % 100 == 0 &&
-			    (SUStainer == null || SUStainer.Ended))
+			    (sustainer == null || sustainer.Ended))
 			{
 				SoundDef named = SoundDef.Named("Kurin_Sound_Charging_Station");
 				if (named is { sustain: true })
 				{
 					SoundInfo info = SoundInfo.InMap(this, MaintenanceType.PerTick);
-					SUStainer = named.TrySpawnSustainer(info);
+					sustainer = named.TrySpawnSustainer(info);
 				}
 			}
 
-			if (SUStainer != null && !SUStainer.Ended)
+			if (sustainer != null && !sustainer.Ended)
 			{
-				SUStainer.Maintain();
+				sustainer.Maintain();
 			}
 		}
-		else if ((SUStainer != null) && !SUStainer.Ended)
+		else if ((sustainer != null) && !sustainer.Ended)
 		{
-			SUStainer.End();
+			sustainer.End();
 		}
 	}
 
