@@ -125,15 +125,15 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 
 	public override IEnumerable<Gizmo> GetGizmos()
 	{
-		List<Gizmo> list = new List<Gizmo>(base.GetGizmos());
+		List<Gizmo> gizmos = new List<Gizmo>(base.GetGizmos());
 		// No charge command while Finished, so the product is dropped before anything new starts.
 		if (printingStage != PrintingStage.Finished)
 		{
-			list.Insert(0, new Command_KurinChargingStation_Charging(this));
+			gizmos.Insert(0, new Command_KurinChargingStation_Charging(this));
 		}
 		if (DebugSettings.ShowDevGizmos && thingPrinted != null)
 		{
-			list.Insert(0, new Command_Action
+			gizmos.Insert(0, new Command_Action
 			{
 				defaultLabel = "DEBUG: Finish printing",
 				action = delegate
@@ -142,19 +142,19 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 				}
 			});
 		}
-		return list;
+		return gizmos;
 	}
 
 	public virtual bool ReadyToCraft()
 	{
-		IEnumerable<KurinFabricator_RequestUtility> enumerable = ingredientsUtility.PendingRequests();
+		IEnumerable<KurinFabricator_RequestUtility> pendingRequests = ingredientsUtility.PendingRequests();
 		// A null or empty request list both mean nothing is left to deliver.
-		bool flag = enumerable == null;
-		if (enumerable != null && enumerable.Count() == 0)
+		bool noRequestsLeft = pendingRequests == null;
+		if (pendingRequests != null && pendingRequests.Count() == 0)
 		{
-			flag = true;
+			noRequestsLeft = true;
 		}
-		return printingStage == PrintingStage.Filling && flag;
+		return printingStage == PrintingStage.Filling && noRequestsLeft;
 	}
 
 	public virtual void StartProcessing()
@@ -242,19 +242,19 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 
 		if (printingStage == PrintingStage.Filling)
 		{
-			bool flag = true;
+			bool hasAllIngredients = true;
 			foreach (KurinFabricator_RequestUtility ingredient in ingredientsUtility.ingredients)
 			{
-				int num = ingredients.TotalStackCountOfDef(ingredient.thingDef);
-				if (num < ingredient.amount)
+				int storedCount = ingredients.TotalStackCountOfDef(ingredient.thingDef);
+				if (storedCount < ingredient.amount)
 				{
-					stringBuilder.Append("KurinFabricatorNeed".Translate(ingredient.amount - num,
+					stringBuilder.Append("KurinFabricatorNeed".Translate(ingredient.amount - storedCount,
 						ingredient.thingDef.LabelCap.ToLower()) + "\n");
-					flag = false;
+					hasAllIngredients = false;
 				}
 			}
 
-			if (!flag)
+			if (!hasAllIngredients)
 			{
 				stringBuilder.AppendLine();
 			}
@@ -291,14 +291,14 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 			{
 				case PrintingStage.Filling:
 				{
-					IEnumerable<KurinFabricator_RequestUtility> enumerable = ingredientsUtility.PendingRequests();
-					bool flag = enumerable == null;
-					if (enumerable != null && enumerable.Count() == 0)
+					IEnumerable<KurinFabricator_RequestUtility> pendingRequests = ingredientsUtility.PendingRequests();
+					bool noRequestsLeft = pendingRequests == null;
+					if (pendingRequests != null && pendingRequests.Count() == 0)
 					{
-						flag = true;
+						noRequestsLeft = true;
 					}
 
-					if (flag)
+					if (noRequestsLeft)
 					{
 						StartPrinting();
 					}
@@ -320,8 +320,8 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 								// interval.
 								if (ingredients.Any((Thing thing) => thing.def == ingredient.thingDef))
 								{
-									Thing thing2 = ingredients.First((Thing thing) => thing.def == ingredient.thingDef);
-									if (thing2 != null)
+									Thing ingredientThing = ingredients.First((Thing thing) => thing.def == ingredient.thingDef);
+									if (ingredientThing != null)
 									{
 										// Amount spread over CraftingTicks/resourceTick intervals,
 										// rounded up and capped at the stack; e.g. amount 10,
@@ -329,8 +329,8 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 										// ceil(10/4) = 3.
 										int count = Math.Min(
 											(int)Math.Ceiling(ingredient.amount /
-											                  ((float)CraftingTicks / resourceTick)), thing2.stackCount);
-										ingredients.Take(thing2, count).Destroy();
+											                  ((float)CraftingTicks / resourceTick)), ingredientThing.stackCount);
+										ingredients.Take(ingredientThing, count).Destroy();
 									}
 								}
 							}

@@ -114,20 +114,20 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 		}
 		public override IEnumerable<Gizmo> GetGizmos()
 		{
-			List<Gizmo> list = new List<Gizmo>(base.GetGizmos());
+			List<Gizmo> gizmos = new List<Gizmo>(base.GetGizmos());
 			if (thingPrinted != null)
 			{
-				list.Insert(0, new Command_KurinFabricator_ThingInfo(this));
+				gizmos.Insert(0, new Command_KurinFabricator_ThingInfo(this));
 			}
 			if (printingStage != PrintingStage.Finished)
 			{
-				list.Insert(0, new Command_KurinFabricator_Printing(this));
+				gizmos.Insert(0, new Command_KurinFabricator_Printing(this));
 			}
 			if (DebugSettings.ShowDevGizmos)
 			{
 				if (thingPrinted != null)
 				{
-					list.Insert(0, new Command_Action
+					gizmos.Insert(0, new Command_Action
 					{
 						defaultLabel = "DEBUG: Finish printing",
 						action = delegate ()
@@ -140,18 +140,18 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 					});
 				}
 			}
-			return list;
+			return gizmos;
 		}
 		public virtual bool ReadyToCraft()
 		{
 			// A null request list counts as nothing pending, the same as an empty one.
-			IEnumerable<KurinFabricator_RequestUtility> enumerable = ingredientsUtility.PendingRequests();
-			bool flag = enumerable == null;
-			if (enumerable != null && enumerable.Count() == 0)
+			IEnumerable<KurinFabricator_RequestUtility> pendingRequests = ingredientsUtility.PendingRequests();
+			bool noRequestsLeft = pendingRequests == null;
+			if (pendingRequests != null && pendingRequests.Count() == 0)
 			{
-				flag = true;
+				noRequestsLeft = true;
 			}
-			return printingStage == PrintingStage.Filling & flag;
+			return printingStage == PrintingStage.Filling & noRequestsLeft;
 		}
 		public virtual void StartProcessing()
 		{
@@ -210,17 +210,17 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 			}
 			if (printingStage == PrintingStage.Filling)
 			{
-				bool flag = true;
+				bool hasAllIngredients = true;
 				foreach (KurinFabricator_RequestUtility ingredient in ingredientsUtility.ingredients)
 				{
-					int num = ingredients.TotalStackCountOfDef(ingredient.thingDef);
-					if (num < ingredient.amount)
+					int storedCount = ingredients.TotalStackCountOfDef(ingredient.thingDef);
+					if (storedCount < ingredient.amount)
 					{
-						stringBuilder.Append("KurinFabricatorNeed".Translate(ingredient.amount - num, ingredient.thingDef.LabelCap) + "\n");
-						flag = false;
+						stringBuilder.Append("KurinFabricatorNeed".Translate(ingredient.amount - storedCount, ingredient.thingDef.LabelCap) + "\n");
+						hasAllIngredients = false;
 					}
 				}
-				if (!flag)
+				if (!hasAllIngredients)
 				{
 					stringBuilder.AppendLine();
 				}
@@ -245,16 +245,16 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 				{
 					case PrintingStage.Filling:
 						{
-							IEnumerable<KurinFabricator_RequestUtility> enumerable = ingredientsUtility.PendingRequests();
-							bool flag = enumerable == null;
-							if (enumerable != null)
+							IEnumerable<KurinFabricator_RequestUtility> pendingRequests = ingredientsUtility.PendingRequests();
+							bool noRequestsLeft = pendingRequests == null;
+							if (pendingRequests != null)
 							{
-								if (enumerable.Count() == 0)
+								if (pendingRequests.Count() == 0)
 								{
-									flag = true;
+									noRequestsLeft = true;
 								}
 							}
-							if (flag)
+							if (noRequestsLeft)
 							{
 								StartPrinting();
 							}
@@ -269,17 +269,17 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 							if (nextResourceTick <= 0)
 							{
 								nextResourceTick = resourceTick;
-								foreach (KurinFabricator_RequestUtility kurinFabricator_RequestUtility in ingredientsUtility.ingredients)
+								foreach (KurinFabricator_RequestUtility ingredient in ingredientsUtility.ingredients)
 								{
-									if (ingredients.Any((Thing thing) => thing.def == kurinFabricator_RequestUtility.thingDef))
+									if (ingredients.Any((Thing thing) => thing.def == ingredient.thingDef))
 									{
-										Thing ingredientThing = ingredients.First((Thing thing) => thing.def == kurinFabricator_RequestUtility.thingDef);
+										Thing ingredientThing = ingredients.First((Thing thing) => thing.def == ingredient.thingDef);
 										if (ingredientThing != null)
 										{
 											// Per-step share is amount divided by
 											// printingTime/resourceTick; the division runs in
 											// float and the result is capped at the stack held.
-											int count = Math.Min((int)Math.Ceiling((double)(kurinFabricator_RequestUtility.amount / ((float)CraftingTicks / (float)resourceTick))), ingredientThing.stackCount);
+											int count = Math.Min((int)Math.Ceiling((double)(ingredient.amount / ((float)CraftingTicks / (float)resourceTick))), ingredientThing.stackCount);
 											ingredients.Take(ingredientThing, count).Destroy(DestroyMode.Vanish);
 										}
 									}
