@@ -51,14 +51,14 @@ public class WorkGiver_Scanner_KurinChargingStation : WorkGiver_Scanner
 			return false;
 		}
 
-		IEnumerable<KurinFabricator_RequestUtility> enumerable =
+		IEnumerable<KurinFabricator_RequestUtility> pendingRequests =
 			building_KurinCharger.ingredientsUtility.PendingRequests();
 		bool result = false;
-		if (enumerable != null)
+		if (pendingRequests != null)
 		{
-			foreach (KurinFabricator_RequestUtility item in enumerable)
+			foreach (KurinFabricator_RequestUtility request in pendingRequests)
 			{
-				if (FindIngredient(pawn, building_KurinCharger, item) != null)
+				if (FindIngredient(pawn, building_KurinCharger, request) != null)
 				{
 					result = true;
 					break;
@@ -73,20 +73,20 @@ public class WorkGiver_Scanner_KurinChargingStation : WorkGiver_Scanner
 	{
 		// Expected to run only after HasJobOnThing accepted this thing.
 		Building_KurinChargingStation building_KurinCharger = fabricator as Building_KurinChargingStation;
-		IEnumerable<KurinFabricator_RequestUtility> enumerable =
+		IEnumerable<KurinFabricator_RequestUtility> pendingRequests =
 			building_KurinCharger.ingredientsUtility.PendingRequests();
-		if (enumerable != null)
+		if (pendingRequests != null)
 		{
-			foreach (KurinFabricator_RequestUtility item in enumerable)
+			foreach (KurinFabricator_RequestUtility request in pendingRequests)
 			{
-				Thing thing = FindIngredient(pawn, building_KurinCharger, item);
+				Thing thing = FindIngredient(pawn, building_KurinCharger, request);
 				if (thing != null)
 				{
 					// The job asks for the full request amount rather than what the found stack
 					// holds.
 					return new Job(WorkGiverProperties.jobDef, thing, fabricator)
 					{
-						count = item.amount
+						count = request.amount
 					};
 				}
 			}

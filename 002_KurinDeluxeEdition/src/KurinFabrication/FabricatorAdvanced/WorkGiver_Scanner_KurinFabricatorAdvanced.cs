@@ -46,7 +46,7 @@ public class WorkGiver_Scanner_KurinFabricatorAdvanced : WorkGiver_Scanner
         }
 
         var pendingRequests = building_KurinFabricatorAdvanced.ingredientsUtility.PendingRequests();
-        var flag = false;
+        var ingredientFound = false;
         if (pendingRequests != null)
         {
             foreach (var request in pendingRequests)
@@ -56,12 +56,12 @@ public class WorkGiver_Scanner_KurinFabricatorAdvanced : WorkGiver_Scanner
                     continue;
                 }
 
-                flag = true;
+                ingredientFound = true;
                 break;
             }
         }
 
-        return flag;
+        return ingredientFound;
     }
 
     public override Job JobOnThing(Pawn pawn, Thing fabricator, bool forced = false)
@@ -73,15 +73,15 @@ public class WorkGiver_Scanner_KurinFabricatorAdvanced : WorkGiver_Scanner
         {
             foreach (var request in pendingRequests)
             {
-                var job = FindIngredient(pawn, building_KurinFabricatorAdvanced, request);
-                if (job is null)
+                var ingredient = FindIngredient(pawn, building_KurinFabricatorAdvanced, request);
+                if (ingredient is null)
                 {
                     continue;
                 }
 
                 // The first request with a reachable ingredient wins. Its amount is truncated to
                 // int for the haul count.
-                return new Job(WorkGiverProperties.jobDef, job, fabricator)
+                return new Job(WorkGiverProperties.jobDef, ingredient, fabricator)
                 {
                     count = request.amount
                 };

@@ -42,10 +42,10 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial {
 			}
 
 			// A job exists only if some pending request has a reachable, unreserved ingredient.
-			var array = building_KurinFabricatorMaterial.ingredientsUtility.PendingRequests();
+			var pendingRequests = building_KurinFabricatorMaterial.ingredientsUtility.PendingRequests();
 			var result = false;
-			if (array != null) {
-				foreach (var request in array) {
+			if (pendingRequests != null) {
+				foreach (var request in pendingRequests) {
 					if (FindIngredient(pawn, building_KurinFabricatorMaterial, request) != null) {
 						result = true;
 
@@ -59,11 +59,11 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial {
 
 		public override Job JobOnThing(Pawn pawn, Thing fabricator, bool forced = false) {
 			var building_KurinFabricatorMaterial = fabricator as Building_KurinFabricatorMaterial;
-			var array = building_KurinFabricatorMaterial.ingredientsUtility.PendingRequests();
-			if (array != null) {
+			var pendingRequests = building_KurinFabricatorMaterial.ingredientsUtility.PendingRequests();
+			if (pendingRequests != null) {
 				// Same request order as HasJobOnThing, so the first match here is what made the
 				// job available.
-				foreach (var request in array) {
+				foreach (var request in pendingRequests) {
 					var thing = FindIngredient(pawn, building_KurinFabricatorMaterial, request);
 					if (thing != null) {
 						// If amount is fractional, the cast drops it, e.g. 2.7 becomes 2.

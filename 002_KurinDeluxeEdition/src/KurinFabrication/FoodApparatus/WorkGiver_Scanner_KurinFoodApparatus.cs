@@ -44,35 +44,35 @@ public class WorkGiver_Scanner_KurinFoodApparatus : WorkGiver_Scanner
         if (pawn.Map.designationManager.DesignationOn(t, DesignationDefOf.Deconstruct) != null)
             return false;
         // One pending request with a reachable ingredient is enough to offer the job.
-        var list = building_KurinFoodApparatus.ingredientsUtility.PendingRequests();
-        var flag = false;
-        if (list != null)
+        var pendingRequests = building_KurinFoodApparatus.ingredientsUtility.PendingRequests();
+        var ingredientFound = false;
+        if (pendingRequests != null)
         {
-            foreach (var instance in list)
+            foreach (var request in pendingRequests)
             {
-                if (FindIngredient(pawn, building_KurinFoodApparatus, instance) != null)
+                if (FindIngredient(pawn, building_KurinFoodApparatus, request) != null)
                 {
-                    flag = true;
+                    ingredientFound = true;
                     break;
                 }
             }
         }
 
-        return flag;
+        return ingredientFound;
     }
 
     public override Job JobOnThing(Pawn pawn, Thing fabricator, bool forced = false)
     {
         var building_KurinFoodApparatus = fabricator as Building_KurinFoodApparatus;
-        var list = building_KurinFoodApparatus.ingredientsUtility.PendingRequests();
-        if (list != null)
+        var pendingRequests = building_KurinFoodApparatus.ingredientsUtility.PendingRequests();
+        if (pendingRequests != null)
         {
-            foreach (var instance in list)
+            foreach (var request in pendingRequests)
             {
-                var thing = FindIngredient(pawn, building_KurinFoodApparatus, instance);
+                var thing = FindIngredient(pawn, building_KurinFoodApparatus, request);
                 // The job is for the first request that has a reachable ingredient. The cast drops
                 // fractions, so an amount of 7.9 asks for 7.
-                if (thing != null) return new Job(WorkGiverProperties.jobDef, thing, fabricator){count = instance.amount};
+                if (thing != null) return new Job(WorkGiverProperties.jobDef, thing, fabricator){count = request.amount};
             }
         }
         return null;
