@@ -139,15 +139,15 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
 					}
 				}
 				//reduce energy
-				string LE = "ChJEnergy";
+				string energyNeedName = "ChJEnergy";
 				if (blockedByShield == false)
                 {
-					Pawn pawn2 = hitThing as Pawn;
-					if (pawn2 != null)
+					Pawn pawnTarget = hitThing as Pawn;
+					if (pawnTarget != null)
 					{
-						if (pawn2.needs != null)
+						if (pawnTarget.needs != null)
 						{
-							Need needEntry = this.TryGetNeed(pawn2, LE);
+							Need needEntry = this.TryGetNeed(pawnTarget, energyNeedName);
 							if (needEntry != null)
 							{
 								// Percentages are fractions of the maximum. For example, 0.5
@@ -159,15 +159,15 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
 				}
 
 				//reduce energy (alt)
-				string LE2 = "Asimov_EnergyNeed";
+				string altEnergyNeedName = "Asimov_EnergyNeed";
 				if (blockedByShield == false)
 				{
-					Pawn pawn3 = hitThing as Pawn;
-					if (pawn3 != null)
+					Pawn pawnTarget = hitThing as Pawn;
+					if (pawnTarget != null)
 					{
-						if (pawn3.needs != null)
+						if (pawnTarget.needs != null)
 						{
-							Need needEntry = this.TryGetNeed(pawn3, LE2);
+							Need needEntry = this.TryGetNeed(pawnTarget, altEnergyNeedName);
 							if (needEntry != null)
 							{
 								needEntry.CurLevelPercentage -= 0.2f;
@@ -180,12 +180,12 @@ namespace KurinDeluxeEdition.KurinArmory.TeslaRifle
 				string reactor = "VREA_ReactorPower";
 				if (blockedByShield == false)
 				{
-					Pawn pawn4 = hitThing as Pawn;
-					if (pawn4 != null)
+					Pawn pawnTarget = hitThing as Pawn;
+					if (pawnTarget != null)
 					{
-						if (pawn4.needs != null)
+						if (pawnTarget.needs != null)
 						{
-							Need needEntry = this.TryGetNeed(pawn4, reactor);
+							Need needEntry = this.TryGetNeed(pawnTarget, reactor);
 							if (needEntry != null)
 							{
 								needEntry.CurLevelPercentage -= 0.02f;
