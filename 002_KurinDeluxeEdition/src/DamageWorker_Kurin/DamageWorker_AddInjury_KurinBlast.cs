@@ -44,10 +44,10 @@ public class DamageWorker_AddInjury_KurinBlast : DamageWorker_AddInjury
         var damageDef = def;
         var damageAmountAt = explosion.GetDamageAmountAt(cell);
         var armorPenetrationAt = explosion.GetArmorPenetrationAt(cell);
-        var num = angleFlat;
+        var angle = angleFlat;
         var instigator = explosion.instigator;
         var weapon = explosion.weapon;
-        var damageInfo = new DamageInfo(damageDef, damageAmountAt, armorPenetrationAt, num, instigator, null, weapon,
+        var damageInfo = new DamageInfo(damageDef, damageAmountAt, armorPenetrationAt, angle, instigator, null, weapon,
             DamageInfo.SourceCategory.ThingOrUnknown, explosion.intendedTarget);
         if (def.explosionAffectOutsidePartsOnly)
         {

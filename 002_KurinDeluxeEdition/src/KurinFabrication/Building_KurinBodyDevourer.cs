@@ -368,29 +368,29 @@ namespace KurinDeluxeEdition.KurinFabrication
             {
                 // stackCount is set from amount without splitting, so a stack larger than the
                 // def's limit is placed as one thing.
-                var thing = ThingMaker.MakeThing(meatProduct);
-                thing.stackCount = amount;
+                var meat = ThingMaker.MakeThing(meatProduct);
+                meat.stackCount = amount;
                 if (def.hasInteractionCell)
                 {
-                    GenPlace.TryPlaceThing(thing, InteractionCell, Map, ThingPlaceMode.Near);
+                    GenPlace.TryPlaceThing(meat, InteractionCell, Map, ThingPlaceMode.Near);
                 }
                 else
                 {
-                    GenPlace.TryPlaceThing(thing, PositionHeld, Map, ThingPlaceMode.Near);
+                    GenPlace.TryPlaceThing(meat, PositionHeld, Map, ThingPlaceMode.Near);
                 }
             }
 
             if (leatherProduct != null)
             {
-                var thing2 = ThingMaker.MakeThing(leatherProduct);
-                thing2.stackCount = amountLeather;
+                var leather = ThingMaker.MakeThing(leatherProduct);
+                leather.stackCount = amountLeather;
                 if (def.hasInteractionCell)
                 {
-                    GenPlace.TryPlaceThing(thing2, InteractionCell, Map, ThingPlaceMode.Near);
+                    GenPlace.TryPlaceThing(leather, InteractionCell, Map, ThingPlaceMode.Near);
                 }
                 else
                 {
-                    GenPlace.TryPlaceThing(thing2, PositionHeld, Map, ThingPlaceMode.Near);
+                    GenPlace.TryPlaceThing(leather, PositionHeld, Map, ThingPlaceMode.Near);
                 }
             }
 

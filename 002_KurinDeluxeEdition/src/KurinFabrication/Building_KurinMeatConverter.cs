@@ -460,13 +460,13 @@ namespace KurinDeluxeEdition.KurinFabrication
 				if (!CanEmptyNow && !CanLoadNow && compPowerTrader.PowerOn && compRefuelable.HasFuel)
 				{
 					KurinFabricator_LEDsUtility.DrawLED(DrawPos + led, quat, KurinFabricator_LEDsGraphics.redLED);
-					Vector3 vector = DrawPos;
-					vector.x += 0.21875f;
-					vector.y++;
-					vector.z += -0.21875f;
+					Vector3 barCenter = DrawPos;
+					barCenter.x += 0.21875f;
+					barCenter.y++;
+					barCenter.z += -0.21875f;
 					GenDraw.DrawFillableBar(new GenDraw.FillableBarRequest
 					{
-						center = vector,
+						center = barCenter,
 						size = BarSize,
 						fillPercent = Progress,
 						filledMat = BarFilledMat,

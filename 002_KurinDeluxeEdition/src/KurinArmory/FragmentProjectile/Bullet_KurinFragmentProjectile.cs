@@ -149,12 +149,12 @@ namespace KurinDeluxeEdition.KurinArmory.FragmentProjectile
                                 var cellThingList = GridsUtility.GetThingList(targetVec.ElementAt(j), Map);
                                 for (int k = 0; k < cellThingList.Count && shouldCollideWithPawns; ++k)
                                 {
-                                    float num = (targetVec.ElementAt(j) - Position).LengthHorizontal;
+                                    float distance = (targetVec.ElementAt(j) - Position).LengthHorizontal;
                                     Pawn pawn = cellThingList[k] as Pawn;
                                     // Things hit with chance fill times footprint area. Pawns use
                                     // body size, cut to a fifth when lying down more than 4.5
                                     // cells away.
-                                    if (Rand.Chance(pawn == null ? cellThingList[k].def.fillPercent * cellThingList[k].def.size.x * cellThingList[k].def.size.z : pawn.BodySize * (((pawn.GetPosture() != PawnPosture.Standing && num > 4.5f) ? 0.2f : 1f))))
+                                    if (Rand.Chance(pawn == null ? cellThingList[k].def.fillPercent * cellThingList[k].def.size.x * cellThingList[k].def.size.z : pawn.BodySize * (((pawn.GetPosture() != PawnPosture.Standing && distance > 4.5f) ? 0.2f : 1f))))
                                     {
                                         hitThing = cellThingList[k];
                                         shouldCollideWithPawns = false;

@@ -113,9 +113,9 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
         {
             // The arc uses the linear DistanceCoveredFractionArc while ExactPosition uses the
             // eased fraction, so the peak of the arc and the ground track are not in step.
-            float num = GlowerArcHeight;
+            float arcHeight = GlowerArcHeight;
             Vector3 pos = drawLoc;
-            pos.z += num;
+            pos.z += arcHeight;
             // The offset Z grows from 0 at launch to the full glowerOffset.z at arrival.
             pos.z += GlowerHeightAdjustment;
             Quaternion exactRotation = ExactRotation;
