@@ -117,20 +117,20 @@ namespace KurinDeluxeEdition
                         }
                     }
                     // Without a food need, the whole stack's nutrition is the amount wanted.
-                    float num = ingester.needs?.food?.NutritionWanted ?? thing.GetStatValue(StatDefOf.Nutrition, true) * thing.stackCount;
+                    float nutritionWanted = ingester.needs?.food?.NutritionWanted ?? thing.GetStatValue(StatDefOf.Nutrition, true) * thing.stackCount;
                     if (curJob.ingestTotalCount)
                     {
-                        num = thing.GetStatValue(StatDefOf.Nutrition, true) * thing.stackCount;
+                        nutritionWanted = thing.GetStatValue(StatDefOf.Nutrition, true) * thing.stackCount;
                     }
                     else if (curJob.overeat)
                     {
                         // Overeating asks for at least 0.75 nutrition.
-                        num = Mathf.Max(num, 0.75f);
+                        nutritionWanted = Mathf.Max(nutritionWanted, 0.75f);
                     }
-                    float num2 = thing.Ingested(ingester, num);
+                    float nutritionEaten = thing.Ingested(ingester, nutritionWanted);
                     // Energy is the nutrition actually eaten divided by the comp's denominator.
                     // For example, 0.9 eaten with a denominator of 3 gives 0.3 energy.
-                    float energy = num2 / compKimiri.Props.energyFromFoodDenominator;
+                    float energy = nutritionEaten / compKimiri.Props.energyFromFoodDenominator;
                     // Energy is added even if eating killed the pawn. Food and the eaten record
                     // change only for a living pawn with a food need.
                     needKimiriEnergy.CurLevel += energy;
@@ -138,8 +138,8 @@ namespace KurinDeluxeEdition
                     {
                         if (ingester.needs?.food != null)
                         {
-                            ingester.needs.food.CurLevel += num2;
-                            ingester.records.AddTo(RecordDefOf.NutritionEaten, num2);
+                            ingester.needs.food.CurLevel += nutritionEaten;
+                            ingester.records.AddTo(RecordDefOf.NutritionEaten, nutritionEaten);
                         }
                     }
 

@@ -58,12 +58,12 @@ public class RecipeWorker_KurinGhoulVac : RecipeWorker
                     pawn.health.AddHediff(hediff);
             }
 
-            Hediff hediff2 = HediffMaker.MakeHediff(HediffDefOf.ResurrectionSickness, pawn);
+            Hediff resurrectionSickness = HediffMaker.MakeHediff(HediffDefOf.ResurrectionSickness, pawn);
             // The resurrection message and flash appear only when resurrection sickness is
             // actually added.
-            if (!pawn.health.WouldDieAfterAddingHediff(hediff2))
+            if (!pawn.health.WouldDieAfterAddingHediff(resurrectionSickness))
             {
-                pawn.health.AddHediff(hediff2);
+                pawn.health.AddHediff(resurrectionSickness);
                 Messages.Message("MessagePawnResurrected".Translate(pawn), pawn, MessageTypeDefOf.PositiveEvent);
                 MoteMaker.MakeAttachedOverlay(pawn, ThingDefOf.Mote_ResurrectFlash, Vector3.zero);
             }

@@ -9,13 +9,13 @@ public class PlaceWorker_HeadOnKurinShipBeam : PlaceWorker
     {
         // The beam must sit one cell behind this part, against its facing; an out-of-bounds cell
         // rejects placement.
-        var intVec = loc + rot.FacingCell * -1;
-        if (!intVec.InBounds(map))
+        var beamCell = loc + rot.FacingCell * -1;
+        if (!beamCell.InBounds(map))
         {
             return false;
         }
 
-        var edifice = intVec.GetEdifice(map);
+        var edifice = beamCell.GetEdifice(map);
         if (edifice == null || edifice.def != ThingDef.Named("Kurin_Ship_Beam"))
         {
             return "MustPlaceHeadOnShipBeam".Translate();
