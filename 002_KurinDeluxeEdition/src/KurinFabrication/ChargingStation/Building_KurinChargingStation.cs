@@ -20,7 +20,7 @@ public class Building_KurinChargingStation : Building_KurinChargingStationBase
     public CompBreakdownable compBreakdownable;
     public override void StartProcessing()
     {
-        var list = new List<FloatMenuOption>();
+        var options = new List<FloatMenuOption>();
         foreach (var def in DefDatabase<ChargeDef>.AllDefs.OrderBy(def => def.order))
         {
             // Nothing sets disabled here, so every ChargeDef is offered as enabled.
@@ -36,11 +36,11 @@ public class Building_KurinChargingStation : Building_KurinChargingStationBase
                 }
             });
             item.Disabled = disabled;
-            list.Add(item);
+            options.Add(item);
         }
-        if (list.Count > 0)
+        if (options.Count > 0)
         {
-            var window = new FloatMenu(list);
+            var window = new FloatMenu(options);
             Find.WindowStack.Add(window);
         }
     }

@@ -15,7 +15,7 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorAdvanced
     {
         public override void StartProcessing()
         {
-            List<FloatMenuOption> list = new List<FloatMenuOption>();
+            List<FloatMenuOption> options = new List<FloatMenuOption>();
             // Choices are sorted by def.order. Recipes whose research is unfinished still appear,
             // but greyed out.
             foreach (PrintDef def in from def in DefDatabase<PrintDef>.AllDefs orderby def.order select def)
@@ -37,11 +37,11 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorAdvanced
                     }
                 });
                 item.Disabled = disabled;
-                list.Add(item);
+                options.Add(item);
             }
-            if (list.Count > 0)
+            if (options.Count > 0)
             {
-                FloatMenu window = new FloatMenu(list);
+                FloatMenu window = new FloatMenu(options);
                 Find.WindowStack.Add(window);
             }
         }

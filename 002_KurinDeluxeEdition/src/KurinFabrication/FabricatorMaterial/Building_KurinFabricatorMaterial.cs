@@ -40,7 +40,7 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial
 
         public override void StartProcessing()
         {
-            List<FloatMenuOption> list = new List<FloatMenuOption>();
+            List<FloatMenuOption> options = new List<FloatMenuOption>();
             foreach (PrintDef def in from def in DefDatabase<PrintDef>.AllDefs orderby def.order select def)
             {
                 bool disabled = false;
@@ -58,11 +58,11 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial
                     }
                 });
                 item.Disabled = disabled;
-                list.Add(item);
+                options.Add(item);
             }
-            if (list.Count > 0)
+            if (options.Count > 0)
             {
-                FloatMenu window = new FloatMenu(list);
+                FloatMenu window = new FloatMenu(options);
                 Find.WindowStack.Add(window);
             }
         }

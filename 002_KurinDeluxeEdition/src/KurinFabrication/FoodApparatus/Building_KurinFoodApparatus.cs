@@ -46,7 +46,7 @@ public class Building_KurinFoodApparatus : Building_KurinFabricatorBase
     public Vector3 led = new Vector3(0.8f, 1f, 0.09375f);
     public override void StartProcessing()
     {
-        var list = new List<FloatMenuOption>();
+        var options = new List<FloatMenuOption>();
         // Every PrintDef is listed, lowest order first.
         foreach (PrintDef def in from def in DefDatabase<PrintDef>.AllDefs
                  orderby def.order
@@ -76,11 +76,11 @@ public class Building_KurinFoodApparatus : Building_KurinFabricatorBase
                 }
             });
             item.Disabled = disabled;
-            list.Add(item);
+            options.Add(item);
         }
-        if (list.Count > 0)
+        if (options.Count > 0)
         {
-            var window = new FloatMenu(list);
+            var window = new FloatMenu(options);
             Find.WindowStack.Add(window);
         }
     }
