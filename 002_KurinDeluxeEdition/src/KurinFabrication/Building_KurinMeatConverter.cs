@@ -254,10 +254,10 @@ namespace KurinDeluxeEdition.KurinFabrication
 				{
 					Thing flesh = null;
 					Thing hopper = null;
-					List<Thing> list = AdjCellsCardinalInBounds[i].GetThingList(Map);
-					for (int j = 0; j < list.Count; j++)
+					List<Thing> cellThings = AdjCellsCardinalInBounds[i].GetThingList(Map);
+					for (int j = 0; j < cellThings.Count; j++)
 					{
-						Thing thing = list[j];
+						Thing thing = cellThings[j];
 						if (IsAcceptableMeat(thing))
 						{
 							flesh = thing;
@@ -390,18 +390,18 @@ namespace KurinDeluxeEdition.KurinFabrication
             {
                 while (enumerator.MoveNext())
                 {
-                    Gizmo c = enumerator.Current;
-                    yield return c;
+                    Gizmo gizmo = enumerator.Current;
+                    yield return gizmo;
                 }
             }
-            Command_Action kac = new Command_Action();
-            kac.defaultLabel = "KurinMeatConverterMode".Translate();
+            Command_Action modeCommand = new Command_Action();
+            modeCommand.defaultLabel = "KurinMeatConverterMode".Translate();
             // Description names the product of the current mode, so it changes when the mode is
             // toggled.
-            kac.defaultDesc = "KurinFabricatorInfoCardDesc".Translate(ThingDef.Named(Product.defName).label.ToLower());
-            kac.icon = hareMeatMode ? ContentFinder<Texture2D>.Get("Things/Item/Resource/MeatFoodRaw/Meat_Small/Meat_Small_c") : ContentFinder<Texture2D>.Get("Things/Item/Resource/MeatFoodRaw/Meat_Big/Meat_Big_c");
-            kac.action = CommandCompositeMode;
-            yield return kac;
+            modeCommand.defaultDesc = "KurinFabricatorInfoCardDesc".Translate(ThingDef.Named(Product.defName).label.ToLower());
+            modeCommand.icon = hareMeatMode ? ContentFinder<Texture2D>.Get("Things/Item/Resource/MeatFoodRaw/Meat_Small/Meat_Small_c") : ContentFinder<Texture2D>.Get("Things/Item/Resource/MeatFoodRaw/Meat_Big/Meat_Big_c");
+            modeCommand.action = CommandCompositeMode;
+            yield return modeCommand;
             if (DebugSettings.ShowDevGizmos)
             {
                 if (WorkingNow)

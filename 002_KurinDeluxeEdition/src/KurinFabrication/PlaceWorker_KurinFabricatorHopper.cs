@@ -12,10 +12,10 @@ public class PlaceWorker_KurinFabricatorHopper : PlaceWorker
         // hoppers.
         for (var i = 0; i < 4; i++)
         {
-            var c = loc + GenAdj.CardinalDirections[i];
-            if (c.InBounds(map))
+            var adjacentCell = loc + GenAdj.CardinalDirections[i];
+            if (adjacentCell.InBounds(map))
             {
-                var thingList = c.GetThingList(map);
+                var thingList = adjacentCell.GetThingList(map);
                 for (var j = 0; j < thingList.Count; j++)
                 {
                     // BuiltDefOf makes blueprints and frames of either machine count, so a hopper

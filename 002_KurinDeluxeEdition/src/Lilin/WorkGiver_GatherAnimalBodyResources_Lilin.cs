@@ -19,15 +19,15 @@ public class WorkGiver_GatherAnimalBodyResources_Lilin : WorkGiver_GatherAnimalB
     /// </summary>
     public override bool ShouldSkip(Pawn pawn, bool forced = false)
     {
-        var list = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
-        for (var i = 0; i < list.Count; i++)
+        var factionPawns = pawn.Map.mapPawns.SpawnedPawnsInFaction(pawn.Faction);
+        for (var i = 0; i < factionPawns.Count; i++)
         {
-            if (!list[i].RaceProps.Animal)
+            if (!factionPawns[i].RaceProps.Animal)
             {
                 continue;
             }
 
-            var comp = GetComp(list[i]);
+            var comp = GetComp(factionPawns[i]);
             if (comp is { ActiveAndFull: true })
             {
                 return false;

@@ -60,10 +60,10 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
                 // Horizontal position follows the eased fraction rather than a linear one, so the
                 // flare covers most of the ground early and slows near the target. Y is dropped so
                 // the altitude comes only from the def.
-                Vector3 b = (destination - origin).Yto0() * GlowerDistanceCovered;
+                Vector3 groundOffset = (destination - origin).Yto0() * GlowerDistanceCovered;
                 // Height on screen is added later in DrawAt via the arc and offset; this value
                 // stays on the def altitude plane.
-                return origin.Yto0() + b + Vector3.up * def.Altitude;
+                return origin.Yto0() + groundOffset + Vector3.up * def.Altitude;
             }
         }
         /// <summary>
