@@ -79,7 +79,7 @@ namespace KurinDeluxeEdition.KurinFabrication
 		{
 			get
 			{
-				return Mathf.Lerp(1f, 0f, (float)printingTime / (float)timeToPrint);
+				return Mathf.Lerp(1f, 0f, (float)printingTime / timeToPrint);
 			}
 		}
 		/// <summary>

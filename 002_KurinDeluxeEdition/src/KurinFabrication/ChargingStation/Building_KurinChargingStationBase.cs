@@ -51,7 +51,7 @@ public class Building_KurinChargingStationBase : Building, IThingHolder, IStoreS
 	/// <summary>
 	/// Fraction of the work done, e.g. printingTime 2500 with 1000 ticks left gives 0.6.
 	/// </summary>
-	public float CraftingFinishedPercentage => ((float)printingTime - (float)printingTicksLeft) / (float)printingTime;
+	public float CraftingFinishedPercentage => ((float)printingTime - printingTicksLeft) / printingTime;
 
 	public int CraftingTicks => printingTime;
 

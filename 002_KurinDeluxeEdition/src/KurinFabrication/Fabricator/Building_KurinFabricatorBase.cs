@@ -36,7 +36,7 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 		{
 			get
 			{
-				return (float)(printingTime - printingTicksLeft) / (float)(printingTime);
+				return (float)(printingTime - printingTicksLeft) / printingTime;
 			}
 		}
 		public int CraftingTicks
@@ -279,7 +279,7 @@ namespace KurinDeluxeEdition.KurinFabrication.Fabricator
 											// Per-step share is amount divided by
 											// printingTime/resourceTick; the division runs in
 											// float and the result is capped at the stack held.
-											int count = Math.Min((int)Math.Ceiling((double)(ingredient.amount / ((float)CraftingTicks / (float)resourceTick))), ingredientThing.stackCount);
+											int count = Math.Min((int)Math.Ceiling(ingredient.amount / ((float)CraftingTicks / resourceTick)), ingredientThing.stackCount);
 											ingredients.Take(ingredientThing, count).Destroy(DestroyMode.Vanish);
 										}
 									}

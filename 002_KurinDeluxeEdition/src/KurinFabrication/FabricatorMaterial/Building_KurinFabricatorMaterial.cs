@@ -34,7 +34,7 @@ namespace KurinDeluxeEdition.KurinFabrication.FabricatorMaterial
             {
                 // Mathf.Lerp clamps its third argument to 0..1. A finished percentage of 1.2 gives
                 // 1 and -0.1 gives 0.
-                return Mathf.Lerp(0f, 1f, (float)CraftingFinishedPercentage);
+                return Mathf.Lerp(0f, 1f, CraftingFinishedPercentage);
             }
         }
 
