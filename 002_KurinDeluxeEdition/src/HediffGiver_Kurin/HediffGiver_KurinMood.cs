@@ -31,20 +31,20 @@ namespace KurinDeluxeEdition.HediffGiver_Kurin
 			{
 				// Parts are matched by both def and the exact customLabel in the body def;
 				// renaming a label there silently stops the effect.
-				BodyPartRecord matchingPartEar = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin left ear");
+				BodyPartRecord matchingPartLeftEar = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin left ear");
 				// IsHashIntervalTick offsets the interval by the pawn's hash, so pawns do not all
 				// trigger on the same tick.
-				if (matchingPartEar != null && matchingPartEar.customLabel == "kurin left ear" && pawn.IsHashIntervalTick(CheckInterval)
+				if (matchingPartLeftEar != null && matchingPartLeftEar.customLabel == "kurin left ear" && pawn.IsHashIntervalTick(CheckInterval)
 					&& pawn.needs.mood.CurLevel <= pawn.mindState.mentalBreaker.BreakThresholdMinor)
 				{
-					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartEar);
+					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartLeftEar);
 					pawn.health.AddHediff(hediff);
 				}
-				BodyPartRecord matchingPartEar2 = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin right ear");
-				if (matchingPartEar2 != null && matchingPartEar2.customLabel == "kurin right ear" && pawn.IsHashIntervalTick(CheckInterval)
+				BodyPartRecord matchingPartRightEar = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin right ear");
+				if (matchingPartRightEar != null && matchingPartRightEar.customLabel == "kurin right ear" && pawn.IsHashIntervalTick(CheckInterval)
 					&& pawn.needs.mood.CurLevel <= pawn.mindState.mentalBreaker.BreakThresholdMinor)
 				{
-					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartEar2);
+					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartRightEar);
 					pawn.health.AddHediff(hediff);
 				}
 				// A one-tailed childhood backstory ends the whole method, which also skips ears
@@ -53,25 +53,25 @@ namespace KurinDeluxeEdition.HediffGiver_Kurin
 				{
 					return;
 				}
-				BodyPartRecord matchingPartTail = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin left tail");
-				if (matchingPartTail != null && matchingPartTail.customLabel == "kurin left tail" && pawn.IsHashIntervalTick(CheckInterval)
+				BodyPartRecord matchingPartLeftTail = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin left tail");
+				if (matchingPartLeftTail != null && matchingPartLeftTail.customLabel == "kurin left tail" && pawn.IsHashIntervalTick(CheckInterval)
 					&& pawn.needs.mood.CurLevel <= pawn.mindState.mentalBreaker.BreakThresholdMinor)
 				{
-					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartTail);
+					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartLeftTail);
 					pawn.health.AddHediff(hediff);
 				}
-				BodyPartRecord matchingPartTail2 = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin middle tail");
-				if (matchingPartTail2 != null && matchingPartTail2.customLabel == "kurin middle tail" && pawn.IsHashIntervalTick(CheckInterval)
+				BodyPartRecord matchingPartMiddleTail = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin middle tail");
+				if (matchingPartMiddleTail != null && matchingPartMiddleTail.customLabel == "kurin middle tail" && pawn.IsHashIntervalTick(CheckInterval)
 					&& pawn.needs.mood.CurLevel <= pawn.mindState.mentalBreaker.BreakThresholdMinor)
 				{
-					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartTail2);
+					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartMiddleTail);
 					pawn.health.AddHediff(hediff);
 				}
-				BodyPartRecord matchingPartTail3 = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin right tail");
-				if (matchingPartTail3 != null && matchingPartTail3.customLabel == "kurin right tail" && pawn.IsHashIntervalTick(CheckInterval)
+				BodyPartRecord matchingPartRightTail = pawn.RaceProps.body.AllParts.FirstOrDefault(part => part.def == item && part.customLabel == "kurin right tail");
+				if (matchingPartRightTail != null && matchingPartRightTail.customLabel == "kurin right tail" && pawn.IsHashIntervalTick(CheckInterval)
 					&& pawn.needs.mood.CurLevel <= pawn.mindState.mentalBreaker.BreakThresholdMinor)
 				{
-					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartTail3);
+					Hediff hediff = HediffMaker.MakeHediff(this.hediff, pawn, matchingPartRightTail);
 					pawn.health.AddHediff(hediff);
 				}
 			}

@@ -75,8 +75,8 @@ public class CompLilinShearable : CompHasGatherableBodyResource
                 var mainCount = Mathf.Clamp(woolLeft, 1, mainWoolAmount);
                 var secondaryCount = Mathf.Clamp(woolLeft, 1, secondaryWoolAmount);
                 woolLeft -= mainCount;
-                var wool1 = ThingMaker.MakeThing(ThingDef.Named("Lilin_Wool"));
-                var wool2 = ThingMaker.MakeThing(ThingDef.Named("Lilin_Wool_CreamyAddon"));
+                var mainWool = ThingMaker.MakeThing(ThingDef.Named("Lilin_Wool"));
+                var secondaryWool = ThingMaker.MakeThing(ThingDef.Named("Lilin_Wool_CreamyAddon"));
                 
                 // Wool defs from the pawnkind extension override the default defs for each one
                 // that is set.
@@ -84,18 +84,18 @@ public class CompLilinShearable : CompHasGatherableBodyResource
                 {
                     if (modExtension.mainWoolDef != null)
                     {
-                        wool1 = ThingMaker.MakeThing(modExtension.mainWoolDef);
+                        mainWool = ThingMaker.MakeThing(modExtension.mainWoolDef);
                     }
 
                     if (modExtension.secondaryWoolDef != null)
                     {
-                        wool2 = ThingMaker.MakeThing(modExtension.secondaryWoolDef);
+                        secondaryWool = ThingMaker.MakeThing(modExtension.secondaryWoolDef);
                     }
                 }
-                wool1.stackCount = mainCount;
-                GenPlace.TryPlaceThing(wool1, doer.Position, doer.Map, ThingPlaceMode.Near);
-                wool2.stackCount = secondaryCount;
-                GenPlace.TryPlaceThing(wool2, doer.Position, doer.Map, ThingPlaceMode.Near);
+                mainWool.stackCount = mainCount;
+                GenPlace.TryPlaceThing(mainWool, doer.Position, doer.Map, ThingPlaceMode.Near);
+                secondaryWool.stackCount = secondaryCount;
+                GenPlace.TryPlaceThing(secondaryWool, doer.Position, doer.Map, ThingPlaceMode.Near);
             }
         }
 
