@@ -45,8 +45,8 @@ public class Window_KurinPosterE : Window
         GUI.DrawTexture(new Rect(rect.x * 0f, rect.y * 0f + 40f, 600f, 600f), Portrait);
         // Bottom-right placement: yMax was lowered by the button height, so the button ends at the
         // original bottom.
-        var rect2 = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
-        if (Widgets.ButtonText(rect2, "Close".Translate(), true, true))
+        var closeButtonRect = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
+        if (Widgets.ButtonText(closeButtonRect, "Close".Translate(), true, true))
         {
             Close(true);
         }
@@ -84,8 +84,8 @@ public class Window_KurinPosterD : Window
         GUI.color = Color.white;
         inRect.yMin = inRect.yMin + 34f;
         GUI.DrawTexture(new Rect(rect.x * 0f, rect.y * 0f + 40f, 600f, 600f), Portrait);
-        var rect2 = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
-        if (Widgets.ButtonText(rect2, "Close".Translate(), true, true))
+        var closeButtonRect = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
+        if (Widgets.ButtonText(closeButtonRect, "Close".Translate(), true, true))
         {
             Close(true);
         }
@@ -123,8 +123,8 @@ public class Window_KurinPosterC : Window
         GUI.color = Color.white;
         inRect.yMin = inRect.yMin + 34f;
         GUI.DrawTexture(new Rect(rect.x * 0f, rect.y * 0f + 40f, 600f, 600f), Portrait);
-        var rect2 = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
-        if (Widgets.ButtonText(rect2, "Close".Translate(), true, true))
+        var closeButtonRect = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
+        if (Widgets.ButtonText(closeButtonRect, "Close".Translate(), true, true))
         {
             Close(true);
         }
@@ -162,8 +162,8 @@ public class Window_KurinPosterB : Window
         GUI.color = Color.white;
         inRect.yMin = inRect.yMin + 34f;
         GUI.DrawTexture(new Rect(rect.x * 0f, rect.y * 0f + 40f, 600f, 600f), Portrait);
-        var rect2 = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
-        if (Widgets.ButtonText(rect2, "Close".Translate(), true, true))
+        var closeButtonRect = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
+        if (Widgets.ButtonText(closeButtonRect, "Close".Translate(), true, true))
         {
             Close(true);
         }
@@ -202,8 +202,8 @@ public class Window_KurinPosterA : Window
         GUI.color = Color.white;
         inRect.yMin = inRect.yMin + 34f;
         GUI.DrawTexture(new Rect(rect.x * 0f, rect.y * 0f + 40f, 600f, 600f), Portrait);
-        var rect2 = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
-        if (Widgets.ButtonText(rect2, "Close".Translate(), true, true))
+        var closeButtonRect = new Rect(inRect.xMax - CloseButSize.x, inRect.yMax, CloseButSize.x, CloseButSize.y);
+        if (Widgets.ButtonText(closeButtonRect, "Close".Translate(), true, true))
         {
             Close(true);
         }

@@ -153,9 +153,9 @@ namespace KurinDeluxeEdition.KurinArmory.Glower
                 Vector3 drawPos = this.glowerPosition.RotatedBy(kurinGlowerModExtension.rotation);
                 Quaternion quaternion = Quaternion.LookRotation(drawPos);
                 // A Y scale of 0 keeps the plane flat.
-                Vector3 s = this.glowerSize * kurinGlowerModExtension.size;
+                Vector3 scale = this.glowerSize * kurinGlowerModExtension.size;
 
-                drawingMatrix.SetTRS(drawPos + this.glowerOffset, quaternion, s);
+                drawingMatrix.SetTRS(drawPos + this.glowerOffset, quaternion, scale);
                 glowerMesh = MeshMakerPlanes.NewPlaneMesh(1f);
             }
         }
