@@ -109,6 +109,8 @@ namespace KurinDeluxeEdition.Tests
             var calm = TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(6, 0, 5));
             calm.ideo.Ideo = kurinist.ideo.Ideo;
             calm.ideo.certainty = 0.5f;
+            var unbeliever = TestGame.SpawnPawn("Kurin_Colonist", map, new IntVec3(7, 0, 5));
+            unbeliever.story.traits.GainTrait(new Trait(KurinDefOf.Kurin_Trait_FuriousKurin));
 
             JumpTo(60000);
 
