@@ -216,10 +216,13 @@ namespace KurinDeluxeEdition
 						{
 							IncidentParms parms = new IncidentParms();
 							// GenerateKurinTrading reports a failed incident with a message. The
-							// silver launch on the next lines is not tied to that outcome.
-							GenerateKurinTrading(faction, "Kurin_StandardTradingShuttle", parms, 0);
+							// silver is launched only when the shuttle incident ran.
+							bool arrived = GenerateKurinTrading(faction, "Kurin_StandardTradingShuttle", parms, 0);
 							Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedTrading, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							if (arrived)
+							{
+								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							}
 						};
 						diaNode.options.Add(diaOption10);
 						DiaOption diaOption11 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ExoticTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
@@ -227,9 +230,12 @@ namespace KurinDeluxeEdition
 						diaOption11.action = delegate ()
 						{
 							IncidentParms parms = new IncidentParms();
-							GenerateKurinTrading(faction, "Kurin_ExoticTradingShuttle", parms, 0);
+							bool arrived = GenerateKurinTrading(faction, "Kurin_ExoticTradingShuttle", parms, 0);
 							Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedTrading, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							if (arrived)
+							{
+								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							}
 						};
 						diaNode.options.Add(diaOption11);
 						DiaOption diaOption12 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_FoodTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
@@ -237,9 +243,12 @@ namespace KurinDeluxeEdition
 						diaOption12.action = delegate ()
 						{
 							IncidentParms parms = new IncidentParms();
-							GenerateKurinTrading(faction, "Kurin_FoodTradingShuttle", parms, 0);
+							bool arrived = GenerateKurinTrading(faction, "Kurin_FoodTradingShuttle", parms, 0);
 							Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedTrading, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							if (arrived)
+							{
+								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							}
 						};
 						diaNode.options.Add(diaOption12);
 						DiaOption diaOption13 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_MedicalTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
@@ -247,9 +256,12 @@ namespace KurinDeluxeEdition
 						diaOption13.action = delegate ()
 						{
 							IncidentParms parms = new IncidentParms();
-							GenerateKurinTrading(faction, "Kurin_MedicalTradingShuttle", parms, 0);
+							bool arrived = GenerateKurinTrading(faction, "Kurin_MedicalTradingShuttle", parms, 0);
 							Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedTrading, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							if (arrived)
+							{
+								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							}
 						};
 						diaNode.options.Add(diaOption13);
 						DiaOption diaOption14 = new DiaOption("KurinRequestCallCost".Translate(KurinDefOf.Kurin_ResellerTradingShuttle.LabelCap.ToLower(), costTradingShuttles, silver));
@@ -257,9 +269,12 @@ namespace KurinDeluxeEdition
 						diaOption14.action = delegate ()
 						{
 							IncidentParms parms = new IncidentParms();
-							GenerateKurinTrading(faction, "Kurin_ResellerTradingShuttle", parms, 0);
+							bool arrived = GenerateKurinTrading(faction, "Kurin_ResellerTradingShuttle", parms, 0);
 							Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedTrading, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-							TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							if (arrived)
+							{
+								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costTradingShuttles);
+							}
 						};
 						diaNode.options.Add(diaOption14);
 						DiaOption diaOption15 = new DiaOption("GoBack".Translate());
@@ -291,8 +306,12 @@ namespace KurinDeluxeEdition
 						{
 							IncidentParms parms = new IncidentParms();
 							// The quest is generated with a goodwill cost of 0. The helper still
-							// starts the quest-request cooldown on success.
-							GenerateKurinQuest(faction, "KurinQuest_EndGameQuest_ShipEscape", 0);
+							// starts the quest-request cooldown on success, and the price is paid
+							// only then.
+							if (!GenerateKurinQuest(faction, "KurinQuest_EndGameQuest_ShipEscape", 0))
+							{
+								return;
+							}
 							if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold)
 							{
 								TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costIcarus);
@@ -639,15 +658,15 @@ namespace KurinDeluxeEdition
 							{
 								IncidentParms incidentParms = new IncidentParms();
 								// The incident runs before payment. Payment is then taken only if
-								// the colony still holds enough of the active currency at that
-								// moment.
-								GenerateKurinIncident(faction, "Kurin_ProbationerJoin", incidentParms, 0);
+								// it ran and the colony still holds enough of the active currency
+								// at that moment.
+								bool joined = GenerateKurinIncident(faction, "Kurin_ProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold);
 								}
@@ -672,13 +691,13 @@ namespace KurinDeluxeEdition
 							window.buttonBAction = (() =>
 							{
 								IncidentParms incidentParms = new IncidentParms();
-								GenerateKurinIncident(faction, "Kurin_WorkerProbationerJoin", incidentParms, 0);
+								bool joined = GenerateKurinIncident(faction, "Kurin_WorkerProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold);
 								}
@@ -704,13 +723,13 @@ namespace KurinDeluxeEdition
 							window.buttonBAction = (() =>
 							{
 								IncidentParms incidentParms = new IncidentParms();
-								GenerateKurinIncident(faction, "Kurin_MinerProbationerJoin", incidentParms, 0);
+								bool joined = GenerateKurinIncident(faction, "Kurin_MinerProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold);
 								}
@@ -735,13 +754,13 @@ namespace KurinDeluxeEdition
 							window.buttonBAction = (() =>
 							{
 								IncidentParms incidentParms = new IncidentParms();
-								GenerateKurinIncident(faction, "Kurin_FarmerProbationerJoin", incidentParms, 0);
+								bool joined = GenerateKurinIncident(faction, "Kurin_FarmerProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costWorker);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costWorkerGold);
 								}
@@ -766,13 +785,13 @@ namespace KurinDeluxeEdition
 							window.buttonBAction = (() =>
 							{
 								IncidentParms incidentParms = new IncidentParms();
-								GenerateKurinIncident(faction, "Kurin_SoldierProbationerJoin", incidentParms, 0);
+								bool joined = GenerateKurinIncident(faction, "Kurin_SoldierProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationerSoldier))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationerSoldier))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationerSoldier);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerSoldierGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerSoldierGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerSoldierGold);
 								}
@@ -808,13 +827,13 @@ namespace KurinDeluxeEdition
 							window.buttonBAction = (() =>
 							{
 								IncidentParms incidentParms = new IncidentParms();
-								GenerateKurinIncident(faction, "Kimiri_ProbationerJoin", incidentParms, 0);
+								bool joined = GenerateKurinIncident(faction, "Kimiri_ProbationerJoin", incidentParms, 0);
 								Find.HistoryEventsManager.RecordEvent(new HistoryEvent(KurinDefOf.Kurin_RequestedProbationer, negotiator.Named(HistoryEventArgsNames.Doer)), true);
-								if (!ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer))
+								if (joined && !ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && TradeUtility.ColonyHasEnoughSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer))
 								{
 									TradeUtility.LaunchSilver(TradeUtility.PlayerHomeMapWithMostLaunchableSilver(), costProbationer);
 								}
-								else if (ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold))
+								else if (joined && ModSettings_Kurin.Instance.isOPKurinCallsPriceGold && ColonyHasEnoughGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold))
 								{
 									LaunchGold(PlayerHomeMapWithMostLaunchableGold(), costProbationerGold);
 								}
@@ -1175,7 +1194,7 @@ namespace KurinDeluxeEdition
 			/// GetNamed with true reports a missing def. Any exception from generation is caught,
 			/// logged and shown to the player, and no goodwill or cooldown is applied.
 			/// </summary>
-			private static void GenerateKurinQuest(Faction faction, string name, int goodwill)
+			private static bool GenerateKurinQuest(Faction faction, string name, int goodwill)
 			{
 				try
 				{
@@ -1188,11 +1207,13 @@ namespace KurinDeluxeEdition
 					// Goodwill and cooldown are applied only after the quest was generated and
 					// announced without an exception.
 					TryAffectGoodwill(faction, goodwill);
+					return true;
 				}
 				catch (Exception ex)
 				{
 					Log.Error("Something went wrong during generating kurin quest. Exception message: " + ex.Message);
 					Messages.Message("KurinRequestCallFailed".Translate(faction.leader.NameFullColored), MessageTypeDefOf.RejectInput, true);
+					return false;
 				}
 			}
 			
@@ -1200,28 +1221,30 @@ namespace KurinDeluxeEdition
 			/// Success is decided by TryExecute. On failure the goodwill stays untouched and no
 			/// cooldown starts.
 			/// </summary>
-			private static void GenerateKurinIncident(Faction faction, string name, IncidentParms parms, int goodwill)
+			private static bool GenerateKurinIncident(Faction faction, string name, IncidentParms parms, int goodwill)
 			{
 				if (DefDatabase<IncidentDef>.GetNamed(name, true).Worker.TryExecute(parms))
 				{
 					TryAffectGoodwill(faction, goodwill);
-					return;
+					return true;
 				}
 				Messages.Message("KurinRequestCallFailed".Translate(faction.leader.NameFullColored), MessageTypeDefOf.RejectInput, true);
+				return false;
 			}
 			
 			/// <summary>
 			/// This is the same as GenerateKurinIncident, except that success starts the shuttle
 			/// cooldown instead of the quest cooldown.
 			/// </summary>
-			private static void GenerateKurinTrading(Faction faction, string name, IncidentParms parms, int goodwill)
+			private static bool GenerateKurinTrading(Faction faction, string name, IncidentParms parms, int goodwill)
 			{
 				if (DefDatabase<IncidentDef>.GetNamed(name, true).Worker.TryExecute(parms))
 				{
 					TryAffectGoodwillWithTrading(faction, goodwill);
-					return;
+					return true;
 				}
 				Messages.Message("KurinRequestCallFailed".Translate(faction.leader.NameFullColored), MessageTypeDefOf.RejectInput, true);
+				return false;
 			}
 		}
 

@@ -52,24 +52,35 @@ namespace KurinDeluxeEdition.Tests
             box.DoWindowContents(new Rect(0f, 0f, 400f, 300f));
         }
 
-        /// <summary>A shuttle incident that fails, for the menu's failure path (the real one fails only without a player home map, which the menu itself needs).</summary>
-        private class ShuttleWorker : IncidentWorker
+        /// <summary>A shuttle or join incident that fails, for the menu's failure path (the real ones fail only without a player home map, which the menu itself needs).</summary>
+        private class FailingWorker : IncidentWorker
         {
-            public static readonly List<IncidentDef> fired = new List<IncidentDef>();
-            public static bool succeed;
-            protected override bool TryExecuteWorker(IncidentParms parms) { fired.Add(def); return succeed; }
+            protected override bool TryExecuteWorker(IncidentParms parms) => false;
         }
 
-        private static void WithShuttleWorker(bool succeed, Action body)
+        /// <summary>A quest script step that throws, as a quest whose generation fails.</summary>
+        private class FailingNode : RimWorld.QuestGen.QuestNode
+        {
+            protected override bool TestRunInt(RimWorld.QuestGen.Slate slate) => true;
+            protected override void RunInt() => throw new InvalidOperationException("no site");
+        }
+
+        /// <summary>Runs the body with the shuttle and probationer incidents failing and the ship escape quest throwing.</summary>
+        private static void WithFailingRequests(Action body)
         {
             var field = typeof(IncidentDef).GetField("workerInt", BindingFlags.Instance | BindingFlags.NonPublic);
-            var defs = new[] { KurinDefOf.Kurin_StandardTradingShuttle, KurinDefOf.Kurin_ExoticTradingShuttle, KurinDefOf.Kurin_FoodTradingShuttle, KurinDefOf.Kurin_MedicalTradingShuttle, KurinDefOf.Kurin_ResellerTradingShuttle };
+            var defs = new[] { KurinDefOf.Kurin_StandardTradingShuttle, KurinDefOf.Kurin_ExoticTradingShuttle, KurinDefOf.Kurin_FoodTradingShuttle, KurinDefOf.Kurin_MedicalTradingShuttle, KurinDefOf.Kurin_ResellerTradingShuttle, KurinDefOf.Kurin_ProbationerJoin };
             var old = defs.Select(d => field.GetValue(d)).ToList();
-            ShuttleWorker.succeed = succeed;
-            ShuttleWorker.fired.Clear();
-            foreach (var d in defs) field.SetValue(d, new ShuttleWorker { def = d });
+            var ship = DefDatabase<QuestScriptDef>.GetNamed("KurinQuest_EndGameQuest_ShipEscape");
+            var shipRoot = ship.root;
+            foreach (var d in defs) field.SetValue(d, new FailingWorker { def = d });
+            ship.root = new FailingNode();
             try { body(); }
-            finally { for (var i = 0; i < defs.Length; i++) field.SetValue(defs[i], old[i]); }
+            finally
+            {
+                for (var i = 0; i < defs.Length; i++) field.SetValue(defs[i], old[i]);
+                ship.root = shipRoot;
+            }
         }
 
         [Fact]
@@ -282,15 +293,20 @@ namespace KurinDeluxeEdition.Tests
         [Fact]
         public void RequestsThatFailOrLoseTheirMoneyBeforeConfirmingChargeNothingMoreAndSayWhy()
         {
-            With(true, 1f, 1f, () => WithShuttleWorker(false, () =>
+            With(true, 1f, 1f, () => WithFailingRequests(() =>
             {
                 var (map, negotiator) = Setup(silver: 1000);
                 var menu = Menu(negotiator);
                 menu[0].link.options[0].action();
                 menu[0].link.options[5].action();
-                Assert.Equal(2, Messages.received.Count(m => m.text.StartsWith("KurinRequestCallFailed")));
+                menu[1].action();
+                menu[4].link.options[1].action();
+                Press("Yes");
+                Assert.Equal(4, Messages.received.Count(m => m.text.StartsWith("KurinRequestCallFailed")));
                 Assert.Equal(100, Republic.PlayerGoodwill);
-                Assert.Equal(650, Amount(map, "Silver"));
+                Assert.Equal(1000, Amount(map, "Silver"));
+                Assert.Equal(50000, Amount(map, "Gold"));
+                Assert.Empty(Find.QuestManager.QuestsListForReading);
                 Assert.Equal(0, State.kurinShuttleRequestDisabledUntil);
 
                 menu[3].link.options[0].action();
