@@ -48,10 +48,10 @@ namespace KurinDeluxeEdition
         public void DoWindowContents(Rect canvas)
         {
             var outRect = new Rect(canvas);
-            // Splits the width into two equal columns with 20 left over. For example, an 860-wide
-            // canvas gives 420 per column.
-            ls.ColumnWidth = (outRect.width - 20f) / 2f;
             ls.Begin(canvas);
+            // Splits the width into two equal columns with 20 left over. For example, an 860-wide
+            // canvas gives 420 per column. Begin sets the whole width, so this comes after it.
+            ls.ColumnWidth = (outRect.width - 20f) / 2f;
             ls.Label(Mod_Kurin.version);
             ls.GapLine(36f);
             Text.Font = GameFont.Medium;

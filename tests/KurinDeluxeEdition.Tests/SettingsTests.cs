@@ -36,6 +36,7 @@ namespace KurinDeluxeEdition.Tests
             Assert.Contains(left, w => w.kind == "Button" && w.label == "Default");
             Assert.Equal(new[] { "KurinSettingsPolygamyActive", "KurinSettingsMinimalisticKurinism" },
                 drawn.Where(w => w.rect.x >= 420f && w.kind == "Checkbox").Select(w => w.label));
+            Assert.All(drawn, w => Assert.True(w.rect.x + w.rect.width <= 860f, w.label));
 
             Widgets.QueueClick("KurinSettingsVanillaEyes");
             Widgets.QueueClick("KurinSettingsMinimalisticKurinism");

@@ -86,7 +86,7 @@ namespace Verse
             listingRect = rect;
             curX = rect.x;
             curY = 0f;
-            if (ColumnWidth <= 0f) ColumnWidth = rect.width;
+            ColumnWidth = rect.width;
         }
 
         public void End() { }
