@@ -178,6 +178,9 @@ namespace KurinDeluxeEdition.Tests
             Near(made.DrawPos + new Vector3(0.5f, -3f, 0f), aimed.position);
             Assert.Equal(90f, aimed.rotation.eulerAngles.y, 3);
             Near(made.DrawPos + new Vector3(-0.5f, 0f, 0f), Drawn("Kurin/Vehicle/Exosuit/Blade").position);
+            made.Rotation = Rot4.South;
+            made.DynamicDrawPhaseAt(DrawPhase.Draw, made.DrawPos);
+            Near(made.DrawPos + new Vector3(-0.5f, 0f, 0f), Drawn("Kurin/Vehicle/Exosuit/Rifle").position);
 
             made.drafter.Drafted = false;
             made.Rotation = Rot4.East;

@@ -73,22 +73,19 @@ public class VehicleTurret_KurinExosuit : VehicleTurret
         }
     }
 
-    /// <summary>
-    /// Both draw paths pass north, so turret placement does not vary with the rot argument here.
-    /// </summary>
     public override void DrawAt(Vector3 drawPos, Rot8 rot)
     {
         if (ShouldDrawWeapon && vehicle.Drafted)
         {
-            KurinExosuit_Utility.DrawExosuitTurret(this, drawPos, Rot8.North);
+            KurinExosuit_Utility.DrawExosuitTurret(this, drawPos, rot);
         }
         else if (ShouldDrawWeapon && !vehicle.Drafted)
         {
-            KurinExosuit_Utility.DrawStaticExosuitTurret(this, drawPos, Rot8.North);
+            KurinExosuit_Utility.DrawStaticExosuitTurret(this, drawPos, rot);
         }
         else if (ShouldDrawMeleeWeapon)
         {
-            KurinExosuit_Utility.DrawStaticExosuitTurret(this, drawPos, Rot8.North);
+            KurinExosuit_Utility.DrawStaticExosuitTurret(this, drawPos, rot);
         }
         
         DrawTargeter();
